@@ -1,0 +1,260 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+// Storage for all member variables that we'll want to display in the debug output
+public class DebugProperties : MonoBehaviour
+{
+  public enum input_system_force_type
+  {
+    IPAD_FORCE,
+    IPHONE_FORCE,
+    IPHONE5_FORCE,
+    NEXUS7_FORCE,
+    EDITOR_FORCE,
+    DEFAULT
+  }
+
+  /// <summary>
+  /// Public instance fields are serialised by Unity, so values set in the Inspector replace these
+  /// initialisers.
+  /// </summary>
+  public bool m_lockTo30FPS = false;
+  public bool m_displayVersionNumber = false;
+  public bool m_displayFreeRAM = true;
+  public bool m_displayFPSmiss = true;
+  public bool m_stringTableDebug = false;
+  public bool m_skipFrontEnd = false;
+  public bool m_displayFPS = false;
+  public bool m_displayCatsEye = false;
+  public bool m_displayDamageDebug = false;
+  public bool m_disableCarDamage = false;
+  public bool m_profileBuild = false;
+  public bool m_profileBuildTakeScreenshots = false;
+  /// <summary>
+  /// TEST_MAX equals RUN_ALL_TESTS, which DebugProfiler.Initialise treats as running all five
+  /// render setups at every checkpoint.
+  /// </summary>
+  public DebugProfiler.ProfileTestType m_profileTestToRun = DebugProfiler.ProfileTestType.TEST_MAX;
+  public bool m_renderCar = true;
+  public bool m_renderTrack = true;
+  public bool m_DrawCamCoord = false;
+  public bool m_DrawSplitTime = false;
+
+  public bool m_MMDebugButton = false;
+
+  public bool m_cycleTracks = false;
+  public bool m_cycleCars = false;
+  public bool m_showAudioEngine = false;
+  public bool m_showAudioSurface = false;
+  public bool m_displayPhysicsSurfaceInfo = false;
+  public bool m_displayInputDebug = false;
+  public bool m_displayInputGraph = false;
+  public bool m_displayDebugInputDisplay = false;
+  public bool m_overridePerformanceRecommendation = false;
+  public Utilities.DeviceBehaviourRecommendation m_overridePerformanceRecommendationToUse = Utilities.DeviceBehaviourRecommendation.HIGH;
+  public bool m_DebugPauseMenu = false;
+  public bool m_DisplayResetLines = false;
+
+  public bool m_unlock_all = false;
+
+  public bool m_DisableDebugProperties = false;
+
+  public input_system_force_type m_input_system_force = input_system_force_type.DEFAULT;
+
+  public bool m_AllowFinishRace = true;
+
+  public bool m_useAutoDrive = false;
+
+  /// <summary>
+  /// Static switches are process-wide and survive scene loads. Unity neither shows nor serialises
+  /// them in the Inspector.
+  /// </summary>
+  public static bool StringTableDebug = false;
+  public static bool DrawCamCoord = false;
+  public static bool DrawSplitTime = false;
+  /// <summary>
+  /// Static, so entries persist across scene loads until they are removed.
+  /// </summary>
+  public static List<string> m_LastSplitTime = new List<string>();
+
+  public static bool MMDebugButton = false;
+
+  public static bool CycleTracks = false;
+  public static bool CycleCars = false;
+
+  /// <summary>
+  /// Thirty is fewer than the 34 entries in m_trackList.
+  /// </summary>
+  public int m_numberOfTracksToCycle = 30;
+  public TrackManager.track_type m_track = TrackManager.track_type.TRACK_INVALID;
+  public static TrackManager.track_type static_track = TrackManager.track_type.TRACK_INVALID;
+  /// <summary>
+  /// The last six entries repeat earlier ones, so cycling through the whole list visits those
+  /// tracks twice. This array is separate from the static trackList below, and editing one leaves
+  /// the other unchanged.
+  /// </summary>
+  public TrackManager.track_type[] m_trackList = 
+  {
+    
+    TrackManager.track_type.PRO_V_TT_BABIC_RD_NIGHT,
+    TrackManager.track_type.PRO_V_TT_CAMPGROUND_NIGHT,
+    TrackManager.track_type.PRO_V_TT_MOUNTAIN_TOP_NIGHT,
+    TrackManager.track_type.PRO_V_TT_PALACE_TOP_NIGHT,
+    TrackManager.track_type.PRO_V_SPRINT_COLISEUM_NIGHT,
+    TrackManager.track_type.PRO_V_TT_SOLDATOVA_DAY,
+    TrackManager.track_type.PRO_V_TT_SOLDATOVA_NIGHT,
+    TrackManager.track_type.PRO_V_TT_TROPICAL_DAY,
+    TrackManager.track_type.PRO_V_TT_TROPICAL_NIGHT,
+    TrackManager.track_type.PRO_V_TT_BABIC_RD_STCECILIA_DAY,
+    TrackManager.track_type.PRO_V_TT_PALACE_TOP_DAY,
+    TrackManager.track_type.PRO_V_TT_DESERT_ISLES_RACE_NIGHT,
+    TrackManager.track_type.PRO_V_TT_MOUNTAIN_TOP_DAY,
+    TrackManager.track_type.PRO_V_TT_HIGH_COUNTRY_DAY,
+    TrackManager.track_type.PRO_V_TT_HIGH_COUNTRY_NIGHT,
+    TrackManager.track_type.PRO_V_TT_CAMPGROUND_DAY,
+    TrackManager.track_type.PRO_V_SPRINT_TALLINN_DAY,
+    TrackManager.track_type.PRO_V_TT_DESERT_ISLES_TIME_TRIAL_DAY,
+    TrackManager.track_type.PRO_V_TT_DESERT_ISLES_TIME_TRIAL_NIGHT,
+    TrackManager.track_type.PRO_V_TT_DESERT_ISLES_RACE_DAY,
+    TrackManager.track_type.TRACK_CH_SPRINT2_DAY,
+    TrackManager.track_type.TRACK_CH_SPRINT2_NIGHT,
+    TrackManager.track_type.PRO_V_SPRINT_PROVENCE_DAY,
+    TrackManager.track_type.TRACK_CH_SPRINT1_NIGHT,
+    TrackManager.track_type.TRACK_CH_SPRINT1_DAY,
+    TrackManager.track_type.PRO_V_SPRINT_SAGRES_NIGHT,
+    TrackManager.track_type.TRACK_CH_SPRINT2_NIGHT2,
+    TrackManager.track_type.TRACK_CH_SPRINT1_CHICANES,
+
+    TrackManager.track_type.TRACK_CH_SPRINT2_DAY,
+    TrackManager.track_type.TRACK_CH_SPRINT2_NIGHT,
+    TrackManager.track_type.PRO_V_SPRINT_PROVENCE_DAY,
+    TrackManager.track_type.TRACK_CH_SPRINT1_NIGHT,
+    TrackManager.track_type.TRACK_CH_SPRINT1_DAY,
+    TrackManager.track_type.PRO_V_SPRINT_SAGRES_NIGHT,
+  };
+  /// <summary>
+  /// Static list with the same 34 entries. It is readable without an instance, but Unity does not
+  /// serialise static fields, so Inspector edits to m_trackList never reach it.
+  /// </summary>
+  public static TrackManager.track_type[] trackList =
+  {
+    
+    TrackManager.track_type.PRO_V_TT_BABIC_RD_NIGHT,
+    TrackManager.track_type.PRO_V_TT_CAMPGROUND_NIGHT,
+    TrackManager.track_type.PRO_V_TT_MOUNTAIN_TOP_NIGHT,
+    TrackManager.track_type.PRO_V_TT_PALACE_TOP_NIGHT,
+    TrackManager.track_type.PRO_V_SPRINT_COLISEUM_NIGHT,
+    TrackManager.track_type.PRO_V_TT_SOLDATOVA_DAY,
+    TrackManager.track_type.PRO_V_TT_SOLDATOVA_NIGHT,
+    TrackManager.track_type.PRO_V_TT_TROPICAL_DAY,
+    TrackManager.track_type.PRO_V_TT_TROPICAL_NIGHT,
+    TrackManager.track_type.PRO_V_TT_BABIC_RD_STCECILIA_DAY,
+    TrackManager.track_type.PRO_V_TT_PALACE_TOP_DAY,
+    TrackManager.track_type.PRO_V_TT_DESERT_ISLES_RACE_NIGHT,
+    TrackManager.track_type.PRO_V_TT_MOUNTAIN_TOP_DAY,
+    TrackManager.track_type.PRO_V_TT_HIGH_COUNTRY_DAY,
+    TrackManager.track_type.PRO_V_TT_HIGH_COUNTRY_NIGHT,
+    TrackManager.track_type.PRO_V_TT_CAMPGROUND_DAY,
+    TrackManager.track_type.PRO_V_SPRINT_TALLINN_DAY,
+    TrackManager.track_type.PRO_V_TT_DESERT_ISLES_TIME_TRIAL_DAY,
+    TrackManager.track_type.PRO_V_TT_DESERT_ISLES_TIME_TRIAL_NIGHT,
+    TrackManager.track_type.PRO_V_TT_DESERT_ISLES_RACE_DAY,
+    TrackManager.track_type.TRACK_CH_SPRINT2_DAY,
+    TrackManager.track_type.TRACK_CH_SPRINT2_NIGHT,
+    TrackManager.track_type.PRO_V_SPRINT_PROVENCE_DAY,
+    TrackManager.track_type.TRACK_CH_SPRINT1_NIGHT,
+    TrackManager.track_type.TRACK_CH_SPRINT1_DAY,
+    TrackManager.track_type.PRO_V_SPRINT_SAGRES_NIGHT,
+    TrackManager.track_type.TRACK_CH_SPRINT2_NIGHT2,
+    TrackManager.track_type.TRACK_CH_SPRINT1_CHICANES,
+
+	
+    TrackManager.track_type.TRACK_CH_SPRINT2_DAY,
+    TrackManager.track_type.TRACK_CH_SPRINT2_NIGHT,
+    TrackManager.track_type.PRO_V_SPRINT_PROVENCE_DAY,
+    TrackManager.track_type.TRACK_CH_SPRINT1_NIGHT,
+    TrackManager.track_type.TRACK_CH_SPRINT1_DAY,
+    TrackManager.track_type.PRO_V_SPRINT_SAGRES_NIGHT,
+
+  };
+
+  public CarManager.car_type m_car = CarManager.car_type.CAR_INVALID;
+  public static CarManager.car_type static_car = CarManager.car_type.CAR_INVALID;
+  /// <summary>
+  /// Twelve cars. The static carList below holds the same entries but is a separate array, so keep
+  /// both in step.
+  /// </summary>
+  public CarManager.car_type[] m_carList = 
+  {
+    CarManager.car_type.CAR_MINI1275,
+    CarManager.car_type.CAR_MINI850,
+    CarManager.car_type.CAR_ROADSTER,
+    CarManager.car_type.CAR_ROVER3500,
+    CarManager.car_type.CAR_TR8A,
+    CarManager.car_type.CAR_TR6,
+    CarManager.car_type.CAR_TR5,
+    CarManager.car_type.CAR_TR4API,
+    CarManager.car_type.CAR_TR3A,
+    CarManager.car_type.CAR_TR2,
+    CarManager.car_type.CAR_TR3B,
+    CarManager.car_type.CAR_TR4,
+    
+
+  };
+  public static CarManager.car_type[] carList =
+  {
+    CarManager.car_type.CAR_MINI1275,
+    CarManager.car_type.CAR_MINI850,
+    CarManager.car_type.CAR_ROADSTER,
+    CarManager.car_type.CAR_ROVER3500,
+    CarManager.car_type.CAR_TR8A,
+    CarManager.car_type.CAR_TR6,
+    CarManager.car_type.CAR_TR5,
+    CarManager.car_type.CAR_TR4API,
+    CarManager.car_type.CAR_TR3A,
+    CarManager.car_type.CAR_TR2,
+    CarManager.car_type.CAR_TR3B,
+    CarManager.car_type.CAR_TR4,
+  };
+  public StringTable.LANGUAGE m_debugLanguage = StringTable.LANGUAGE.LANGUAGE_DEFAULT;
+
+  public static bool ShowAudioSurface = false;
+  public static bool ShowAudioEngine = false;
+  public static bool DisableOverlays = true;
+  public static bool Debug_input = false;
+
+  // Input Debugging
+  private OSDSlider m_input_steer;
+  private OSDSlider m_input_throttle;
+  private OSDSlider m_handling_steer;
+  private OSDSlider m_handling_throttle;
+
+  public static bool AllowFinishRace = true;
+
+  private DebugProfiler m_profiler;
+  private FPSCounter m_fpsCounter;
+  private float m_frameTime = 0.0f;
+  private GameState m_gameState;
+  private int m_numberOfTracksCycled;
+  private int m_initialNumberOfTracksToCycle;
+  private int m_trackListIndex = 0;
+  private int m_carListIndex = 0;
+
+  private int m_totalFrameCount = 0;
+  private int m_missedFrameCount = 0;
+  private bool m_missedFrame = false;
+
+  private MeshRenderer[] m_carMeshes;
+  private MeshRenderer[] m_trackMeshes;
+  private bool[] m_trackMeshBeingRendered;
+
+  private DebugProfiler.ProfileTestType m_profileTest;
+
+  private CatseyesManager m_catsEyeManager;
+  private CMR2Car m_CMR2Car;
+
+  /// <summary>
+  /// Static and shared by all DebugProperties instances; null until assigned.
+  /// </summary>
+  public static AutoDrive m_autoDrive = null;
+}
