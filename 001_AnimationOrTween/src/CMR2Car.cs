@@ -292,7 +292,7 @@ public class CMR2Car : MonoBehaviour {
 	{
 	    // This relies on the snow tracks sitting contiguously between SnowTrack1_2P and
 	    // SnowTrackDynamic in GlobalTrackID.
-	    if( (GameManager.GetGlobalTrackId() >= GlobalTrackID.SnowTrack1_2P ) && ( GameManager.GetGlobalTrackId() <= GlobalTrackID.SnowTrackDynamic ) )
+	    if( (GameManager.GetGlobalTrackId() > TrackManager.track_type.TRACK_INVALID ) && ( GameManager.GetGlobalTrackId() <= TrackManager.track_type.TRACK_INVALID ) )
 	    {
 	        ANGULAR_VEL_REDUCTION = 0.16f;
 	    }
@@ -3870,7 +3870,7 @@ public class CMR2Car : MonoBehaviour {
 
 	private void OnTriggerEnter(Collider other)
 	{
-		if(other.gameObject.layer == (int)Layers.BushTrigger)
+		if(other.gameObject.layer == (int)Layers.Triggers)
 		{
 			if(car.speedMPH > m_minSpeedForBushImpact)
 			{
@@ -4111,8 +4111,8 @@ public class CMR2Car : MonoBehaviour {
 			// The damage point is the strongest contact moved back along its normal by the other
 			// collider's extents length.
 			Vector3 myPosition = current.contacts[largestCollisionPoint].point - current.contacts[largestCollisionPoint].normal * impactRadiusSqr;
-			Damage.CollisionFace collisionFace = CalculateCollisionFace( current.contacts[largestCollisionPoint].point );
-			m_damage.ApplyCollisionDamage( myPosition, impactRadiusSqr, highestCollisionValue, collisionFace, current.contacts[0].point );
+			Damage.CollisionFace impactFace = CalculateCollisionFace( current.contacts[largestCollisionPoint].point );
+			m_damage.ApplyCollisionDamage( myPosition, impactRadiusSqr, highestCollisionValue, impactFace, current.contacts[0].point );
 			m_AudioCollisionEventPosition = current.contacts[largestCollisionPoint].point;
 			m_AudioNumberOfEvents = 0;
 			

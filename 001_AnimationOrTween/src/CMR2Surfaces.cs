@@ -7,6 +7,7 @@ public class CMR2Surfaces : MonoBehaviour
     private const float CAM_SURF_HIGHT = 0.3f;
 
     private static float MAGIC_TYRE_NUM = 0.02f; //I have no idea what this is
+    public const int cSurfaceCount = 20; // the 19 Surfaces plus the default row
 
     //Here because other script get this info from here 
     public static readonly string[] cPhysicMaterialNames = 

@@ -245,6 +245,10 @@ public class FeStaticText : FeElement {
 		}
 	}
 	
+	public void SetText( StringTable.eStr textId, bool capitalise = false ) {
+		SetText((int)textId, capitalise);
+	}
+	
 	public  void SetMultiLine( bool multiline ) {
 		UILabel label = GetSprite() as UILabel;
 		

@@ -541,7 +541,7 @@ public class GameState_Race : GameState
                 GameObject speedometer = CreateObjectWithComponent(typeof(SpeedometerControl));
                 SpeedometerControl speedometerControl  = (SpeedometerControl)speedometer.GetComponent(typeof(SpeedometerControl));
                 // English and default languages show mph, all others kph.
-                if ((StringTable.m_languageSelect == StringTable.LANGUAGE.LANGUAGE_ENGLISH) || (StringTable.m_languageSelect == StringTable.LANGUAGE.LANGUAGE_DEFAULT))
+                if ((StringTable.m_languageSelect == StringTable.LANGUAGE.ENGLISH) || (StringTable.m_languageSelect == StringTable.LANGUAGE.LANGUAGE_DEFAULT))
                 {
                     speedometerControl.SetBinding(m_car, SpeedometerControl.m_mph_string, m_raceOsd );
                 }

@@ -615,7 +615,7 @@ public class PauseMenu : MonoBehaviour
 				}
 				break;
 			case PauseMenuButton.BONNET_CAM:
-				if ( CarFollow.GetCamMode() == CarFollow.CamMode.CHASE )
+				if ( CarFollow.GetCamMode() == CarFollow.CamMode.FOLLOW )
 				{
 					AudioController.Play( "toggle" );
 					m_Camera.SwitchCam();

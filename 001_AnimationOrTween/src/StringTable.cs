@@ -18,6 +18,24 @@ public static class StringTable
 		LANGUAGE_DEFAULT
     }
 
+	// Named rows of the string table; each value is the row's id in the CSV files.
+	public enum eStr
+	{
+		CH008_Resume_champioship_ = 555,
+		LABEL_YES,
+		LABEL_NO,
+		rally_resume,
+		rally_new,
+		LABEL_PRESS_SELECT,
+		LABEL_car_performance_description_0_performance_level_info,
+		LABEL_car_performance_description_1_performance_level_info,
+		LABEL_car_performance_description_2_performance_level_info,
+		LABEL_car_performance_description_3_performance_level_info,
+		LABEL_car_performance_description_1_locked_vehicle_info,
+		LABEL_car_performance_description_2_locked_vehicle_info,
+		LABEL_car_performance_description_3_locked_vehicle_info
+	}
+
 	// data
 	static private List<string> m_entries = new List<string>();
 	static public LANGUAGE m_languageSelect = LANGUAGE.LANGUAGE_DEFAULT;
@@ -153,6 +171,11 @@ public static class StringTable
 		return string.Format(Get(id),str_params); //replace the {0} and so forth with the string value
 	}
 	
+	public static string Get(eStr id)
+	{
+		return Get((int)id);
+	}
+
 	// simple no parameters case
 	public static string Get(int id)
 	{

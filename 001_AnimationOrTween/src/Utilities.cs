@@ -5,6 +5,7 @@ public static class Utilities
     public enum DeviceBehaviourRecommendation
     {
         WillNotRun,
+        DisableFeatures,
         PoorPerformance,
         StandardPerformance,
         HighPerformance

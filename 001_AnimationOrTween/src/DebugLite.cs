@@ -1,0 +1,25 @@
+using UnityEngine;
+
+/// <summary>
+/// The project's logging front: every message goes to the engine log. m_chatty switches on the
+/// extra, verbose messages some classes print.
+/// </summary>
+public static class DebugLite
+{
+	public static bool m_chatty = false;
+
+	public static void Log(object message)
+	{
+		Debug.Log(message);
+	}
+
+	public static void LogWarning(object message)
+	{
+		Debug.LogWarning(message);
+	}
+
+	public static void LogError(object message)
+	{
+		Debug.LogError(message);
+	}
+}

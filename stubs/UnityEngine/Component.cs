@@ -1,0 +1,166 @@
+// Stand-in for the engine's Component (UnityEngine), written for this project's callers.
+using System;
+
+namespace UnityEngine
+{
+	public class Component : Object
+	{
+		internal GameObject m_gameObject;
+
+		public Component()
+		{
+			m_gameObject = EngineHost.s_constructingOwner;
+		}
+
+		// Hooks for engine components: called once the component sits on its GameObject, and when it is destroyed.
+		internal virtual void HostOnAttached()
+		{
+		}
+
+		internal virtual void HostOnDestroyed()
+		{
+		}
+
+		public override string name
+		{
+			get { return m_gameObject != null ? m_gameObject.name : m_name; }
+			set
+			{
+				if (m_gameObject != null)
+				{
+					m_gameObject.name = value;
+				}
+				else
+				{
+					m_name = value;
+				}
+			}
+		}
+
+		public GameObject gameObject
+		{
+			get { return m_gameObject; }
+		}
+
+		public Transform transform
+		{
+			get { return m_gameObject != null ? m_gameObject.m_transform : null; }
+		}
+
+		public string tag
+		{
+			get { return m_gameObject.tag; }
+			set { m_gameObject.tag = value; }
+		}
+
+		public bool CompareTag(string tag)
+		{
+			return m_gameObject.CompareTag(tag);
+		}
+
+		// The engine's shortcut properties.
+
+		public Renderer renderer { get { return GetComponent(typeof(Renderer)) as Renderer; } }
+		public Collider collider { get { return GetComponent(typeof(Collider)) as Collider; } }
+		public Rigidbody rigidbody { get { return GetComponent(typeof(Rigidbody)) as Rigidbody; } }
+		public AudioSource audio { get { return GetComponent(typeof(AudioSource)) as AudioSource; } }
+		public Camera camera { get { return GetComponent(typeof(Camera)) as Camera; } }
+		public Light light { get { return GetComponent(typeof(Light)) as Light; } }
+		public ParticleSystem particleSystem { get { return GetComponent(typeof(ParticleSystem)) as ParticleSystem; } }
+
+		public Component GetComponent(Type type)
+		{
+			return m_gameObject != null ? m_gameObject.GetComponent(type) : null;
+		}
+
+		public T GetComponent<T>()
+		{
+			return m_gameObject != null ? m_gameObject.GetComponent<T>() : default(T);
+		}
+
+		public Component GetComponent(string type)
+		{
+			return m_gameObject != null ? m_gameObject.GetComponent(type) : null;
+		}
+
+		public Component[] GetComponents(Type type)
+		{
+			return m_gameObject.GetComponents(type);
+		}
+
+		public T[] GetComponents<T>()
+		{
+			return m_gameObject.GetComponents<T>();
+		}
+
+		public Component GetComponentInChildren(Type type)
+		{
+			return m_gameObject.GetComponentInChildren(type);
+		}
+
+		public T GetComponentInChildren<T>()
+		{
+			return m_gameObject.GetComponentInChildren<T>();
+		}
+
+		public Component[] GetComponentsInChildren(Type type)
+		{
+			return m_gameObject.GetComponentsInChildren(type, false);
+		}
+
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
+		{
+			return m_gameObject.GetComponentsInChildren(type, includeInactive);
+		}
+
+		public T[] GetComponentsInChildren<T>()
+		{
+			return m_gameObject.GetComponentsInChildren<T>(false);
+		}
+
+		public T[] GetComponentsInChildren<T>(bool includeInactive)
+		{
+			return m_gameObject.GetComponentsInChildren<T>(includeInactive);
+		}
+
+		public Component GetComponentInParent(Type type)
+		{
+			return m_gameObject.GetComponentInParent(type);
+		}
+
+		public T GetComponentInParent<T>()
+		{
+			return m_gameObject.GetComponentInParent<T>();
+		}
+
+		public void SendMessage(string methodName)
+		{
+			m_gameObject.SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
+		}
+
+		public void SendMessage(string methodName, object value)
+		{
+			m_gameObject.SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
+		}
+
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		{
+			m_gameObject.SendMessage(methodName, value, options);
+		}
+
+		public void SendMessage(string methodName, SendMessageOptions options)
+		{
+			m_gameObject.SendMessage(methodName, null, options);
+		}
+
+		public void BroadcastMessage(string methodName)
+		{
+			m_gameObject.BroadcastMessage(methodName, null, SendMessageOptions.DontRequireReceiver);
+		}
+
+		public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
+		{
+			m_gameObject.BroadcastMessage(methodName, value, options);
+		}
+	}
+}

@@ -1,0 +1,22 @@
+// Stand-in for the engine's Light (UnityEngine), written for this project's callers.
+namespace UnityEngine
+{
+	// Holds its settings; lights nothing.
+	public sealed class Light : Behaviour
+	{
+		Color m_Color = Color.white;
+		float m_Intensity = 0.5f;
+
+		public Color color
+		{
+			get { return m_Color; }
+			set { m_Color = value; }
+		}
+
+		public float intensity
+		{
+			get { return m_Intensity; }
+			set { m_Intensity = value; }
+		}
+	}
+}

@@ -1,0 +1,123 @@
+// Stand-in for the engine's ParticleSystem (UnityEngine), written for this project's callers.
+namespace UnityEngine
+{
+	// Holds its settings and whether it plays; simulates and draws nothing, so it has no live
+	// particles except those given to SetParticles.
+	public sealed class ParticleSystem : Component
+	{
+		public struct Particle
+		{
+			Vector3 m_Position;
+			Vector3 m_Velocity;
+			float m_Lifetime;
+			float m_StartLifetime;
+			float m_Size;
+			Color32 m_Color;
+
+			public Vector3 position { get { return m_Position; } set { m_Position = value; } }
+			public Vector3 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
+			public float lifetime { get { return m_Lifetime; } set { m_Lifetime = value; } }
+			public float startLifetime { get { return m_StartLifetime; } set { m_StartLifetime = value; } }
+			public float size { get { return m_Size; } set { m_Size = value; } }
+			public Color32 color { get { return m_Color; } set { m_Color = value; } }
+		}
+
+		bool m_Playing;
+		bool m_EnableEmission = true;
+		float m_EmissionRate = 10f;
+		float m_StartSize = 1f;
+		float m_StartSpeed = 5f;
+		Color m_StartColor = Color.white;
+		Particle[] m_Particles = new Particle[0];
+
+		public bool isPlaying
+		{
+			get { return m_Playing; }
+		}
+
+		public bool enableEmission
+		{
+			get { return m_EnableEmission; }
+			set { m_EnableEmission = value; }
+		}
+
+		public float emissionRate
+		{
+			get { return m_EmissionRate; }
+			set { m_EmissionRate = value; }
+		}
+
+		public float startSize
+		{
+			get { return m_StartSize; }
+			set { m_StartSize = value; }
+		}
+
+		public float startSpeed
+		{
+			get { return m_StartSpeed; }
+			set { m_StartSpeed = value; }
+		}
+
+		public Color startColor
+		{
+			get { return m_StartColor; }
+			set { m_StartColor = value; }
+		}
+
+		public int particleCount
+		{
+			get { return m_Particles.Length; }
+		}
+
+		public void Play()
+		{
+			Play(true);
+		}
+
+		public void Play(bool withChildren)
+		{
+			foreach (ParticleSystem system in Systems(withChildren))
+			{
+				system.m_Playing = true;
+			}
+		}
+
+		public void Stop()
+		{
+			Stop(true);
+		}
+
+		public void Stop(bool withChildren)
+		{
+			foreach (ParticleSystem system in Systems(withChildren))
+			{
+				system.m_Playing = false;
+			}
+		}
+
+		ParticleSystem[] Systems(bool withChildren)
+		{
+			if (!withChildren)
+			{
+				return new ParticleSystem[] { this };
+			}
+			return GetComponentsInChildren<ParticleSystem>(true);
+		}
+
+		// Copies the live particles into the array; returns how many.
+		public int GetParticles(Particle[] particles)
+		{
+			int n = System.Math.Min(particles.Length, m_Particles.Length);
+			System.Array.Copy(m_Particles, particles, n);
+			return n;
+		}
+
+		public void SetParticles(Particle[] particles, int size)
+		{
+			size = System.Math.Max(0, System.Math.Min(size, particles.Length));
+			m_Particles = new Particle[size];
+			System.Array.Copy(particles, m_Particles, size);
+		}
+	}
+}
