@@ -97,6 +97,8 @@ public class PlayerHost
 
 	public void Start()
 	{
+		CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		EngineHost.Reset();
 		EngineHost.ScreenWidth = m_options.Width;
 		EngineHost.ScreenHeight = m_options.Height;

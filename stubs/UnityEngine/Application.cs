@@ -55,16 +55,6 @@ namespace UnityEngine
 			get { return EngineHost.Language; }
 		}
 
-		public static bool isEditor
-		{
-			get { return EngineHost.Platform == RuntimePlatform.WindowsEditor || EngineHost.Platform == RuntimePlatform.OSXEditor; }
-		}
-
-		public static bool isPlaying
-		{
-			get { return true; }
-		}
-
 		public static NetworkReachability internetReachability
 		{
 			get { return EngineHost.InternetReachability; }
@@ -101,11 +91,6 @@ namespace UnityEngine
 		public static string loadedLevelName
 		{
 			get { return s_loadedLevelName; }
-		}
-
-		public static int loadedLevel
-		{
-			get { return EngineHost.SceneNames.IndexOf(s_loadedLevelName); }
 		}
 
 		// Loads at the end of the current frame (at once when called between frames): every object not

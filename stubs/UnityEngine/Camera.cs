@@ -137,12 +137,12 @@ namespace UnityEngine
 			set { m_rect = new Rect(value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height); }
 		}
 
-		public float pixelWidth
+		private float pixelWidth
 		{
 			get { return m_rect.width * Screen.width; }
 		}
 
-		public float pixelHeight
+		private float pixelHeight
 		{
 			get { return m_rect.height * Screen.height; }
 		}
@@ -159,16 +159,6 @@ namespace UnityEngine
 				return h > 0.0f ? pixelWidth / h : 1.0f;
 			}
 			set { m_aspect = value; }
-		}
-
-		public void ResetAspect()
-		{
-			m_aspect = -1.0f;
-		}
-
-		public int GetScreenWidth()
-		{
-			return Screen.width;
 		}
 
 		public int GetScreenHeight()
@@ -230,7 +220,7 @@ namespace UnityEngine
 			return ViewportToWorldPoint(ScreenToViewportPoint(position));
 		}
 
-		public Ray ViewportPointToRay(Vector3 position)
+		private Ray ViewportPointToRay(Vector3 position)
 		{
 			Vector3 origin = ViewportToWorldPoint(new Vector3(position.x, position.y, m_nearClipPlane));
 			Vector3 direction = m_orthographic ? transform.forward : (origin - transform.position).normalized;

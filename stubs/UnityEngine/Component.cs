@@ -47,17 +47,6 @@ namespace UnityEngine
 			get { return m_gameObject != null ? m_gameObject.m_transform : null; }
 		}
 
-		public string tag
-		{
-			get { return m_gameObject.tag; }
-			set { m_gameObject.tag = value; }
-		}
-
-		public bool CompareTag(string tag)
-		{
-			return m_gameObject.CompareTag(tag);
-		}
-
 		// The engine's shortcut properties.
 
 		public Renderer renderer { get { return GetComponent(typeof(Renderer)) as Renderer; } }
@@ -123,44 +112,5 @@ namespace UnityEngine
 			return m_gameObject.GetComponentsInChildren<T>(includeInactive);
 		}
 
-		public Component GetComponentInParent(Type type)
-		{
-			return m_gameObject.GetComponentInParent(type);
-		}
-
-		public T GetComponentInParent<T>()
-		{
-			return m_gameObject.GetComponentInParent<T>();
-		}
-
-		public void SendMessage(string methodName)
-		{
-			m_gameObject.SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			m_gameObject.SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
-		{
-			m_gameObject.SendMessage(methodName, value, options);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			m_gameObject.SendMessage(methodName, null, options);
-		}
-
-		public void BroadcastMessage(string methodName)
-		{
-			m_gameObject.BroadcastMessage(methodName, null, SendMessageOptions.DontRequireReceiver);
-		}
-
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
-		{
-			m_gameObject.BroadcastMessage(methodName, value, options);
-		}
 	}
 }

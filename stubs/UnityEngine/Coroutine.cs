@@ -1,4 +1,4 @@
-// Stand-in for the engine's coroutine types (YieldInstruction, Coroutine, WaitForSeconds, WaitForEndOfFrame, WaitForFixedUpdate) (UnityEngine), written for this project's callers.
+// Stand-in for the engine's coroutine types (YieldInstruction, Coroutine, WaitForSeconds, WaitForEndOfFrame) (UnityEngine), written for this project's callers.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -23,13 +23,9 @@ namespace UnityEngine
 	{
 	}
 
-	public sealed class WaitForFixedUpdate : YieldInstruction
-	{
-	}
-
 	public sealed class Coroutine : YieldInstruction
 	{
-		internal enum Wait { NextFrame, Seconds, EndOfFrame, FixedUpdate, Www, Routine }
+		internal enum Wait { NextFrame, Seconds, EndOfFrame, Www, Routine }
 
 		internal MonoBehaviour m_owner;
 		internal string m_methodName;
@@ -42,24 +38,14 @@ namespace UnityEngine
 		internal Coroutine m_waitRoutine;
 	}
 
-	// Runs the coroutines and Invoke calls of all behaviours; the frame loop calls the Resume* steps.
+	// Runs the coroutines of all behaviours; the frame loop calls the Resume* steps.
 	internal static class CoroutineRunner
 	{
-		private class Invocation
-		{
-			public MonoBehaviour m_owner;
-			public string m_method;
-			public float m_time;
-			public float m_repeat;
-		}
-
 		private static List<Coroutine> s_running = new List<Coroutine>();
-		private static List<Invocation> s_invokes = new List<Invocation>();
 
 		internal static void Reset()
 		{
 			s_running.Clear();
-			s_invokes.Clear();
 		}
 
 		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
@@ -162,11 +148,6 @@ namespace UnityEngine
 					co.m_wait = Coroutine.Wait.EndOfFrame;
 					return;
 				}
-				if (current is WaitForFixedUpdate)
-				{
-					co.m_wait = Coroutine.Wait.FixedUpdate;
-					return;
-				}
 				if (current is WWW)
 				{
 					co.m_wait = Coroutine.Wait.Www;
@@ -233,62 +214,11 @@ namespace UnityEngine
 				}
 				return false;
 			});
-			RunInvokes();
 		}
 
 		internal static void ResumeEndOfFrame()
 		{
 			Resume(co => co.m_wait == Coroutine.Wait.EndOfFrame);
-		}
-
-		internal static void ResumeAfterFixedUpdate()
-		{
-			Resume(co => co.m_wait == Coroutine.Wait.FixedUpdate);
-		}
-
-		internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
-		{
-			Invocation inv = new Invocation();
-			inv.m_owner = owner;
-			inv.m_method = method;
-			inv.m_time = Time.time + time;
-			inv.m_repeat = repeat;
-			s_invokes.Add(inv);
-		}
-
-		internal static void CancelInvoke(MonoBehaviour owner, string method)
-		{
-			s_invokes.RemoveAll(i => i.m_owner == (object)owner && (method == null || i.m_method == method));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			return s_invokes.Exists(i => i.m_owner == (object)owner && i.m_method == method);
-		}
-
-		private static void RunInvokes()
-		{
-			foreach (Invocation inv in s_invokes.ToArray())
-			{
-				if (!inv.m_owner)
-				{
-					s_invokes.Remove(inv);
-					continue;
-				}
-				if (Time.time < inv.m_time || !inv.m_owner.m_gameObject.activeInHierarchy)
-				{
-					continue;
-				}
-				if (inv.m_repeat > 0.0f)
-				{
-					inv.m_time += inv.m_repeat;
-				}
-				else
-				{
-					s_invokes.Remove(inv);
-				}
-				EngineHost.Invoke(inv.m_owner, inv.m_method);
-			}
 		}
 	}
 }

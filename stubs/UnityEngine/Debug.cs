@@ -6,11 +6,6 @@ namespace UnityEngine
 	// Each log call prints one line to standard output; warnings and errors are prefixed "Warning: " and "Error: ".
 	public static class Debug
 	{
-		public static bool isDebugBuild
-		{
-			get { return true; }
-		}
-
 		private static void Write(string prefix, object message)
 		{
 			string text = message == null ? "Null" : message.ToString();
@@ -23,27 +18,12 @@ namespace UnityEngine
 			Write(string.Empty, message);
 		}
 
-		public static void Log(object message, Object context)
-		{
-			Write(string.Empty, message);
-		}
-
 		public static void LogWarning(object message)
 		{
 			Write("Warning: ", message);
 		}
 
-		public static void LogWarning(object message, Object context)
-		{
-			Write("Warning: ", message);
-		}
-
 		public static void LogError(object message)
-		{
-			Write("Error: ", message);
-		}
-
-		public static void LogError(object message, Object context)
 		{
 			Write("Error: ", message);
 		}
@@ -62,15 +42,6 @@ namespace UnityEngine
 			Write("Exception: ", exception.GetType().Name + ": " + exception.Message + where);
 		}
 
-		public static void LogException(Exception exception, Object context)
-		{
-			LogException(exception);
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end)
-		{
-		}
-
 		public static void DrawLine(Vector3 start, Vector3 end, Color color)
 		{
 		}
@@ -83,19 +54,7 @@ namespace UnityEngine
 		{
 		}
 
-		public static void DrawRay(Vector3 start, Vector3 dir)
-		{
-		}
-
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color)
-		{
-		}
-
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration)
-		{
-		}
-
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool depthTest)
 		{
 		}
 

@@ -152,7 +152,6 @@ namespace UnityEngine
 							Time.s_fixedTime += step;
 							Broadcast("FixedUpdate");
 							Physics.HostSimulate(step);
-							CoroutineRunner.ResumeAfterFixedUpdate();
 						}
 						finally
 						{
@@ -343,12 +342,10 @@ namespace UnityEngine
 			foreach (object attribute in type.GetCustomAttributes(typeof(RequireComponent), true))
 			{
 				RequireComponent req = (RequireComponent)attribute;
-				foreach (Type needed in new Type[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+				Type needed = req.m_Type0;
+				if (needed != null && needed != type && go.GetComponent(needed) == null)
 				{
-					if (needed != null && needed != type && go.GetComponent(needed) == null)
-					{
-						AddComponent(go, needed);
-					}
+					AddComponent(go, needed);
 				}
 			}
 			Component c = CreateComponent(type, go);
@@ -616,7 +613,6 @@ namespace UnityEngine
 			if (mb != null)
 			{
 				CoroutineRunner.StopAll(mb);
-				CoroutineRunner.CancelInvoke(mb, null);
 			}
 			try
 			{

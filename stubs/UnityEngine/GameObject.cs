@@ -67,11 +67,6 @@ namespace UnityEngine
 			set { m_isStatic = value; }
 		}
 
-		public bool CompareTag(string tag)
-		{
-			return m_tag == tag;
-		}
-
 		// Activation.
 
 		public bool activeSelf
@@ -111,14 +106,6 @@ namespace UnityEngine
 			List<KeyValuePair<GameObject, bool>> before = EngineHost.ActiveStates(this);
 			m_activeSelf = value;
 			EngineHost.ApplyActivationChanges(before);
-		}
-
-		public void SetActiveRecursively(bool state)
-		{
-			foreach (Transform t in m_transform.GetComponentsInChildren<Transform>(true))
-			{
-				t.gameObject.SetActive(state);
-			}
 		}
 
 		// Components.
@@ -227,16 +214,6 @@ namespace UnityEngine
 			return m_transform.GetComponentsInChildren<T>(includeInactive);
 		}
 
-		public Component GetComponentInParent(Type type)
-		{
-			return m_transform.GetComponentInParent(type);
-		}
-
-		public T GetComponentInParent<T>()
-		{
-			return (T)(object)m_transform.GetComponentInParent(typeof(T));
-		}
-
 		// The engine's shortcut properties.
 
 		public Renderer renderer { get { return GetComponent(typeof(Renderer)) as Renderer; } }
@@ -248,21 +225,6 @@ namespace UnityEngine
 		public ParticleSystem particleSystem { get { return GetComponent(typeof(ParticleSystem)) as ParticleSystem; } }
 
 		// Messages.
-
-		public void SendMessage(string methodName)
-		{
-			SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			SendMessage(methodName, null, options);
-		}
 
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
@@ -279,19 +241,6 @@ namespace UnityEngine
 			{
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 			}
-		}
-
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
-		{
-			foreach (Transform t in m_transform.GetComponentsInChildren<Transform>(false))
-			{
-				t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-			}
-		}
-
-		public void BroadcastMessage(string methodName)
-		{
-			BroadcastMessage(methodName, null, SendMessageOptions.DontRequireReceiver);
 		}
 
 		// Lookups over the live scene.
@@ -339,36 +288,6 @@ namespace UnityEngine
 				}
 			}
 			return null;
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			return FindGameObjectWithTag(tag);
-		}
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (GameObject go in EngineHost.LiveObjects())
-			{
-				if (go.m_tag == tag && go.activeInHierarchy)
-				{
-					return go;
-				}
-			}
-			return null;
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> list = new List<GameObject>();
-			foreach (GameObject go in EngineHost.LiveObjects())
-			{
-				if (go.m_tag == tag && go.activeInHierarchy)
-				{
-					list.Add(go);
-				}
-			}
-			return list.ToArray();
 		}
 
 		// Primitives: a unit shape with its mesh, renderer and collider.

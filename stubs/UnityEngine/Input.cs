@@ -68,11 +68,6 @@ namespace UnityEngine
 			get { return m_rotationRate; }
 		}
 
-		public Vector3 rotationRateUnbiased
-		{
-			get { return m_rotationRate; }
-		}
-
 		public Quaternion attitude
 		{
 			get { return m_attitude; }
@@ -106,7 +101,6 @@ namespace UnityEngine
 		private static Touch[] s_touches = new Touch[0];
 		private static Dictionary<int, Vector2> s_lastTouchPositions = new Dictionary<int, Vector2>();
 		private static bool s_anyKeyDown;
-		private static bool s_multiTouchEnabled = true;
 
 		// Host API.
 
@@ -167,7 +161,6 @@ namespace UnityEngine
 			s_touches = new Touch[0];
 			s_lastTouchPositions.Clear();
 			s_anyKeyDown = false;
-			s_multiTouchEnabled = true;
 		}
 
 		internal static void HostBeginFrame()
@@ -294,12 +287,6 @@ namespace UnityEngine
 			return s_touches[index];
 		}
 
-		public static bool multiTouchEnabled
-		{
-			get { return s_multiTouchEnabled; }
-			set { s_multiTouchEnabled = value; }
-		}
-
 		public static bool GetKey(KeyCode key)
 		{
 			return s_keys.Contains(key);
@@ -329,11 +316,6 @@ namespace UnityEngine
 		{
 			float v;
 			return s_axes.TryGetValue(axisName, out v) ? v : 0.0f;
-		}
-
-		public static float GetAxisRaw(string axisName)
-		{
-			return GetAxis(axisName);
 		}
 
 		public static Vector3 acceleration

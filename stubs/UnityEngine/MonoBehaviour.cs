@@ -10,12 +10,6 @@ namespace UnityEngine
 		internal bool m_started;
 		internal int m_birthFrame;
 
-		public bool useGUILayout
-		{
-			get;
-			set;
-		}
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			return CoroutineRunner.Start(this, routine, null);
@@ -50,34 +44,5 @@ namespace UnityEngine
 			CoroutineRunner.StopAll(this);
 		}
 
-		public void Invoke(string methodName, float time)
-		{
-			CoroutineRunner.AddInvoke(this, methodName, time, -1.0f);
-		}
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			CoroutineRunner.AddInvoke(this, methodName, time, repeatRate);
-		}
-
-		public void CancelInvoke()
-		{
-			CoroutineRunner.CancelInvoke(this, null);
-		}
-
-		public void CancelInvoke(string methodName)
-		{
-			CoroutineRunner.CancelInvoke(this, methodName);
-		}
-
-		public bool IsInvoking(string methodName)
-		{
-			return CoroutineRunner.IsInvoking(this, methodName);
-		}
-
-		public static void print(object message)
-		{
-			Debug.Log(message);
-		}
 	}
 }

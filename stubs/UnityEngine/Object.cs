@@ -111,11 +111,6 @@ namespace UnityEngine
 			return ObjectCloner.Instantiate(original, true, position, rotation);
 		}
 
-		public static T Instantiate<T>(T original) where T : Object
-		{
-			return (T)ObjectCloner.Instantiate(original, false, Vector3.zero, Quaternion.identity);
-		}
-
 		// Destruction.
 
 		public static void Destroy(Object obj)
@@ -204,20 +199,5 @@ namespace UnityEngine
 			return found.ToArray();
 		}
 
-		public static T FindObjectOfType<T>() where T : Object
-		{
-			return FindObjectOfType(typeof(T)) as T;
-		}
-
-		public static T[] FindObjectsOfType<T>() where T : Object
-		{
-			Object[] all = FindObjectsOfType(typeof(T));
-			T[] result = new T[all.Length];
-			for (int i = 0; i < all.Length; i++)
-			{
-				result[i] = (T)all[i];
-			}
-			return result;
-		}
 	}
 }

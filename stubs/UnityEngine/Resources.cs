@@ -58,11 +58,6 @@ namespace UnityEngine
 			return result;
 		}
 
-		public static T Load<T>(string path) where T : Object
-		{
-			return Load(path, typeof(T)) as T;
-		}
-
 		public static void UnloadUnusedAssets()
 		{
 		}

@@ -11,7 +11,6 @@ namespace UnityEngine
 		internal static float s_timeScale = 1.0f;
 		internal static double s_realtime;
 		internal static double s_levelLoadTime;
-		internal static float s_smoothDeltaTime;
 		internal static int s_frameCount;
 		internal static bool s_inFixedStep;
 
@@ -24,7 +23,6 @@ namespace UnityEngine
 			s_timeScale = 1.0f;
 			s_realtime = 0.0f;
 			s_levelLoadTime = 0.0f;
-			s_smoothDeltaTime = 0.0f;
 			s_frameCount = 0;
 			s_inFixedStep = false;
 		}
@@ -35,7 +33,6 @@ namespace UnityEngine
 			s_time += EngineHost.FrameTimeExact * s_timeScale;
 			s_realtime += EngineHost.FrameTimeExact;
 			s_frameCount++;
-			s_smoothDeltaTime = s_frameCount == 1 ? s_deltaTime : s_smoothDeltaTime + (s_deltaTime - s_smoothDeltaTime) * 0.2f;
 		}
 
 		internal static void HostLevelLoaded()
@@ -59,11 +56,6 @@ namespace UnityEngine
 			get { return (float)s_time; }
 		}
 
-		public static float fixedTime
-		{
-			get { return (float)s_fixedTime; }
-		}
-
 		public static float timeScale
 		{
 			get { return s_timeScale; }
@@ -78,16 +70,6 @@ namespace UnityEngine
 		public static float timeSinceLevelLoad
 		{
 			get { return (float)(s_time - s_levelLoadTime); }
-		}
-
-		public static float smoothDeltaTime
-		{
-			get { return s_smoothDeltaTime; }
-		}
-
-		public static float unscaledDeltaTime
-		{
-			get { return EngineHost.FrameTime; }
 		}
 
 		public static int frameCount

@@ -18,15 +18,10 @@ namespace UnityEngine
 		public Transform parent
 		{
 			get { return m_parent; }
-			set { SetParent(value, true); }
+			set { HostSetParent(value, true); }
 		}
 
-		public void SetParent(Transform newParent)
-		{
-			SetParent(newParent, true);
-		}
-
-		public void SetParent(Transform newParent, bool worldPositionStays)
+		internal void HostSetParent(Transform newParent, bool worldPositionStays)
 		{
 			if (ReferenceEquals(newParent, m_parent))
 			{
@@ -93,26 +88,6 @@ namespace UnityEngine
 				throw new ArgumentOutOfRangeException("index", "Transform child out of bounds");
 			}
 			return m_children[index];
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform child in m_children.ToArray())
-			{
-				child.parent = null;
-			}
-		}
-
-		public bool IsChildOf(Transform other)
-		{
-			for (Transform t = this; t != null; t = t.m_parent)
-			{
-				if (ReferenceEquals(t, other))
-				{
-					return true;
-				}
-			}
-			return false;
 		}
 
 		// Finds a child by name, or a descendant by a path such as "Child/Grandchild".
@@ -267,11 +242,6 @@ namespace UnityEngine
 			return p;
 		}
 
-		public Vector3 TransformPoint(float x, float y, float z)
-		{
-			return TransformPoint(new Vector3(x, y, z));
-		}
-
 		public Vector3 InverseTransformPoint(Vector3 position)
 		{
 			Vector3 p = m_parent != null ? m_parent.InverseTransformPoint(position) : position;
@@ -279,46 +249,14 @@ namespace UnityEngine
 			return new Vector3(SafeDiv(p.x, m_localScale.x), SafeDiv(p.y, m_localScale.y), SafeDiv(p.z, m_localScale.z));
 		}
 
-		public Vector3 InverseTransformPoint(float x, float y, float z)
-		{
-			return InverseTransformPoint(new Vector3(x, y, z));
-		}
-
 		public Vector3 TransformDirection(Vector3 direction)
 		{
 			return rotation * direction;
 		}
 
-		public Vector3 TransformDirection(float x, float y, float z)
-		{
-			return TransformDirection(new Vector3(x, y, z));
-		}
-
 		public Vector3 InverseTransformDirection(Vector3 direction)
 		{
 			return Quaternion.Inverse(rotation) * direction;
-		}
-
-		public Vector3 InverseTransformDirection(float x, float y, float z)
-		{
-			return InverseTransformDirection(new Vector3(x, y, z));
-		}
-
-		public Vector3 TransformVector(Vector3 vector)
-		{
-			Vector3 v = vector;
-			for (Transform t = this; t != null; t = t.m_parent)
-			{
-				v = t.m_localRotation * Vector3.Scale(t.m_localScale, v);
-			}
-			return v;
-		}
-
-		public Vector3 InverseTransformVector(Vector3 vector)
-		{
-			Vector3 v = m_parent != null ? m_parent.InverseTransformVector(vector) : vector;
-			v = Quaternion.Inverse(m_localRotation) * v;
-			return new Vector3(SafeDiv(v.x, m_localScale.x), SafeDiv(v.y, m_localScale.y), SafeDiv(v.z, m_localScale.z));
 		}
 
 		// Orientation.
@@ -389,23 +327,6 @@ namespace UnityEngine
 		public new T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
 			return EngineHost.CastArray<T>(GetComponentsInChildren(typeof(T), includeInactive));
-		}
-
-		public new Component GetComponentInParent(Type type)
-		{
-			for (Transform t = this; t != null; t = t.m_parent)
-			{
-				if (!t.m_gameObject.activeInHierarchy)
-				{
-					continue;
-				}
-				Component c = t.m_gameObject.GetComponent(type);
-				if (c != null)
-				{
-					return c;
-				}
-			}
-			return null;
 		}
 
 		private static float SafeDiv(float a, float b)
