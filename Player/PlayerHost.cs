@@ -281,6 +281,7 @@ public class PlayerHost
 		public Rect Rect;
 		public int Depth;
 		public float Alpha;
+		public Color Color;
 	}
 
 	/// <summary>
@@ -321,7 +322,7 @@ public class PlayerHost
 			{
 				continue;
 			}
-			WidgetView v = new WidgetView { Rect = r, Depth = w.depth, Alpha = w.color.a };
+			WidgetView v = new WidgetView { Rect = r, Depth = w.depth, Alpha = w.color.a, Color = w.color };
 			if (w is UILabel)
 			{
 				v.Kind = "label";
@@ -370,8 +371,9 @@ public class PlayerHost
 		foreach (WidgetView v in VisibleWidgets())
 		{
 			string text = (v.Text ?? "").Replace("\n", "\\n");
-			sb.AppendLine(string.Format(ci, "{0,-7} \"{1}\" [{2:0},{3:0} {4:0}x{5:0}] depth {6} alpha {7:0.00}",
-				v.Kind, text, v.Rect.x, v.Rect.y, v.Rect.width, v.Rect.height, v.Depth, v.Alpha));
+			sb.AppendLine(string.Format(ci, "{0,-7} \"{1}\" [{2:0},{3:0} {4:0}x{5:0}] depth {6} alpha {7:0.00} colour #{8:X2}{9:X2}{10:X2}",
+				v.Kind, text, v.Rect.x, v.Rect.y, v.Rect.width, v.Rect.height, v.Depth, v.Alpha,
+				(int)(v.Color.r * 255), (int)(v.Color.g * 255), (int)(v.Color.b * 255)));
 		}
 		foreach (GUI.HostItem g in GUI.HostDrawn)
 		{

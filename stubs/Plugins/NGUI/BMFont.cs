@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// </summary>
 public class BMFont
 {
-	public const int c_blankCharSize = 32;
+	public const int c_blankCharSize = 64;
 
 	// Line height of the font, in font pixels.
 	public int charSize = c_blankCharSize;
