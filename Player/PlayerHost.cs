@@ -199,7 +199,9 @@ public class PlayerHost
 		switch (c[0])
 		{
 		case "tap":
-			Vector2 at = c.Length == 3 ? new Vector2(float.Parse(c[1], ci), float.Parse(c[2], ci)) : FindWidget(string.Join(" ", c.Skip(1)));
+			float x, y;
+			Vector2 at = c.Length == 3 && float.TryParse(c[1], NumberStyles.Float, ci, out x) && float.TryParse(c[2], NumberStyles.Float, ci, out y)
+				? new Vector2(x, y) : FindWidget(string.Join(" ", c.Skip(1)));
 			m_gestures.Add(new Gesture { m_start = m_frame, m_frames = 1, m_from = at, m_to = at });
 			break;
 		case "hold":

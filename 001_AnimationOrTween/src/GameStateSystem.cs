@@ -30,6 +30,8 @@ public static class GameStateSystem
 	private static GameState m_nextState = null;
 	private static bool m_switchPending = false;
 	private static FadePhase m_phase = FadePhase.None;
+	private static float m_blackness = 0.0f;
+	private static float m_lastRealTime = 0.0f;
 
 	/// <summary>
 	/// Asks for next to become the current state. A later request before the switch replaces the
@@ -45,6 +47,7 @@ public static class GameStateSystem
 			LeaveCurrentState();
 
 			m_phase = FadePhase.None;
+			m_blackness = 0.0f;
 			GameState.m_fadeTimer = 0.0f;
 			GameState.m_fadeIn = true;
 			return;
@@ -56,6 +59,11 @@ public static class GameStateSystem
 
 	public static void Update(float deltaTime)
 	{
+		// Fades run while the game is paused too (a time scale of 0 gives no frame time).
+		float now = Time.realtimeSinceStartup;
+		float fadeStep = deltaTime > 0.0f ? deltaTime : Mathf.Clamp(now - m_lastRealTime, 0.0f, 0.1f);
+		m_lastRealTime = now;
+
 		if (m_switchPending && m_phase != FadePhase.Out)
 		{
 			// A state with nothing shown, a race that has already faded itself out, or a game
@@ -66,10 +74,11 @@ public static class GameStateSystem
 			}
 			else
 			{
+				// A fade out that interrupts a fade in carries on from the blackness reached.
 				m_phase = FadePhase.Out;
 				GameState.m_fadeIn = false;
-				GameState.m_fadeTimer = c_fadeOutTime;
-				FeHelpers.UpdateTransition(0.0f);
+				GameState.m_fadeTimer = Mathf.Max(c_fadeOutTime * (1.0f - m_blackness), 0.0001f);
+				SetBlackness(1.0f - GameState.m_fadeTimer / c_fadeOutTime);
 			}
 		}
 		else
@@ -77,7 +86,7 @@ public static class GameStateSystem
 			switch (m_phase)
 			{
 			case FadePhase.Out:
-				GameState.m_fadeTimer -= deltaTime;
+				GameState.m_fadeTimer -= fadeStep;
 
 				if (GameState.m_fadeTimer <= 0.0f)
 				{
@@ -85,22 +94,22 @@ public static class GameStateSystem
 				}
 				else
 				{
-					FeHelpers.UpdateTransition(1.0f - GameState.m_fadeTimer / c_fadeOutTime);
+					SetBlackness(1.0f - GameState.m_fadeTimer / c_fadeOutTime);
 				}
 				break;
 
 			case FadePhase.In:
-				GameState.m_fadeTimer -= deltaTime;
+				GameState.m_fadeTimer -= fadeStep;
 
 				if (GameState.m_fadeTimer <= 0.0f)
 				{
 					GameState.m_fadeTimer = 0.0f;
-					FeHelpers.UpdateTransition(0.0f);
+					SetBlackness(0.0f);
 					m_phase = FadePhase.Settle;
 				}
 				else
 				{
-					FeHelpers.UpdateTransition(GameState.m_fadeTimer / c_fadeInTime);
+					SetBlackness(GameState.m_fadeTimer / c_fadeInTime);
 				}
 				break;
 
@@ -141,7 +150,7 @@ public static class GameStateSystem
 			m_phase = FadePhase.In;
 			GameState.m_fadeIn = false;
 			GameState.m_fadeTimer = c_fadeInTime;
-			FeHelpers.UpdateTransition(1.0f);
+			SetBlackness(1.0f);
 		}
 		else
 		{
@@ -149,8 +158,14 @@ public static class GameStateSystem
 			// next one.
 			m_phase = FadePhase.Settle;
 			GameState.m_fadeTimer = 0.0f;
-			FeHelpers.UpdateTransition(0.0f);
+			SetBlackness(0.0f);
 		}
+	}
+
+	private static void SetBlackness(float blackness)
+	{
+		m_blackness = blackness;
+		FeHelpers.UpdateTransition(blackness);
 	}
 
 	private static void LeaveCurrentState()

@@ -8,6 +8,7 @@ namespace UnityEngine
 	// Loads from EngineHost.ResourcesFolder (paths match case-insensitively):
 	//   <path>.prefab           a prefab (JSON, see PrefabLoader): an inactive template GameObject
 	//   <path>.wav              an AudioClip of the file's length (RIFF PCM header)
+	//   <path>.obj              a Mesh (Wavefront .obj, see ObjMeshReader)
 	//   <path>.<EngineType>     e.g. Wood.PhysicMaterial: an instance of that engine type named after the file,
 	//                           its fields/properties set from the file's JSON object (if any)
 	//   <path> or <path>.*      a TextAsset (text and bytes)
@@ -87,6 +88,15 @@ namespace UnityEngine
 				if (wav != null)
 				{
 					return LoadWav(leaf, wav);
+				}
+			}
+
+			if (untyped || type == typeof(Mesh))
+			{
+				string obj = FindFile(path + ".obj");
+				if (obj != null)
+				{
+					return ObjMeshReader.Read(leaf, obj);
 				}
 			}
 

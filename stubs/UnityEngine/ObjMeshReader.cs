@@ -1,0 +1,110 @@
+// Part of the engine stand-in (UnityEngine): the engine imports meshes from art; this reads the placeholder geometry (Wavefront .obj) for Resources.Load.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	// Reads the plain subset of a Wavefront .obj file:
+	//   v x y z [r g b]   a vertex, in the engine's space as written (metres, y up, left-handed; no axis flip),
+	//                     with an optional vertex colour (default white)
+	//   f a b c [d ...]   a face of 1-based vertex indices (negative = from the end; "a/t/n" uses a), fanned into triangles
+	//   usemtl NAME       starts the next submesh (the renderer's material for it is set by the prefab)
+	// Other lines (#, o, g, s, vt, vn, mtllib) are ignored.
+	internal static class ObjMeshReader
+	{
+		internal static Mesh Read(string name, string file)
+		{
+			List<Vector3> vertices = new List<Vector3>();
+			List<Color> colors = new List<Color>();
+			List<List<int>> subMeshes = new List<List<int>>();
+			subMeshes.Add(new List<int>());
+			int lineNumber = 0;
+			foreach (string raw in File.ReadAllLines(file))
+			{
+				lineNumber++;
+				string line = raw.Trim();
+				string[] parts = line.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+				if (parts.Length == 0)
+				{
+					continue;
+				}
+				if (parts[0] == "v" && parts.Length >= 4)
+				{
+					vertices.Add(new Vector3(Number(parts[1]), Number(parts[2]), Number(parts[3])));
+					colors.Add(parts.Length >= 7 ? new Color(Number(parts[4]), Number(parts[5]), Number(parts[6]), 1f) : new Color(1f, 1f, 1f, 1f));
+				}
+				else if (parts[0] == "usemtl")
+				{
+					if (subMeshes[subMeshes.Count - 1].Count > 0)
+					{
+						subMeshes.Add(new List<int>());
+					}
+				}
+				else if (parts[0] == "f" && parts.Length >= 4)
+				{
+					int[] face = new int[parts.Length - 1];
+					for (int i = 1; i < parts.Length; i++)
+					{
+						string index = parts[i];
+						int slash = index.IndexOf('/');
+						int n = int.Parse(slash < 0 ? index : index.Substring(0, slash), CultureInfo.InvariantCulture);
+						face[i - 1] = n < 0 ? vertices.Count + n : n - 1;
+						if (face[i - 1] < 0 || face[i - 1] >= vertices.Count)
+						{
+							throw new FormatException(file + ":" + lineNumber + ": vertex index out of range");
+						}
+					}
+					List<int> current = subMeshes[subMeshes.Count - 1];
+					for (int i = 1; i + 1 < face.Length; i++)
+					{
+						current.Add(face[0]);
+						current.Add(face[i]);
+						current.Add(face[i + 1]);
+					}
+				}
+			}
+
+			Mesh mesh = new Mesh();
+			mesh.name = name;
+			mesh.vertices = vertices.ToArray();
+			mesh.colors = colors.ToArray();
+			SetSubMeshes(mesh, subMeshes);
+			mesh.RecalculateNormals();
+			mesh.RecalculateBounds();
+			return mesh;
+		}
+
+		// Mesh has no public setter for one submesh's triangles here, so the list is put in place directly.
+		private static void SetSubMeshes(Mesh mesh, List<List<int>> subMeshes)
+		{
+			List<int[]> arrays = new List<int[]>();
+			List<int> all = new List<int>();
+			foreach (List<int> sub in subMeshes)
+			{
+				arrays.Add(sub.ToArray());
+				all.AddRange(sub);
+			}
+			mesh.triangles = all.ToArray();
+			FieldInfo field = typeof(Mesh).GetField("m_SubMeshes", BindingFlags.Instance | BindingFlags.NonPublic);
+			if (arrays.Count > 1)
+			{
+				if (field != null && field.FieldType == typeof(List<int[]>))
+				{
+					field.SetValue(mesh, arrays);
+				}
+				else
+				{
+					Debug.LogWarning("ObjMeshReader: " + mesh.name + ": submeshes merged into one");
+				}
+			}
+		}
+
+		private static float Number(string s)
+		{
+			return float.Parse(s, NumberStyles.Float, CultureInfo.InvariantCulture);
+		}
+	}
+}
