@@ -361,6 +361,13 @@ public class PlayerHost
 				return v.Rect.center;
 			}
 		}
+		foreach (GUI.HostItem g in GUI.HostDrawn)
+		{
+			if (g.Text == text)
+			{
+				return new Vector2(g.Rect.center.x, Screen.height - g.Rect.center.y);
+			}
+		}
 		throw new ArgumentException("no visible widget shows " + text);
 	}
 

@@ -77,11 +77,6 @@ public class FeButton : FeElement
 		m_eventId = id;
 	}
 
-	public uint GetEventId()
-	{
-		return m_eventId;
-	}
-
 	/// <summary>
 	/// Names the button's objects, for finding them in the scene.
 	/// </summary>

@@ -203,11 +203,6 @@ public class FeElement : FeObject
 		SetColor(new Color(r, g, b, a));
 	}
 
-	public Color GetColor()
-	{
-		return m_color;
-	}
-
 	public void SetA(float alpha)
 	{
 		m_color.a = alpha;
@@ -270,7 +265,7 @@ public class FeElement : FeObject
 	/// <summary>
 	/// The element's top-left corner in the screen's virtual units, y down from the top.
 	/// </summary>
-	public Vector2 GetTopLeft()
+	protected Vector2 GetTopLeft()
 	{
 		float width = m_screen.GetWidth();
 		float height = m_screen.GetHeight();

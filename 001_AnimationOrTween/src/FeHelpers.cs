@@ -192,7 +192,7 @@ public static class FeHelpers
 		}
 	}
 
-	public static void DestroyTransitionBox()
+	private static void DestroyTransitionBox()
 	{
 		if (m_transitionBox != null)
 		{

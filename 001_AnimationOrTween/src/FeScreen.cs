@@ -98,11 +98,6 @@ public class FeScreen
 		return new Vector2(point.x / GetScaleX(), point.y / GetScaleY());
 	}
 
-	public UIAtlas GetAtlas()
-	{
-		return m_atlas;
-	}
-
 	public void RegisterEventListener(IFeEventListener listener)
 	{
 		if (listener != null && !m_listeners.Contains(listener))

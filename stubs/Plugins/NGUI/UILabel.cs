@@ -8,8 +8,8 @@ using UnityEngine;
 /// </summary>
 public class UILabel : UIWidget
 {
-	private UIFont m_font = null;
-	private string m_text = string.Empty;
+	[SerializeField] private UIFont m_font = null;
+	[SerializeField] private string m_text = string.Empty;
 
 	// Wrapping width in the parent's units (pixels); 0 means no wrapping.
 	public int lineWidth = 0;

@@ -3,8 +3,8 @@ using UnityEngine;
 
 public class UISprite : UIWidget
 {
-	private UIAtlas m_atlas = null;
-	private string m_spriteName = string.Empty;
+	[SerializeField] private UIAtlas m_atlas = null;
+	[SerializeField] private string m_spriteName = string.Empty;
 	// The sprite's rectangle in the atlas, in atlas pixels; set from the atlas when the sprite
 	// changes, or by SetUVRect.
 	private Rect m_uvRect = new Rect(0.0f, 0.0f, 0.0f, 0.0f);

@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class UITexture : UIWidget
 {
-	private Texture m_texture = null;
+	[SerializeField] private Texture m_texture = null;
 	private Material m_material = null;
 
 	public Texture mainTexture

@@ -26,9 +26,9 @@ public class UIWidget : MonoBehaviour
 
 	private static List<UIWidget> s_widgets = new List<UIWidget>();
 
-	private Color m_color = Color.white;
-	private int m_depth = 0;
-	private Pivot m_pivot = Pivot.Center;
+	[SerializeField] private Color m_color = Color.white;
+	[SerializeField] private int m_depth = 0;
+	[SerializeField] private Pivot m_pivot = Pivot.Center;
 	private UIPanel m_panel = null;
 
 	// The last percentage given to SetPositionPercent and the local position it produced, so that
