@@ -257,4 +257,160 @@ public class DebugProperties : MonoBehaviour
   /// Static and shared by all DebugProperties instances; null until assigned.
   /// </summary>
   public static AutoDrive m_autoDrive = null;
+
+  void Awake()
+  {
+    if (m_DisableDebugProperties)
+    {
+      enabled = false;
+      return;
+    }
+
+    StringTableDebug = m_stringTableDebug;
+    DrawCamCoord = m_DrawCamCoord;
+    DrawSplitTime = m_DrawSplitTime;
+    MMDebugButton = m_MMDebugButton;
+    CycleTracks = m_cycleTracks;
+    CycleCars = m_cycleCars;
+    static_track = m_track;
+    static_car = m_car;
+    AllowFinishRace = m_AllowFinishRace;
+    ShowAudioEngine = m_showAudioEngine;
+    ShowAudioSurface = m_showAudioSurface;
+    // The audio overlays (engine, surface and the scrape line under it) show only when asked for.
+    DisableOverlays = !(m_showAudioEngine || m_showAudioSurface);
+    GameState_Race.m_activateDebugPauseMenu = m_DebugPauseMenu;
+    UnlockManager.m_debug_unlock_all = m_unlock_all;
+
+    if (m_displayFPS)
+    {
+      m_fpsCounter = new FPSCounter();
+      m_fpsCounter.CreateTextures();
+    }
+
+    if (m_profileBuild)
+    {
+      m_profiler = new DebugProfiler();
+    }
+  }
+
+  void Update()
+  {
+    m_frameTime = Time.deltaTime;
+
+    if (m_fpsCounter != null)
+    {
+      m_fpsCounter.Update(m_frameTime);
+    }
+
+    // The race tools start once a race is running and stop when its state is left.
+    if (GameStateSystem.m_currentState != m_gameState)
+    {
+      m_gameState = null;
+      m_CMR2Car = null;
+      m_autoDrive = null;
+
+      if (GameStateSystem.m_currentState is GameState_Race && GameState_Race.m_state == GameState_Race.RACE_STATE.RACE_RUNNING)
+      {
+        m_gameState = GameStateSystem.m_currentState;
+        StartRace();
+      }
+    }
+
+    if (m_CMR2Car == null)
+    {
+      return;
+    }
+
+    if (m_autoDrive != null)
+    {
+      m_autoDrive.Update();
+    }
+
+    if (m_profiler != null)
+    {
+      DebugProfiler.ProfileTestType test = m_profiler.Update(m_frameTime);
+      if (test != m_profileTest)
+      {
+        m_profileTest = test;
+        SetRendering();
+      }
+
+      if (m_profileBuildTakeScreenshots && m_profiler.GetTakeScreenshot())
+      {
+        StartCoroutine(m_profiler.TakeScreenshot());
+      }
+    }
+  }
+
+  void OnGUI()
+  {
+    if (m_fpsCounter != null)
+    {
+      m_fpsCounter.DisplayFPS();
+    }
+  }
+
+  private void StartRace()
+  {
+    GameObject car = GameObject.Find("Car(Clone)");
+    GameObject catsEyes = GameObject.Find("CatseyesManager");
+    if (car == null || catsEyes == null)
+    {
+      DebugLite.LogWarning("DebugProperties: no car or catseyes in the race");
+      return;
+    }
+
+    m_CMR2Car = car.GetComponent(typeof(CMR2Car)) as CMR2Car;
+    m_catsEyeManager = catsEyes.GetComponent(typeof(CatseyesManager)) as CatseyesManager;
+
+    m_carMeshes = car.GetComponentsInChildren<MeshRenderer>();
+    GameObject track = GameObject.Find(GameManager.GetCurrentTrackName() + "(Clone)");
+    m_trackMeshes = track != null ? track.GetComponentsInChildren<MeshRenderer>() : new MeshRenderer[0];
+    m_trackMeshBeingRendered = new bool[m_trackMeshes.Length];
+    for (int i = 0; i < m_trackMeshes.Length; i++)
+    {
+      m_trackMeshBeingRendered[i] = m_trackMeshes[i].enabled;
+    }
+
+    if (m_useAutoDrive)
+    {
+      m_autoDrive = new AutoDrive();
+      m_autoDrive.Initialise(ref m_CMR2Car, ref m_catsEyeManager);
+      m_CMR2Car.useAutoDriveInput(true);
+    }
+
+    if (m_profiler != null)
+    {
+      m_profiler.Initialise(m_profileTestToRun);
+      m_profileTest = m_profileTestToRun == DebugProfiler.ProfileTestType.TEST_MAX ? DebugProfiler.ProfileTestType.RENDER_ALL : m_profileTestToRun;
+    }
+
+    if (m_profiler != null || !m_renderCar || !m_renderTrack)
+    {
+      SetRendering();
+    }
+  }
+
+  // Shows the car and the track as the switches and the current profile test ask.
+  private void SetRendering()
+  {
+    bool renderCar = m_renderCar;
+    bool renderTrack = m_renderTrack;
+    if (m_profiler != null)
+    {
+      renderCar &= m_profileTest != DebugProfiler.ProfileTestType.NO_CAR && m_profileTest != DebugProfiler.ProfileTestType.TRACK_ONLY;
+      renderTrack &= m_profileTest != DebugProfiler.ProfileTestType.NO_TRACK;
+      Time.fixedDeltaTime = m_profileTest == DebugProfiler.ProfileTestType.THIRTY_FPS_FIXED_UPDATE ? 1.0f / 30.0f : 1.0f / 60.0f;
+    }
+
+    for (int i = 0; i < m_carMeshes.Length; i++)
+    {
+      m_carMeshes[i].enabled = renderCar;
+    }
+    for (int i = 0; i < m_trackMeshes.Length; i++)
+    {
+      m_trackMeshes[i].enabled = renderTrack && m_trackMeshBeingRendered[i];
+    }
+  }
 }
