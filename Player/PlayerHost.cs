@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 
@@ -21,6 +22,7 @@ public class PlayerOptions
 	public string DataFolder = null;
 	public int Seed = 0;
 	public string ObbSource = null;
+	public string DebugSwitches = null;
 
 	public static PlayerOptions Parse(string[] args)
 	{
@@ -45,6 +47,7 @@ public class PlayerOptions
 			case "--data": o.DataFolder = value; i++; break;
 			case "--seed": o.Seed = int.Parse(value); i++; break;
 			case "--obb-source": o.ObbSource = value; i++; break;
+			case "--debug": o.DebugSwitches = value; i++; break;
 			default: throw new ArgumentException("unknown flag " + args[i]);
 			}
 		}
@@ -68,6 +71,7 @@ public class PlayerHost
 	private readonly List<KeyCode> m_keysToRelease = new List<KeyCode>();
 	private bool m_touching;
 	private int m_frame;
+	private static string m_debugSwitches;
 
 	public PlayerHost(PlayerOptions options)
 	{
@@ -111,6 +115,7 @@ public class PlayerHost
 			EngineHost.DataFolder = Path.GetFullPath(m_options.DataFolder);
 		}
 		GooglePlayDownloader.SourceFile = m_options.ObbSource;
+		m_debugSwitches = m_options.DebugSwitches;
 		EngineHost.SceneBuilder = BuildScene;
 		BuildScene(m_options.Scene);
 	}
@@ -123,6 +128,10 @@ public class PlayerHost
 		switch (name.ToLowerInvariant())
 		{
 		case "game":
+			if (m_debugSwitches != null)
+			{
+				AddDebugProperties(m_debugSwitches);
+			}
 			new GameObject("AnalyticsManager").AddComponent<AnalyticsManager>();
 			new GameObject("Game").AddComponent<Game>();
 			break;
@@ -133,6 +142,30 @@ public class PlayerHost
 		default:
 			throw new ArgumentException("no scene named " + name);
 		}
+	}
+
+	/// <summary>
+	/// The debug switchboard with its switches given as name=value pairs, set as the inspector sets
+	/// them: before its Awake.
+	/// </summary>
+	private static void AddDebugProperties(string switches)
+	{
+		GameObject go = new GameObject("DebugProperties");
+		go.SetActive(false);
+		DebugProperties debug = go.AddComponent<DebugProperties>();
+		foreach (string pair in switches.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+		{
+			string[] nv = pair.Split('=');
+			FieldInfo field = typeof(DebugProperties).GetField(nv[0].Trim(), BindingFlags.Public | BindingFlags.Instance);
+			if (field == null)
+			{
+				throw new ArgumentException("DebugProperties has no switch " + nv[0]);
+			}
+			string value = nv.Length > 1 ? nv[1].Trim() : "true";
+			field.SetValue(debug, field.FieldType.IsEnum ? Enum.Parse(field.FieldType, value, true)
+				: Convert.ChangeType(value, field.FieldType, CultureInfo.InvariantCulture));
+		}
+		go.SetActive(true);
 	}
 
 	public void Run(TextWriter output)
