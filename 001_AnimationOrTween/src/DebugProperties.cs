@@ -306,6 +306,14 @@ public class DebugProperties : MonoBehaviour
     // The race tools start once a race is running and stop when its state is left.
     if (GameStateSystem.m_currentState != m_gameState)
     {
+      // A profile build ends with its race (the stage's finish): the profiler's file is written
+      // and the game quits.
+      if (m_gameState != null && m_profiler != null)
+      {
+        m_profiler.WriteLogFile();
+        Application.Quit();
+      }
+
       m_gameState = null;
       m_CMR2Car = null;
       m_autoDrive = null;
@@ -326,6 +334,7 @@ public class DebugProperties : MonoBehaviour
     {
       m_autoDrive.Update();
     }
+    if (Time.frameCount % 60 == 0) { int c = m_catsEyeManager.GetCurrentCatsEyeID(); DebugLite.Log("H11TMP car " + m_CMR2Car.transform.position + " line x " + m_catsEyeManager.GetCatseyes(c).Position.x + " cat " + c + " steer " + m_CMR2Car.steer + " mph " + m_CMR2Car.car.speedMPH); }
 
     if (m_profiler != null)
     {
