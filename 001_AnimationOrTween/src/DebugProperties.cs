@@ -334,7 +334,6 @@ public class DebugProperties : MonoBehaviour
     {
       m_autoDrive.Update();
     }
-    if (Time.frameCount % 60 == 0) { int c = m_catsEyeManager.GetCurrentCatsEyeID(); DebugLite.Log("H11TMP car " + m_CMR2Car.transform.position + " line x " + m_catsEyeManager.GetCatseyes(c).Position.x + " cat " + c + " steer " + m_CMR2Car.steer + " mph " + m_CMR2Car.car.speedMPH); }
 
     if (m_profiler != null)
     {

@@ -85,7 +85,13 @@ namespace UnityEngine
 
 		public static string dataPath
 		{
-			get { return Folder("data"); }
+			// Laid out as a player's <name>_Data folder, with the Temp folder that development
+			// tools write beside it.
+			get
+			{
+				Folder("Temp");
+				return Folder("Game_Data");
+			}
 		}
 
 		public static string loadedLevelName
