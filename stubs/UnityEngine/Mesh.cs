@@ -77,6 +77,12 @@ namespace UnityEngine
 			}
 		}
 
+		public void SetTriangles(int[] triangles, int submesh)
+		{
+			m_SubMeshes[submesh] = (int[])triangles.Clone();
+			RecalculateBounds();
+		}
+
 		public int[] GetTriangles(int submesh)
 		{
 			return (int[])m_SubMeshes[submesh].Clone();

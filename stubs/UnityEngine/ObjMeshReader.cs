@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -77,28 +76,12 @@ namespace UnityEngine
 			return mesh;
 		}
 
-		// Mesh has no public setter for one submesh's triangles here, so the list is put in place directly.
 		private static void SetSubMeshes(Mesh mesh, List<List<int>> subMeshes)
 		{
-			List<int[]> arrays = new List<int[]>();
-			List<int> all = new List<int>();
-			foreach (List<int> sub in subMeshes)
+			mesh.subMeshCount = subMeshes.Count;
+			for (int i = 0; i < subMeshes.Count; i++)
 			{
-				arrays.Add(sub.ToArray());
-				all.AddRange(sub);
-			}
-			mesh.triangles = all.ToArray();
-			FieldInfo field = typeof(Mesh).GetField("m_SubMeshes", BindingFlags.Instance | BindingFlags.NonPublic);
-			if (arrays.Count > 1)
-			{
-				if (field != null && field.FieldType == typeof(List<int[]>))
-				{
-					field.SetValue(mesh, arrays);
-				}
-				else
-				{
-					Debug.LogWarning("ObjMeshReader: " + mesh.name + ": submeshes merged into one");
-				}
+				mesh.SetTriangles(subMeshes[i].ToArray(), i);
 			}
 		}
 
