@@ -24,6 +24,17 @@ public class UICamera : MonoBehaviour
 	// left over from a run that was reset, or from before a time with no UI camera, is dropped.
 	private static int s_lastFrame = -1;
 
+	// The UI is laid out in screen pixels, so the camera shows the screen one world unit a pixel.
+	protected virtual void Awake()
+	{
+		Camera view = GetComponent<Camera>();
+		if (view != null)
+		{
+			view.orthographicSize = Screen.height * 0.5f;
+			transform.position = new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, transform.position.z);
+		}
+	}
+
 	protected virtual void OnEnable()
 	{
 		if (!s_cameras.Contains(this))
