@@ -66,7 +66,9 @@ public class Chrono : MonoBehaviour
     public static string GetTimeString(float time, bool showZero, bool showSign)
     {
         // Magnitude only. The sign is added separately, only when showSign is set.
-        System.TimeSpan t = System.TimeSpan.FromSeconds(System.Math.Abs(time));
+        // Rounded to the nearest millisecond, as the engine's runtime did in FromSeconds, so a
+        // stored 15.03 (15.0299997 as a float) shows 15.03.
+        System.TimeSpan t = System.TimeSpan.FromMilliseconds(System.Math.Floor(System.Math.Abs(time) * 1000.0 + 0.5));
 
         if (!showZero && time == 0.0f)
             return string.Empty;

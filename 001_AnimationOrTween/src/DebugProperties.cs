@@ -318,7 +318,8 @@ public class DebugProperties : MonoBehaviour
       m_CMR2Car = null;
       m_autoDrive = null;
 
-      if (GameStateSystem.m_currentState is GameState_Race && GameState_Race.m_state == GameState_Race.RACE_STATE.RACE_RUNNING)
+      // They start at the GO, when the clock starts: the profiler releases the car every frame.
+      if (GameStateSystem.m_currentState is GameState_Race && GameState_Race.m_state == GameState_Race.RACE_STATE.RACE_RUNNING && Chrono.GetTime() > 0.0f)
       {
         m_gameState = GameStateSystem.m_currentState;
         StartRace();

@@ -175,7 +175,10 @@ public class AnalyticsManager : MonoBehaviour
         exitEvent.EventDictionary.Add("Total On Screen Time", string.Format("{0,2:D2}:{1,2:D2}:{2,2:D2}",
             onScreenTime.Hour.ToString("D2"), onScreenTime.Minute.ToString("D2"), onScreenTime.Second.ToString("D2")));
         LogEvent(exitEvent);
-        SaveEvents();
+        // Quitting from the background keeps the file saved at the pause; the cleared queue would
+        // overwrite it.
+        if (m_analyticsEnabled)
+            SaveEvents();
 
         if (m_debugMode)
         {
