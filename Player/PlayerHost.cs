@@ -427,7 +427,16 @@ public class PlayerHost
 			foreach (AudioObject a in playing)
 			{
 				sb.AppendLine(string.Format(ci, "audio   \"{0}\" category {1} volume {2:0.00} pitch {3:0.00}",
-					a.audioID, a.category == null ? "" : a.category.Name, a.volume, a.audio == null ? 1.0f : a.audio.pitch));
+					a.audioID, a.category == null ? "" : a.category.Name, a.audio == null ? a.volume : a.audio.volume, a.audio == null ? 1.0f : a.audio.pitch));
+			}
+		}
+		// Sources the game plays itself, outside the toolkit (engine sweeps, wind, pops, scrapes), by clip.
+		foreach (AudioSource s in UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)))
+		{
+			if (s.isPlaying && s.GetComponent<AudioObject>() == null)
+			{
+				sb.AppendLine(string.Format(ci, "audio   \"{0}\" source volume {1:0.00} pitch {2:0.00}",
+					s.clip == null ? "" : s.clip.name, s.volume, s.pitch));
 			}
 		}
 		sb.AppendLine("=== end of screen ===");

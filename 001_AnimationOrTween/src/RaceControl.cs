@@ -393,7 +393,7 @@ public class RaceControl : MonoBehaviour
         }
         m_StartIndication.enabled = true;
       }
-      else if (m_StartIndication.enabled && Chrono.GetTime() > 0.8f)
+      if (m_StartTime <= 0.0f && m_StartIndication.enabled && Chrono.GetTime() > 0.8f)
         m_StartIndication.enabled = false;
 
       UpdateUI();

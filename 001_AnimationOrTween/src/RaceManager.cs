@@ -573,7 +573,7 @@ public static class RaceManager
 	{
 		string text = StringTable.Get(TrackManager.getTrackDistanceId(track));
 		float km = ParseLeadingNumber(text);
-		if (km < 0.5f || km > 50.0f)
+		if (km <= 0.0f || km > 50.0f)
 		{
 			DebugLite.LogWarning("RaceManager: no stage length for " + TrackManager.getTrackName(track) + " (\"" + text + "\")");
 			return DEFAULT_STAGE_TIME;

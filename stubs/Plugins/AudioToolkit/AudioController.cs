@@ -291,6 +291,13 @@ public class AudioController : SingletonMonoBehaviour<AudioController>
 			return null;
 		}
 
+		// A call too soon after the last play of the item is ignored.
+		if (item.MinTimeBetweenPlayCalls > 0.0f && Time.realtimeSinceStartup - item.m_lastPlayTime < item.MinTimeBetweenPlayCalls)
+		{
+			return null;
+		}
+		item.m_lastPlayTime = Time.realtimeSinceStartup;
+
 		// Past the item's limit the oldest instance makes way.
 		if (item.MaxInstanceCount > 0)
 		{
@@ -450,6 +457,7 @@ public class AudioController : SingletonMonoBehaviour<AudioController>
 		copy.Volume = source.Volume;
 		copy.Loop = source.Loop;
 		copy.MaxInstanceCount = source.MaxInstanceCount;
+		copy.MinTimeBetweenPlayCalls = source.MinTimeBetweenPlayCalls;
 		return copy;
 	}
 }

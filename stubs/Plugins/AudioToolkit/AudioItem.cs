@@ -1,4 +1,4 @@
-// Stand-in for the audio toolkit's AudioItem (a playable sound: clip, volume, loop and instance limit), written for this project's callers.
+// Stand-in for the audio toolkit's AudioItem (a playable sound: clip, volume, loop, instance limit and least time between plays), written for this project's callers.
 using System;
 using UnityEngine;
 
@@ -18,6 +18,15 @@ public class AudioItem
 	/// the oldest.
 	/// </summary>
 	public int MaxInstanceCount = 0;
+
+	/// <summary>
+	/// Seconds after a play of this item during which further play calls are ignored; 0 means
+	/// none.
+	/// </summary>
+	public float MinTimeBetweenPlayCalls = 0.0f;
+
+	[NonSerialized]
+	internal float m_lastPlayTime = float.NegativeInfinity;
 
 	[NonSerialized]
 	internal AudioCategory m_category;
