@@ -14,6 +14,8 @@ public class CareerJobTests
 {
 	// Skips both splash screens and opens Single player, where the championship is centred.
 	private const string c_toSinglePlayer = "100 tap 500 400\n160 tap 500 400\n250 tap 512 384\n";
+	// The damaged part of the engine's bar on the service area's repairs tab.
+	private const string c_engineDamageBar = @"\[570,469 \d+x20\] depth 13 ";
 
 	/// <summary>
 	/// An input script written step by step: a tap waits for the screen it opens, a race holds the
@@ -129,10 +131,10 @@ public class CareerJobTests
 	}
 
 	[Fact]
-	public void ServiceAreaRepairsTakeNoTimeForAnUndamagedCarAndQuitLeavesTheStage()
+	public void ServiceAreaRepairSpendsTimeOnADamagedPartAndQuitLeavesTheRally()
 	{
-		Script script = new Script().Drag(700, 300).Tap("512 384").Tap("512 384").Tap("512 384").Tap("512 384")
-			.Tap(StartJobTests.Text(155)).Dump().Tap("884 479").Dump().Tap("Quit").Dump();
+		Script script = new Script().Drag(300, 700).Tap("512 384").Tap("512 384").Tap("512 384")
+			.Stage(0).Stage(1).Tap("Proceed").Tap(StartJobTests.Text(155)).Dump().Tap("884 479").Dump().Tap("Quit").Dump();
 		string[] screens = PlayerRun.Screens(script.Run(PlayerRun.NewDataFolder()));
 
 		Assert.Contains("state GameState_ServiceArea", screens[0]);
@@ -142,8 +144,9 @@ public class CareerJobTests
 		}
 		Assert.Contains("\"" + StartJobTests.Text(208) + "\"", screens[0]);
 		Assert.Contains("\"30:00.00\"", screens[0]);
-		Assert.Contains("\"" + StartJobTests.Text(203) + "\"", screens[1]);
-		Assert.Contains("\"30:00.00\"", screens[1]);
+		Assert.Matches(c_engineDamageBar, screens[0]);
+		Assert.Contains("\"25:00.00\"", screens[1]);
+		Assert.DoesNotMatch(c_engineDamageBar, screens[1]);
 		Assert.Contains("state GameState_MainMenu", screens[2]);
 	}
 
@@ -190,8 +193,8 @@ public class CareerJobTests
 		string[] after = PlayerRun.Screens(second.Run(data));
 		Assert.Contains("state GameState_ResumeRally", after[0]);
 		Assert.Equal(Rows(before[1]), Rows(after[1]));
-		Assert.Contains("\"" + StartJobTests.Text(85 + 2) + "\"", after[2]);
-		Assert.Contains("\"" + StartJobTests.Text(85 + 3) + "\"", after[2]);
+		Assert.Contains("state GameState_ServiceArea", after[2]);
+		Assert.Matches(c_engineDamageBar, after[2]);
 		Assert.Contains("state GameState_PostRally", after[3]);
 		string best = Label(after[3], StartJobTests.Text(283)).Split('"')[1];
 		Assert.DoesNotContain("--:--.--", best);
