@@ -88,8 +88,10 @@ public class AnalyticsJobTests
 		Assert.Equal("Y", events[1].Pairs["FinishedStage"]);
 		foreach (string part in new[] { "Engine", "Suspension", "Bodywork", "Wheels" })
 		{
-			Assert.Equal("0", events[2].Pairs["Damage" + part + "New"]);
+			Assert.Equal("0", events[2].Pairs["Damage" + part + "Old"]);
 		}
+		Assert.Contains(new[] { "Engine", "Suspension", "Wheels" }, part => events[2].Pairs["Damage" + part + "New"] != "0");
+		Assert.Equal("0", events[2].Pairs["DamageBodyworkNew"]);
 
 		output = PlayerRun.Run("60 dump\n", data, "--frames", "61");
 		Assert.Contains("Loading Analytics Events and Errors at: " + SavedFile(data), output);
