@@ -170,9 +170,9 @@ public class PlayerHost
 
 	public void Run(TextWriter output)
 	{
-		for (m_frame = 0; m_frame < m_options.Frames && !Quit; m_frame++)
+		for (int frame = 0; frame < m_options.Frames && !Quit; frame++)
 		{
-			Step(output);
+			Step(frame, output);
 		}
 		if (!Quit)
 		{
@@ -181,10 +181,11 @@ public class PlayerHost
 	}
 
 	/// <summary>
-	/// Applies this frame's input and runs it.
+	/// Applies the input of the script's frame and runs it.
 	/// </summary>
-	public void Step(TextWriter output)
+	public void Step(int frame, TextWriter output)
 	{
+		m_frame = frame;
 		foreach (KeyCode key in m_keysToRelease)
 		{
 			Input.HostSetKey(key, false);

@@ -276,7 +276,6 @@ public class RaceJobTests
 	/// </summary>
 	private sealed class InProcessRace : IDisposable
 	{
-		private static readonly FieldInfo s_frame = typeof(PlayerHost).GetField("m_frame", BindingFlags.NonPublic | BindingFlags.Instance);
 		private readonly PlayerHost m_host;
 		public int Frame;
 
@@ -297,8 +296,7 @@ public class RaceJobTests
 		{
 			for (; Frame <= frame; Frame++)
 			{
-				s_frame.SetValue(m_host, Frame);
-				m_host.Step(TextWriter.Null);
+				m_host.Step(Frame, TextWriter.Null);
 			}
 		}
 
