@@ -290,8 +290,7 @@ public class CMR2Car : MonoBehaviour {
 	/// </param>
 	public void initialise( CarManager.car_type carType )
 	{
-	    // This relies on the snow tracks sitting contiguously between SnowTrack1_2P and
-	    // SnowTrackDynamic in GlobalTrackID.
+	    // This game has no snow tracks, so the range is empty and the reduction never applies.
 	    if( (GameManager.GetGlobalTrackId() > TrackManager.track_type.TRACK_INVALID ) && ( GameManager.GetGlobalTrackId() <= TrackManager.track_type.TRACK_INVALID ) )
 	    {
 	        ANGULAR_VEL_REDUCTION = 0.16f;

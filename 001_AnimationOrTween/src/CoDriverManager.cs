@@ -176,9 +176,9 @@ public class CoDriverManager : MonoBehaviour
     float m_speed = 10;
 
     /// <summary>
-    /// PlayAudioSample picks words in the order they appear in the line, and this list's order where
-    /// two start at the same place. So a phrase must come before any shorter word it starts with
-    /// ("Jump Maybe" before "Jump"). Multi-word entries keep the file's two-space separator.
+    /// PlayAudioSample picks words in this list's order, not in the order they appear in the line.
+    /// So a phrase must come before any shorter word it contains ("Very Long" before "Long", "Jump
+    /// Maybe" before "Jump"). Multi-word entries keep the file's two-space separator.
     /// </summary>
     readonly string[] OrderedCalls = {
                                        "Straight",
@@ -688,7 +688,7 @@ public class CoDriverManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Turns a raw call into known words appended to m_audioLeft, in the line's order. For
+    /// Turns a raw call into known words appended to m_audioLeft, in OrderedCalls order. For
     /// example, "100M  Four  Left" becomes "100M Four Left". While earlier words are still pending,
     /// the new ones are added after them.
     /// </summary>
@@ -710,17 +710,13 @@ public class CoDriverManager : MonoBehaviour
         while (audioLine.Length > 0)
         {
             int audioLineLength = audioLine.Length;
-            // The word that comes first in the line is said first; the list order only breaks ties.
-            int first = int.MaxValue;
-            foreach (string call in OrderedCalls)
-                if (audioLine.IndexOf(call) >= 0) first = Mathf.Min(first, audioLine.IndexOf(call));
             for (int i = 0; i < OrderedCalls.Length; ++i)
             {
                 string word = OrderedCalls[i];
 
                 // Look for 'word' anywhere in the 'audioLine'
                 int index = audioLine.IndexOf(word);
-                if (index >= 0 && index == first)
+                if (index >= 0)
                 {
                     if (m_audioLeft.Length > 0)
                         m_audioLeft += " "; //don't put a space before the first entry

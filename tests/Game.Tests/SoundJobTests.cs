@@ -145,7 +145,7 @@ public class SoundJobTests
 				}
 			}
 		}
-		// Placeholder stage: Straight 100M, Six Left, Five Right, Crest, Onto Gravel, Four Left Into
+		// Placeholder stage: Straight 100M, Six Left, Five Right, Crest, Onto Gravel, Four Left, Into
 		// Three Right, Two Left, Straight 50M.
 		Assert.Equal("straight 100 six LEFT FIVE RIGHT CREST onto_gravel FOUR LEFT INTO THREE RIGHT TWO LEFT straight 50",
 			string.Join(" ", words));
