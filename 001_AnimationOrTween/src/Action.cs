@@ -3,9 +3,8 @@ using UnityEngine;
 namespace InputSystemNamespace
 {
 	/// <summary>
-	/// One slot of an InputProfile's action map. It reads one component of an Axis and shapes it:
-	/// dead zone, response exponent, then scale and offset, clamped to [m_min_value, m_max_value].
-	/// With no axis the value is the offset alone.
+	/// One slot of an InputProfile: one component of an Axis, with a dead zone, a response exponent
+	/// and a scale, clamped to [m_min_value, m_max_value].
 	/// </summary>
 	public class Action : MonoBehaviour
 	{
@@ -21,7 +20,6 @@ namespace InputSystemNamespace
 		public float m_dead_zone = 0.0f;
 		public float m_exponent = 1.0f;
 		public float m_scale = 1.0f;
-		public float m_offset = 0.0f;
 		public float m_min_value = -1.0f;
 		public float m_max_value = 1.0f;
 
@@ -50,17 +48,13 @@ namespace InputSystemNamespace
 			{
 				magnitude = 0.0f;
 			}
-			else if(m_dead_zone > 0.0f && m_dead_zone < 1.0f)
+			else
 			{
-				magnitude = (magnitude - m_dead_zone) / (1.0f - m_dead_zone);
-			}
-			if(m_exponent != 1.0f && magnitude > 0.0f)
-			{
-				magnitude = Mathf.Pow(magnitude, m_exponent);
+				magnitude = Mathf.Pow((magnitude - m_dead_zone) / (1.0f - m_dead_zone), m_exponent);
 			}
 			float shaped = (raw < 0.0f) ? -magnitude : magnitude;
 
-			return Mathf.Clamp(m_offset + shaped * m_scale, m_min_value, m_max_value);
+			return Mathf.Clamp(shaped * m_scale, m_min_value, m_max_value);
 		}
 	}
 }

@@ -1,6 +1,5 @@
 /// <summary>
-/// An application life-cycle event: launch, going to the background, coming back, and exit. Its
-/// name is the type's name.
+/// An application life-cycle event, named after its type.
 /// </summary>
 public class AppEvent : BaseEvent
 {

@@ -3,8 +3,7 @@ using UnityEngine;
 namespace InputSystemNamespace
 {
 	/// <summary>
-	/// Base of every input source in a profile. A subclass writes its reading into m_valueX/Y/Z,
-	/// and the profile's Actions read one of them.
+	/// Base of the input sources of a profile: a subclass writes its reading into m_valueX/Y/Z.
 	/// </summary>
 	public class Axis : MonoBehaviour
 	{

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 
 /// <summary>
-/// One analytics record: a name, whether it is an event or an error, and its parameters as string
-/// pairs. A new record is stamped with the UTC time it was made; AnalyticsManager adds its "00_ID"
-/// when it queues it.
+/// One analytics record: a name, its type and its parameters, stamped with the UTC time it was made.
 /// </summary>
 public class BaseEvent
 {
@@ -22,10 +20,6 @@ public class BaseEvent
 
 	private Dictionary<string, string> m_eventDictionary = new Dictionary<string, string>();
 
-	/// <summary>
-	/// Records are events unless said otherwise. The "TimeStamp" is written the way the Overflow
-	/// record writes its own.
-	/// </summary>
 	public BaseEvent()
 	{
 		m_eventDictionary.Add("TimeStamp", DateTime.UtcNow.ToString());
@@ -48,9 +42,7 @@ public class BaseEvent
 		get { return m_eventDictionary; }
 	}
 
-	/// <summary>
-	/// One log line, e.g. "Event Launch: TimeStamp=..., 00_ID=0".
-	/// </summary>
+	// e.g. "Event Launch: TimeStamp=..., 00_ID=0"
 	public override string ToString()
 	{
 		StringBuilder line = new StringBuilder();

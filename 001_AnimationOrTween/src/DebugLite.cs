@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The project's logging front: every message goes to the engine log. m_chatty switches on the
-/// extra, verbose messages some classes print.
+/// The project's logging; m_chatty switches on the verbose messages.
 /// </summary>
 public static class DebugLite
 {

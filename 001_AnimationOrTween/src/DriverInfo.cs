@@ -1,12 +1,11 @@
 /// <summary>
-/// One row of a stage result in RaceManager.m_DriverInfo. The list is kept sorted by TotalTime, so
-/// row 0 is the fastest driver, whose split times drive the ghost cursor in the race.
+/// One row of a stage result in RaceManager.m_DriverInfo (sorted by TotalTime).
 /// </summary>
 public class DriverInfo
 {
 	public const int SPLIT_COUNT = 8;
 
-	// Driver name as it appears in the rally standings (RaceManager.PLAYER_NAME for the player).
+	// RaceManager.PLAYER_NAME for the player.
 	public string Name = string.Empty;
 	// Rank and name as shown on the stage leaderboard, e.g. "01 Player".
 	public string PositionName = string.Empty;
@@ -14,6 +13,6 @@ public class DriverInfo
 	// Gap to the winner, already formatted, e.g. "+00:03.27"; empty for the winner.
 	public string DifferenceTime = string.Empty;
 	public float TotalTime = 0.0f;
-	// Time of each stage section between checkpoints, in seconds; they add up to TotalTime.
+	// Seconds per stage section; they add up to TotalTime.
 	public float[] SplitTimes = new float[SPLIT_COUNT];
 }

@@ -1,13 +1,11 @@
 using UnityEngine;
 
 /// <summary>
-/// The bar along the bottom of the menu screens, on a screen of its own: the help text for what
-/// is on screen, the Game Center icon and, once a screen enables it, a Proceed button that sends
-/// the screen's chosen event id.
+/// The bar along the bottom of the menu screens, on a screen of its own: help text, the Game
+/// Center icon and a Proceed button a screen can enable.
 /// </summary>
 public class FeBottomBar : FeObject
 {
-	// Height of the bar in virtual units, measured up from the bottom of the screen.
 	private const float c_barHeight = 170.0f;
 	private const float c_margin = 40.0f;
 
@@ -101,9 +99,6 @@ public class FeBottomBar : FeObject
 		m_gcIcon.SetVisible(false);
 	}
 
-	/// <summary>
-	/// Shows the Proceed button; a tap on it sends id to listener.
-	/// </summary>
 	public void EnableProceedButton(IFeEventListener listener, uint id)
 	{
 		m_proceed.SetEventId(id);
@@ -111,10 +106,7 @@ public class FeBottomBar : FeObject
 		m_proceed.SetVisible(true);
 	}
 
-	/// <summary>
-	/// Height of the bar's top edge above the bottom of the screen, in virtual units, for elements
-	/// anchored to the bottom.
-	/// </summary>
+	// Height of the bar's top edge above the bottom of the screen.
 	public float GetTop()
 	{
 		return c_barHeight;
@@ -122,11 +114,6 @@ public class FeBottomBar : FeObject
 
 	public override void Delete()
 	{
-		if (IsDeleted())
-		{
-			return;
-		}
-
 		m_proceed.Delete();
 		m_gcIcon.Delete();
 		m_helpText.Delete();

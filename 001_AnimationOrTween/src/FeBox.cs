@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// A plain box: an element showing the atlas's white pixel, so its colour is what shows, unless a
-/// bitmap is given.
+/// An element showing the atlas's white pixel (so its colour shows) unless given a bitmap.
 /// </summary>
 public class FeBox : FeElement
 {
@@ -17,8 +16,7 @@ public class FeBox : FeElement
 	}
 
 	/// <summary>
-	/// Samples the bitmap at one column only, u texels in from its left edge, so it is stretched
-	/// across the box (a shade that only changes from top to bottom).
+	/// Stretches one column of the bitmap, u texels in from its left edge, across the box.
 	/// </summary>
 	public void FixU(float u)
 	{
@@ -35,17 +33,13 @@ public class FeBox : FeElement
 
 	private void ApplyFixU()
 	{
-		UISprite sprite = GetSprite() as UISprite;
-		if (!m_fixU || sprite == null || sprite.atlas == null)
+		if (!m_fixU)
 		{
 			return;
 		}
 
-		UIAtlas.Sprite atlasSprite = sprite.atlas.GetSprite(sprite.spriteName);
-		if (atlasSprite != null)
-		{
-			Rect outer = atlasSprite.outer;
-			sprite.SetUVRect(new Rect(outer.x + m_u, outer.y, 1.0f, outer.height));
-		}
+		UISprite sprite = (UISprite)m_sprite;
+		Rect outer = sprite.atlas.GetSprite(sprite.spriteName).outer;
+		sprite.SetUVRect(new Rect(outer.x + m_u, outer.y, 1.0f, outer.height));
 	}
 }

@@ -1,10 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// An element that sends its event id to its screen's listeners when a tap is released on it.
-/// While the touch is over it, it shows its highlighted bitmap and colours. It carries a text
-/// label that lies over the button's rectangle (aligned and offset within it) unless the text is
-/// given a position or width of its own.
+/// An element that sends its event id to its screen's listeners when a tap is released on it,
+/// highlighted while the touch is over it, with a text label over its rectangle.
 /// </summary>
 public class FeButton : FeElement
 {
@@ -39,8 +37,7 @@ public class FeButton : FeElement
 
 	public override void Update(float deltaTime)
 	{
-		// A hidden button neither highlights nor fires.
-		if (!IsVisible() || GetScreen().IsDeleted())
+		if (!IsVisible())
 		{
 			return;
 		}
@@ -52,22 +49,13 @@ public class FeButton : FeElement
 
 		if (over && FeSystem.WasTouchReleased())
 		{
-			if (!string.IsNullOrEmpty(m_audioSample))
-			{
-				AudioController.Play(m_audioSample);
-			}
-
+			AudioController.Play(m_audioSample);
 			GetScreen().SendEvent(m_eventId);
 		}
 	}
 
 	public override void Delete()
 	{
-		if (IsDeleted())
-		{
-			return;
-		}
-
 		m_text.Delete();
 		base.Delete();
 	}
@@ -77,20 +65,10 @@ public class FeButton : FeElement
 		m_eventId = id;
 	}
 
-	/// <summary>
-	/// Names the button's objects, for finding them in the scene.
-	/// </summary>
 	public void SetName(string name)
 	{
-		if (m_sprite != null)
-		{
-			m_sprite.name = name;
-		}
-
-		if (m_text.GetSprite() != null)
-		{
-			m_text.GetSprite().name = name + "Text";
-		}
+		m_sprite.name = name;
+		m_text.GetSprite().name = name + "Text";
 	}
 
 	public void SetButtonBitmaps(string normal, string highlighted)
@@ -100,9 +78,6 @@ public class FeButton : FeElement
 		SetBitmap(m_highlighted ? m_bitmapHighlighted : m_bitmapNormal);
 	}
 
-	/// <summary>
-	/// The colour when not touched. Screens also use it to mark the selected one of a group.
-	/// </summary>
 	public void SetButtonColorNormal(Color color)
 	{
 		m_colorNormal = color;
@@ -139,9 +114,6 @@ public class FeButton : FeElement
 		}
 	}
 
-	/// <summary>
-	/// The audio item played when the button fires; empty for none.
-	/// </summary>
 	public void SetAudioSample(string sample)
 	{
 		m_audioSample = sample;
@@ -162,11 +134,7 @@ public class FeButton : FeElement
 	public override void SetPriority(int priority)
 	{
 		base.SetPriority(priority);
-
-		if (m_text != null)
-		{
-			m_text.SetPriority(priority + 1);
-		}
+		m_text.SetPriority(priority + 1);
 	}
 
 	public void SetText(string text)
@@ -212,9 +180,7 @@ public class FeButton : FeElement
 		m_text.SetTextOffsetY(y);
 	}
 
-	/// <summary>
-	/// Puts the text at its own position (in the button's anchor space) instead of the button's.
-	/// </summary>
+	// In the button's anchor space.
 	public void SetTextPosition(Vector2 position)
 	{
 		m_ownTextPosition = true;
@@ -227,9 +193,6 @@ public class FeButton : FeElement
 		m_text.SetPivot(pivot);
 	}
 
-	/// <summary>
-	/// Gives the text a box of its own width instead of the button's.
-	/// </summary>
 	public void SetTextWidth(float width)
 	{
 		m_ownTextWidth = true;
@@ -278,20 +241,11 @@ public class FeButton : FeElement
 		}
 	}
 
-	/// <summary>
-	/// The label shows with the button, when it has something to say.
-	/// </summary>
 	private void UpdateTextVisibility()
 	{
-		if (m_text != null)
-		{
-			m_text.SetVisible(IsVisible() && !string.IsNullOrEmpty(m_text.GetText()));
-		}
+		m_text.SetVisible(IsVisible() && !string.IsNullOrEmpty(m_text.GetText()));
 	}
 
-	/// <summary>
-	/// Gives the text the button's anchor, origin and box (or its own position and width).
-	/// </summary>
 	private void LayoutText()
 	{
 		// Called from the base constructor before the text exists.

@@ -1,12 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// One thing drawn on an FeScreen: a widget placed and sized in the screen's virtual units.
-///
-/// Positions are measured from the anchor's point of the screen, inward: x to the right for the
-/// left and centre anchors and to the left for the right ones, y down for the top and middle
-/// anchors and up for the bottom ones. The origin is the point of the element that sits at that
-/// position, measured right and down from its top-left corner.
+/// A widget on an FeScreen, placed and sized in the screen's virtual units. Positions are measured
+/// inward from the anchor's point of the screen; the origin is the point of the element (from its
+/// top-left corner) that sits at the position.
 /// </summary>
 public class FeElement : FeObject
 {
@@ -18,7 +15,6 @@ public class FeElement : FeObject
 	private Vector2 m_size;
 	private FeAnchor m_anchor = FeAnchor.TopLeft;
 	private int m_priority = 0;
-	private Color m_color = Color.white;
 	private string m_bitmap = null;
 	private bool m_visible = true;
 
@@ -81,9 +77,7 @@ public class FeElement : FeObject
 
 	public void SetPosition(float x, float y)
 	{
-		m_position.x = x;
-		m_position.y = y;
-		ApplyPosition();
+		SetPosition(new Vector2(x, y));
 	}
 
 	public void SetPosition(Vector2 position)
@@ -115,10 +109,7 @@ public class FeElement : FeObject
 
 	public void SetSize(float width, float height)
 	{
-		m_size.x = width;
-		m_size.y = height;
-		ApplySize();
-		ApplyPosition();
+		SetSize(new Vector2(width, height));
 	}
 
 	public void SetSize(Vector2 size)
@@ -170,9 +161,7 @@ public class FeElement : FeObject
 		ApplyPosition();
 	}
 
-	/// <summary>
-	/// Draw order: a higher priority is drawn over a lower one (the widget's depth).
-	/// </summary>
+	// The widget's depth: a higher priority is drawn over a lower one.
 	public virtual void SetPriority(int priority)
 	{
 		m_priority = priority;
@@ -190,8 +179,6 @@ public class FeElement : FeObject
 
 	public void SetColor(Color color)
 	{
-		m_color = color;
-
 		if (m_sprite != null)
 		{
 			m_sprite.color = color;
@@ -205,17 +192,12 @@ public class FeElement : FeObject
 
 	public void SetA(float alpha)
 	{
-		m_color.a = alpha;
-
 		if (m_sprite != null)
 		{
 			m_sprite.alpha = alpha;
 		}
 	}
 
-	/// <summary>
-	/// Shows the named sprite of the screen's atlas.
-	/// </summary>
 	public virtual void SetBitmap(string spriteName)
 	{
 		m_bitmap = spriteName;
@@ -232,10 +214,7 @@ public class FeElement : FeObject
 		return m_bitmap;
 	}
 
-	/// <summary>
-	/// The element's own visibility. The widget follows it, though the widget's enabled flag can
-	/// also be switched on its own (the swipe menu hides buttons that way).
-	/// </summary>
+	// The widget's enabled flag follows it, but can also be switched on its own (the swipe menu).
 	public virtual void SetVisible(bool visible)
 	{
 		m_visible = visible;
@@ -251,9 +230,7 @@ public class FeElement : FeObject
 		return m_visible;
 	}
 
-	/// <summary>
-	/// Whether a point in the screen's virtual units (y down) is on the element.
-	/// </summary>
+	// A point in the screen's virtual units, y down.
 	public bool WithinBoundingRect(Vector2 point)
 	{
 		Vector2 topLeft = GetTopLeft();
@@ -262,9 +239,7 @@ public class FeElement : FeObject
 			point.y >= topLeft.y && point.y <= topLeft.y + m_size.y;
 	}
 
-	/// <summary>
-	/// The element's top-left corner in the screen's virtual units, y down from the top.
-	/// </summary>
+	// The element's top-left corner in the screen's virtual units, y down.
 	protected Vector2 GetTopLeft()
 	{
 		float width = m_screen.GetWidth();
@@ -309,10 +284,7 @@ public class FeElement : FeObject
 		return corner;
 	}
 
-	/// <summary>
-	/// Moves the widget to the element's top-left corner, in pixels from the screen's top-left
-	/// corner (its parent's space, y up).
-	/// </summary>
+	// The widget's parent space is pixels from the screen's top-left corner, y up.
 	public virtual void ApplyPosition()
 	{
 		if (m_sprite == null)
@@ -328,9 +300,7 @@ public class FeElement : FeObject
 		t.localPosition = local;
 	}
 
-	/// <summary>
-	/// Sizes the widget to the element, in pixels (an NGUI sprite is as big as its scale).
-	/// </summary>
+	// An NGUI sprite is as big as its scale, in pixels.
 	public virtual void ApplySize()
 	{
 		if (m_sprite == null)

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Shared front-end pieces: the palette, the header placement, the top bar every menu shares,
-/// the black transition box GameStateSystem fades through, and a few helpers.
+/// Shared front-end pieces: the palette, the header placement, the shared top bar and the black
+/// transition box GameStateSystem fades through.
 /// </summary>
 public static class FeHelpers
 {
@@ -72,23 +72,16 @@ public static class FeHelpers
 	private static FeTransitionBox m_transitionBox = null;
 	private static UIPanel m_transitionPanel = null;
 
-	/// <summary>
-	/// Width of the race OSD in its own units, which are screen pixels.
-	/// </summary>
+	// The race OSD's units are screen pixels.
 	public static float OSDWidth
 	{
 		get { return Screen.width; }
 	}
 
-	/// <summary>
-	/// Height of the race OSD in its own units, which are screen pixels.
-	/// </summary>
 	public static float OSDHeight
 	{
 		get { return Screen.height; }
 	}
-
-	// ---- Top bar ----
 
 	public static void CreateTopBar()
 	{
@@ -139,9 +132,7 @@ public static class FeHelpers
 		}
 	}
 
-	/// <summary>
-	/// The top bar's back button sends id to listener until UnregisterScreen.
-	/// </summary>
+	// The top bar's back button sends id to listener until UnregisterScreen.
 	public static void SetTopLeftIdEvent(IFeEventListener listener, uint id)
 	{
 		if (m_topBar != null)
@@ -158,62 +149,40 @@ public static class FeHelpers
 		}
 	}
 
-	/// <summary>
-	/// Readies a screen of option buttons: they go under the shared top bar, so it is made if no
-	/// earlier menu left one.
-	/// </summary>
+	// Option buttons go under the shared top bar.
 	public static void SetupButtonScreen(FeScreen screen)
 	{
 		CreateTopBar();
 	}
 
-	// ---- Transition box ----
-
 	/// <summary>
-	/// Makes the full-screen black box the state fades go through, on the front end's current
-	/// panel. It starts opaque. Repeat calls keep the existing box; a box whose panel was torn down
-	/// (the race replaces the front end) is made again.
+	/// The full-screen black box the fades go through, on the front end's panel; it starts opaque.
+	/// A box whose panel was torn down (the race replaces the front end) is made again.
 	/// </summary>
 	public static void CreateTransitionBox()
 	{
 		UIPanel panel = FeSystem.GetPanel();
 
-		if (m_transitionBox != null && panel != null && object.ReferenceEquals(panel, m_transitionPanel))
-		{
-			return;
-		}
-
-		DestroyTransitionBox();
-
-		if (panel != null)
-		{
-			m_transitionBox = new FeTransitionBox();
-			m_transitionPanel = panel;
-		}
-	}
-
-	private static void DestroyTransitionBox()
-	{
 		if (m_transitionBox != null)
 		{
+			if (object.ReferenceEquals(panel, m_transitionPanel))
+			{
+				return;
+			}
 			m_transitionBox.Delete();
-			m_transitionBox = null;
 		}
 
-		m_transitionPanel = null;
+		m_transitionBox = new FeTransitionBox();
+		m_transitionPanel = panel;
 	}
 
-	/// <summary>
-	/// Whether the front end is up, so that a fade can be shown.
-	/// </summary>
+	// Whether the front end is up, so that a fade can be shown.
 	public static bool CanShowTransition()
 	{
 		return FeSystem.GetPanel() != null;
 	}
 
-	/// <summary>
-	/// Sets how black the screen is, 0 clear to 1 black, making the box if needed.
-	/// </summary>
+	// 0 clear to 1 black.
 	public static void UpdateTransition(float blackness)
 	{
 		if (!CanShowTransition())
@@ -222,28 +191,16 @@ public static class FeHelpers
 		}
 
 		CreateTransitionBox();
-
-		if (m_transitionBox != null)
-		{
-			m_transitionBox.UpdateTransition(Mathf.Clamp01(blackness));
-		}
+		m_transitionBox.UpdateTransition(blackness);
 	}
 
-	// ---- Text ----
-
-	/// <summary>
-	/// A time in milliseconds as minutes, seconds and hundredths: 1805230 gives "30:05.23".
-	/// Minutes are not wrapped into hours.
-	/// </summary>
+	// Milliseconds as minutes, seconds and hundredths: 1805230 gives "30:05.23".
 	public static string ConvertToTime(int milliseconds)
 	{
-		string sign = milliseconds < 0 ? "-" : string.Empty;
-		long ms = System.Math.Abs((long)milliseconds);
+		int minutes = milliseconds / 60000;
+		int seconds = (milliseconds / 1000) % 60;
+		int hundredths = (milliseconds / 10) % 100;
 
-		long minutes = ms / 60000;
-		long seconds = (ms / 1000) % 60;
-		long hundredths = (ms / 10) % 100;
-
-		return sign + minutes.ToString("00") + ":" + seconds.ToString("00") + "." + hundredths.ToString("00");
+		return minutes.ToString("00") + ":" + seconds.ToString("00") + "." + hundredths.ToString("00");
 	}
 }

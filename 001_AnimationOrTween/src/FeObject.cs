@@ -1,14 +1,9 @@
 /// <summary>
-/// Root of the front-end objects. Delete releases what the object made; an object is not used
-/// after it.
+/// Root of the front-end objects.
 /// </summary>
 public class FeObject
 {
 	private bool m_deleted = false;
-
-	public FeObject()
-	{
-	}
 
 	public virtual void Delete()
 	{

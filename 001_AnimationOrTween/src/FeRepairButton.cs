@@ -1,14 +1,12 @@
 using UnityEngine;
 
 /// <summary>
-/// One row of the service area's repair tab: a button with the part name (pressing it shows the
-/// part's description) holding a damage bar, and beside it a repair button that sends its own
-/// event. Each repair costs the same service time.
+/// One row of the service area's repair tab: a button with the part name and a damage bar, and
+/// beside it a repair button with its own event.
 /// </summary>
 public class FeRepairButton : FeButton
 {
 	private const int MS_PER_MINUTE = 60000;
-	// String id of the repair button's label.
 	private const int REPAIR_LABEL_ID = 202;
 
 	private const float REPAIR_BUTTON_WIDTH = 330.0f;
@@ -30,7 +28,6 @@ public class FeRepairButton : FeButton
 	private int m_repairCostMinutes;
 	// 0 for an undamaged part, 1 for a wrecked one.
 	private float m_damage = 0.0f;
-	private bool m_visible = true;
 
 	public FeRepairButton(FeScreen screen, uint eventId, Color damagedColor, Color fixedColor, string partName, string description, int repairCostMinutes, string repairName)
 		: base(screen)
@@ -71,9 +68,6 @@ public class FeRepairButton : FeButton
 		m_repairButton.SetEventId(eventId);
 	}
 
-	/// <summary>
-	/// Damage of the part from 0 to 1, shown as the damaged share of the bar.
-	/// </summary>
 	public void SetDamage(float damage)
 	{
 		m_damage = Mathf.Clamp01(damage);
@@ -85,9 +79,7 @@ public class FeRepairButton : FeButton
 		return m_damage <= 0.001f;
 	}
 
-	/// <summary>
-	/// Service time one repair takes, in milliseconds.
-	/// </summary>
+	// Milliseconds.
 	public int GetRepairCost()
 	{
 		return m_repairCostMinutes * MS_PER_MINUTE;
@@ -112,14 +104,7 @@ public class FeRepairButton : FeButton
 
 	public override void SetVisible(bool visible)
 	{
-		m_visible = visible;
 		base.SetVisible(visible);
-		Layout();
-	}
-
-	public override void Update(float deltaTime)
-	{
-		base.Update(deltaTime);
 		Layout();
 	}
 
@@ -143,32 +128,17 @@ public class FeRepairButton : FeButton
 
 	public override void Delete()
 	{
-		if (m_repairButton != null)
-		{
-			m_repairButton.Delete();
-			m_repairButton = null;
-		}
-		if (m_barDamage != null)
-		{
-			m_barDamage.Delete();
-			m_barDamage = null;
-		}
-		if (m_barBackground != null)
-		{
-			m_barBackground.Delete();
-			m_barBackground = null;
-		}
+		m_repairButton.Delete();
+		m_barDamage.Delete();
+		m_barBackground.Delete();
 		base.Delete();
 	}
 
-	/// <summary>
-	/// Places the parts against this button with the same anchor and origin, one priority above
-	/// it, and shows them with it.
-	/// </summary>
+	// The parts go against this button, with its anchor and origin, above it and shown with it.
 	private void Layout()
 	{
-		// The base constructor may show the button before the parts exist.
-		if (m_repairButton == null || m_barBackground == null || m_barDamage == null)
+		// The base constructor lays out before the parts exist; the repair button is made last.
+		if (m_repairButton == null)
 		{
 			return;
 		}
@@ -177,31 +147,23 @@ public class FeRepairButton : FeButton
 		float width = GetWidth();
 		float height = GetHeight();
 		int priority = GetPriority() + 1;
-
-		m_repairButton.SetAnchor(GetAnchor());
-		m_repairButton.SetOrigin(m_origin.x, m_origin.y);
-		m_repairButton.SetSize(REPAIR_BUTTON_WIDTH, height);
-		m_repairButton.SetPosition(position.x + width + REPAIR_BUTTON_GAP, position.y);
-		m_repairButton.SetPriority(priority);
-		m_repairButton.SetVisible(m_visible);
-
 		float barX = position.x + width * BAR_START;
 		float barY = position.y + height * (1.0f - BAR_HEIGHT) * 0.5f;
 		float barLength = width * BAR_LENGTH;
 		float barHeight = height * BAR_HEIGHT;
 
-		m_barBackground.SetAnchor(GetAnchor());
-		m_barBackground.SetOrigin(m_origin.x, m_origin.y);
-		m_barBackground.SetSize(barLength, barHeight);
-		m_barBackground.SetPosition(barX, barY);
-		m_barBackground.SetPriority(priority);
-		m_barBackground.SetVisible(m_visible);
+		Place(m_repairButton, position.x + width + REPAIR_BUTTON_GAP, position.y, REPAIR_BUTTON_WIDTH, height, priority, IsVisible());
+		Place(m_barBackground, barX, barY, barLength, barHeight, priority, IsVisible());
+		Place(m_barDamage, barX, barY, barLength * m_damage, barHeight, priority + 1, IsVisible() && m_damage > 0.0f);
+	}
 
-		m_barDamage.SetAnchor(GetAnchor());
-		m_barDamage.SetOrigin(m_origin.x, m_origin.y);
-		m_barDamage.SetSize(barLength * m_damage, barHeight);
-		m_barDamage.SetPosition(barX, barY);
-		m_barDamage.SetPriority(priority + 1);
-		m_barDamage.SetVisible(m_visible && m_damage > 0.0f);
+	private void Place(FeElement part, float x, float y, float width, float height, int priority, bool visible)
+	{
+		part.SetAnchor(GetAnchor());
+		part.SetOrigin(m_origin.x, m_origin.y);
+		part.SetSize(width, height);
+		part.SetPosition(x, y);
+		part.SetPriority(priority);
+		part.SetVisible(visible);
 	}
 }

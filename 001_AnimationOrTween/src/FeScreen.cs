@@ -2,13 +2,10 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// A front-end screen: a virtual coordinate space (typically 1920 units wide, y down from the
-/// top-left corner) mapped onto the whole device screen, the atlas its sprites come from, the
-/// elements built on it and the listeners its buttons send events to.
-///
-/// Its widgets live under one root object below FeSystem's panel. That panel sits on the UI
-/// camera's top-left anchor, so the root's local space is in screen pixels with its origin at the
-/// top-left corner of the screen and y up; FeElement converts virtual units into it.
+/// A front-end screen: a virtual coordinate space (y down from the top-left corner) mapped onto
+/// the device screen, the atlas of its sprites, its elements and the listeners of its buttons.
+/// Its widgets live under one root below FeSystem's panel, whose space is screen pixels from the
+/// top-left corner, y up.
 /// </summary>
 public class FeScreen
 {
@@ -29,10 +26,6 @@ public class FeScreen
 	public FeScreen(string atlasPath)
 	{
 		m_atlas = Resources.Load(atlasPath, typeof(UIAtlas)) as UIAtlas;
-		if (m_atlas == null)
-		{
-			DebugLite.LogWarning("FeScreen: no atlas at " + atlasPath);
-		}
 
 		// Until SetSize the virtual units are the device's pixels.
 		m_width = Screen.width;
@@ -41,15 +34,8 @@ public class FeScreen
 		m_root = new GameObject("FeScreen_" + atlasPath.Substring(atlasPath.LastIndexOf('/') + 1));
 
 		UIPanel panel = FeSystem.GetPanel();
-		if (panel != null)
-		{
-			m_root.layer = panel.gameObject.layer;
-			m_root.transform.parent = panel.transform;
-		}
-		else
-		{
-			DebugLite.LogWarning("FeScreen: the front end has no panel, screen for " + atlasPath + " is not shown.");
-		}
+		m_root.layer = panel.gameObject.layer;
+		m_root.transform.parent = panel.transform;
 
 		m_root.transform.localPosition = Vector3.zero;
 		m_root.transform.localRotation = Quaternion.identity;
@@ -74,25 +60,18 @@ public class FeScreen
 		return m_height;
 	}
 
-	/// <summary>
-	/// Screen pixels per virtual unit across.
-	/// </summary>
+	// Screen pixels per virtual unit.
 	public float GetScaleX()
 	{
-		return m_width > 0.0f ? Screen.width / m_width : 1.0f;
+		return Screen.width / m_width;
 	}
 
-	/// <summary>
-	/// Screen pixels per virtual unit down.
-	/// </summary>
 	public float GetScaleY()
 	{
-		return m_height > 0.0f ? Screen.height / m_height : 1.0f;
+		return Screen.height / m_height;
 	}
 
-	/// <summary>
-	/// A point in screen pixels measured from the top-left corner, in this screen's virtual units.
-	/// </summary>
+	// A point in screen pixels from the top-left corner, in virtual units.
 	public Vector2 AdjustFromScreenSize(Vector2 point)
 	{
 		return new Vector2(point.x / GetScaleX(), point.y / GetScaleY());
@@ -100,7 +79,7 @@ public class FeScreen
 
 	public void RegisterEventListener(IFeEventListener listener)
 	{
-		if (listener != null && !m_listeners.Contains(listener))
+		if (!m_listeners.Contains(listener))
 		{
 			m_listeners.Add(listener);
 		}
@@ -111,17 +90,9 @@ public class FeScreen
 		m_listeners.Remove(listener);
 	}
 
-	/// <summary>
-	/// Every listener hears every event. Listeners may unregister or delete screens while the
-	/// event goes round, so a copy of the list is walked.
-	/// </summary>
 	public void SendEvent(uint id)
 	{
-		if (m_deleted)
-		{
-			return;
-		}
-
+		// A copy: listeners may unregister or delete screens meanwhile.
 		IFeEventListener[] listeners = m_listeners.ToArray();
 		for (int i = 0; i < listeners.Length; ++i)
 		{
@@ -131,11 +102,6 @@ public class FeScreen
 
 	public void Update(float deltaTime)
 	{
-		if (m_deleted)
-		{
-			return;
-		}
-
 		// An element's update can delete elements or this screen.
 		FeElement[] elements = m_elements.ToArray();
 		for (int i = 0; i < elements.Length; ++i)
@@ -152,10 +118,7 @@ public class FeScreen
 		}
 	}
 
-	/// <summary>
-	/// Removes the screen and every widget made on it, including those of elements that are never
-	/// deleted themselves. Deleting those elements afterwards does no harm.
-	/// </summary>
+	// Removes every widget made on the screen, also those of elements never deleted themselves.
 	public void Delete()
 	{
 		if (m_deleted)
@@ -172,19 +135,10 @@ public class FeScreen
 		}
 		m_widgets.Clear();
 
-		if (m_root != null)
-		{
-			Object.Destroy(m_root);
-		}
-		m_root = null;
+		Object.Destroy(m_root);
 
 		m_elements.Clear();
 		m_listeners.Clear();
-	}
-
-	public bool IsDeleted()
-	{
-		return m_deleted;
 	}
 
 	public UILabel CreateLabel()
@@ -194,55 +148,41 @@ public class FeScreen
 
 	public UILabel CreateLabel(string fontName)
 	{
-		UILabel label = AddWidget<UILabel>("Label", GetRoot());
+		UILabel label = AddWidget<UILabel>("Label", m_root.transform);
 		label.font = FeSystem.GetFont(fontName);
 		return label;
 	}
 
 	public UILabel CreateLabel(UIPanel parent, string fontName)
 	{
-		UILabel label = AddWidget<UILabel>("Label", parent != null ? parent.transform : GetRoot());
+		UILabel label = AddWidget<UILabel>("Label", parent.transform);
 		label.font = FeSystem.GetFont(fontName);
 		return label;
 	}
 
-	/// <summary>
-	/// A sprite from this screen's atlas; FeElement's default widget.
-	/// </summary>
 	public UISprite CreateSprite()
 	{
-		UISprite sprite = AddWidget<UISprite>("Sprite", GetRoot());
+		UISprite sprite = AddWidget<UISprite>("Sprite", m_root.transform);
 		sprite.atlas = m_atlas;
 		return sprite;
 	}
 
-	/// <summary>
-	/// A widget showing a whole texture loaded from Resources.
-	/// </summary>
 	public UITexture CreateTexture(string texturePath)
 	{
-		UITexture texture = AddWidget<UITexture>("Texture", GetRoot());
+		UITexture texture = AddWidget<UITexture>("Texture", m_root.transform);
 		texture.SetResourceTexture(texturePath);
 		return texture;
 	}
 
 	public void DestroyWidget(UIWidget widget)
 	{
-		if (widget == null)
-		{
-			return;
-		}
-
 		m_widgets.Remove(widget);
 		DestroyWidgetObject(widget);
 	}
 
 	public void AddElement(FeElement element)
 	{
-		if (!m_deleted && !m_elements.Contains(element))
-		{
-			m_elements.Add(element);
-		}
+		m_elements.Add(element);
 	}
 
 	public void RemoveElement(FeElement element)
@@ -250,19 +190,11 @@ public class FeScreen
 		m_elements.Remove(element);
 	}
 
-	private Transform GetRoot()
-	{
-		return m_root != null ? m_root.transform : null;
-	}
-
 	private T AddWidget<T>(string name, Transform parent) where T : UIWidget
 	{
 		GameObject go = new GameObject(name);
-		if (parent != null)
-		{
-			go.layer = parent.gameObject.layer;
-			go.transform.parent = parent;
-		}
+		go.layer = parent.gameObject.layer;
+		go.transform.parent = parent;
 		go.transform.localPosition = Vector3.zero;
 		go.transform.localRotation = Quaternion.identity;
 		go.transform.localScale = Vector3.one;

@@ -4,10 +4,9 @@ using System.Globalization;
 using UnityEngine;
 
 /// <summary>
-/// Loads the game content at start and runs the career flow: each mode is a chain of steps, each
-/// step a game state, walked through with NextStep, PrevStep and QuitFlow. In championship and
-/// single rally the progress is saved as a profile on every step from the rally intro on, so the
-/// event can be resumed or a stage restarted.
+/// Loads the game content at start and runs the career flow: each mode is a chain of steps (game
+/// states) walked with NextStep, PrevStep and QuitFlow. Championship and single rally progress is
+/// saved as a profile on each step from the rally intro on, to resume the event or restart a stage.
 /// </summary>
 public static class GameManager
 {
@@ -20,7 +19,6 @@ public static class GameManager
 	}
 
 	/// <summary>
-	/// The steps of the flows, in the order they come:
 	/// championship: SELECT_CHAMPIONSHIP, SELECT_CAR, then per rally PRE_RALLY, per stage
 	/// [SERVICE_AREA before stages 1, 3, 5], RACE, POST_RACE, POST_RACE_ACCUM, then POST_RALLY;
 	/// after the last rally POST_CHAMPIONSHIP.
@@ -45,13 +43,10 @@ public static class GameManager
 		STEP_END
 	}
 
-	private static bool m_initialised = false;
-
 	private static Mode_type m_mode = Mode_type.MODE_SINGLE_STAGE;
 	private static Step_type m_step = Step_type.STEP_END;
 
-	// Indices into the subset lists; the subset lists hold every championship, rally and car, so
-	// the championship and car indices are also their ids.
+	// Indices into the subset lists.
 	private static int m_subsetChId = 0;
 	private static int m_subsetRallyId = 0;
 	private static int m_subsetTrackId = 0;
@@ -59,11 +54,11 @@ public static class GameManager
 
 	private static bool m_stepJustLoaded = false;
 
-	// The state that was current when the flow last moved. Until it is replaced, more requests
-	// from it (the race controller asks every frame once the stage is over) are ignored.
+	// The state current when the flow last moved; more requests from it are ignored (the race
+	// controller asks every frame once the stage is over).
 	private static GameState m_stateLeft = null;
 
-	// Services come before the stages with these indices.
+	// A service comes before every second stage.
 	private const int SERVICE_EVERY_STAGES = 2;
 
 	private const string CHAMPIONSHIP_PROFILE_FILE = "/ChampionshipProfile.txt";
@@ -76,25 +71,12 @@ public static class GameManager
 	private const string OPTION_DISABLE_PARTICLES = "DisableParticles";
 
 	#region Start
-	/// <summary>
-	/// Loads the string table and the content, then the saved options. Call once: the content
-	/// lists are never cleared.
-	/// </summary>
+	// Once: the content lists are never cleared.
 	public static void Initialise()
 	{
-		if (m_initialised)
-		{
-			DebugLite.LogWarning("GameManager: Initialise called twice.");
-			return;
-		}
-		m_initialised = true;
-
-		Directory.CreateDirectory(GetDataPath());
-
-		// The championship sheet stores reward car names taken from the string table.
+		// The championship sheet names reward cars from the string table; championships name their
+		// rallies, and rallies their tracks.
 		StringTable.Initialise();
-
-		// Championships name their rallies, and rallies their tracks.
 		TrackManager.Initialise();
 		CarManager.Initialise();
 		RallyManager.Initialise();
@@ -127,17 +109,8 @@ public static class GameManager
 	{
 		RaceManager.m_horizon_tilt_on = PlayerPrefs.GetInt(OPTION_HORIZON_TILT, RaceManager.m_horizon_tilt_on ? 1 : 0) != 0;
 
-		int camera = PlayerPrefs.GetInt(OPTION_CAMERA, (int)RaceManager.m_cam_selected);
-		if (camera >= 0 && camera < (int)CarFollow.CamMode.MODE_COUNT)
-		{
-			RaceManager.m_cam_selected = (CarFollow.CamMode)camera;
-		}
-
-		int inputType = PlayerPrefs.GetInt(OPTION_INPUT_TYPE, (int)InputSystem.GetOptionsInputProfile());
-		if (inputType == (int)InputSystem.OPTIONS_INPUT_TYPE.TILT_TYPE || inputType == (int)InputSystem.OPTIONS_INPUT_TYPE.TOUCH_TYPE)
-		{
-			InputSystem.SetOptionsInputProfile((InputSystem.OPTIONS_INPUT_TYPE)inputType);
-		}
+		RaceManager.m_cam_selected = (CarFollow.CamMode)PlayerPrefs.GetInt(OPTION_CAMERA, (int)RaceManager.m_cam_selected);
+		InputSystem.SetOptionsInputProfile((InputSystem.OPTIONS_INPUT_TYPE)PlayerPrefs.GetInt(OPTION_INPUT_TYPE, (int)InputSystem.GetOptionsInputProfile()));
 
 		RaceManager.m_DisableParticles = PlayerPrefs.GetInt(OPTION_DISABLE_PARTICLES, RaceManager.m_DisableParticles ? 1 : 0) != 0;
 	}
@@ -149,10 +122,7 @@ public static class GameManager
 		return m_mode;
 	}
 
-	/// <summary>
-	/// Starts a new event in this mode at its first step. GO picks a stage and a car at random and
-	/// goes straight to the race.
-	/// </summary>
+	// A new event at the mode's first step; GO picks a stage and a car and goes to the race.
 	public static void SwitchMode(Mode_type mode)
 	{
 		m_mode = mode;
@@ -259,9 +229,7 @@ public static class GameManager
 		EnterStep();
 	}
 
-	/// <summary>
-	/// Leaves the event for the main menu. A saved profile stays, so the event can be resumed.
-	/// </summary>
+	// Back to the main menu; a saved profile stays, to resume the event.
 	public static void QuitFlow()
 	{
 		m_stepJustLoaded = false;
@@ -270,9 +238,7 @@ public static class GameManager
 		EnterStep();
 	}
 
-	/// <summary>
-	/// True only in the step entered by resuming a profile, until the flow moves on.
-	/// </summary>
+	// True in the step entered by resuming a profile, until the flow moves on.
 	public static bool IsCurrentStepJustLoaded()
 	{
 		return m_stepJustLoaded;
@@ -358,10 +324,6 @@ public static class GameManager
 		}
 	}
 
-	/// <summary>
-	/// The step that starts the current stage of a rally: the service area before every second
-	/// stage, else straight to the race.
-	/// </summary>
 	private static Step_type StageStep()
 	{
 		if (m_subsetTrackId % SERVICE_EVERY_STAGES == 0)
@@ -414,53 +376,30 @@ public static class GameManager
 		}
 	}
 
-	/// <summary>
-	/// GO mode: a random stage among the unlocked rallies' stages (any rally's if none is
-	/// unlocked) and a random unlocked car.
-	/// </summary>
+	// GO mode: a random stage of the unlocked rallies and a random unlocked car.
 	private static void PickRandomStage()
 	{
 		TrackManager.track_type[] tracks = TrackManager.GetAllUnlockedTracks();
 		List<int> rallies = new List<int>();
 		List<int> stageIndices = new List<int>();
-		for (int pass = 0; pass < 2 && rallies.Count == 0; ++pass)
+		for (int i = 0; i < tracks.Length; ++i)
 		{
-			for (int i = 0; i < tracks.Length; ++i)
+			int rally = -1;
+			int stage = 0;
+			if (RallyManager.ObtainRallyWithThisTrackId(tracks[i], ref rally, ref stage)
+				&& !UnlockManager.IsLocked(UnlockManager.unlock_type.UNLOCK_RALLY, RallyManager.GetRallyIdString(rally)))
 			{
-				int rally = -1;
-				int stage = 0;
-				if (RallyManager.ObtainRallyWithThisTrackId(tracks[i], ref rally, ref stage))
-				{
-					bool unlocked = !UnlockManager.IsLocked(UnlockManager.unlock_type.UNLOCK_RALLY, RallyManager.GetRallyIdString(rally));
-					if (unlocked || pass == 1)
-					{
-						rallies.Add(rally);
-						stageIndices.Add(stage);
-					}
-				}
+				rallies.Add(rally);
+				stageIndices.Add(stage);
 			}
 		}
 
-		if (rallies.Count > 0)
-		{
-			int pick = Random.Range(0, rallies.Count);
-			m_subsetRallyId = rallies[pick];
-			m_subsetTrackId = stageIndices[pick];
-		}
-		else
-		{
-			DebugLite.LogError("GameManager: no stage to pick for GO mode.");
-		}
+		int pick = Random.Range(0, rallies.Count);
+		m_subsetRallyId = rallies[pick];
+		m_subsetTrackId = stageIndices[pick];
 
 		CarManager.car_type[] cars = CarManager.GetUnlockedCars();
-		if (cars.Length > 0)
-		{
-			m_subsetCarId = (int)cars[Random.Range(0, cars.Length)];
-		}
-		else
-		{
-			m_subsetCarId = (int)CarManager.car_type.CAR_FOCUS1;
-		}
+		m_subsetCarId = (int)cars[Random.Range(0, cars.Length)];
 
 		DebugLite.Log("GameManager: GO on " + GetCurrentTrackName() + " with the " + GetCurrentCarName());
 	}
@@ -476,24 +415,14 @@ public static class GameManager
 	{
 		if (m_mode == Mode_type.MODE_CHAMPIONSHIP)
 		{
-			int[] rallies = ChampionshipManager.GetRallies(m_subsetChId);
-			if (rallies != null)
-			{
-				return rallies;
-			}
-			return new int[0];
+			return ChampionshipManager.GetRallies(m_subsetChId);
 		}
 		return RallyManager.GetAllRallies();
 	}
 
 	public static TrackManager.track_type[] GetTrackSubsetList()
 	{
-		TrackManager.track_type[] tracks = RallyManager.GetTracks(GetGlobalRallyId());
-		if (tracks != null)
-		{
-			return tracks;
-		}
-		return new TrackManager.track_type[0];
+		return RallyManager.GetTracks(GetGlobalRallyId());
 	}
 
 	public static CarManager.car_type[] GetCarSubsetList()
@@ -541,32 +470,17 @@ public static class GameManager
 
 	public static int GetGlobalRallyId()
 	{
-		int[] rallies = GetRallySubsetList();
-		if (m_subsetRallyId >= 0 && m_subsetRallyId < rallies.Length)
-		{
-			return rallies[m_subsetRallyId];
-		}
-		return 0;
+		return GetRallySubsetList()[m_subsetRallyId];
 	}
 
 	public static TrackManager.track_type GetGlobalTrackId()
 	{
-		TrackManager.track_type[] tracks = GetTrackSubsetList();
-		if (m_subsetTrackId >= 0 && m_subsetTrackId < tracks.Length)
-		{
-			return tracks[m_subsetTrackId];
-		}
-		return TrackManager.track_type.TRACK_AUS_01;
+		return GetTrackSubsetList()[m_subsetTrackId];
 	}
 
 	public static CarManager.car_type GetGlobalCarId()
 	{
-		CarManager.car_type[] cars = GetCarSubsetList();
-		if (m_subsetCarId >= 0 && m_subsetCarId < cars.Length)
-		{
-			return cars[m_subsetCarId];
-		}
-		return CarManager.car_type.CAR_FOCUS1;
+		return GetCarSubsetList()[m_subsetCarId];
 	}
 
 	public static bool IsGlobalChIdFinalChampionship()
@@ -624,9 +538,8 @@ public static class GameManager
 	}
 
 	/// <summary>
-	/// With resume true, restores the saved championship and goes to its step; with false, only
-	/// restores the state saved before the current stage (to restart it). Returns "" when it
-	/// worked, else a message for the player.
+	/// Restores the saved championship and, with resume, goes to its step (without, a stage is
+	/// restarted). Returns "" when it worked, else a message for the player.
 	/// </summary>
 	public static string LoadChampionshipProfile(bool resume)
 	{
@@ -657,11 +570,8 @@ public static class GameManager
 		}
 	}
 
-	/// <summary>
-	/// Plain text, one "key=value" per line: the mode and step, the subset indices, the clock, the
-	/// service time, the damage, then one "driver=" line per stage result row and one "standing="
-	/// line per standings row. Numbers use the invariant culture.
-	/// </summary>
+	// Plain text, one "key=value" per line; "driver=" per stage result row, "standing=" per
+	// standings row.
 	private static void SaveProfile()
 	{
 		string path = GetDataPath() + (m_mode == Mode_type.MODE_CHAMPIONSHIP ? CHAMPIONSHIP_PROFILE_FILE : RALLY_PROFILE_FILE);
@@ -698,14 +608,7 @@ public static class GameManager
 				+ FloatToString(row.RallyDifferenceTime) + "|" + row.ChScore + "|" + row.ChDifferenceScore);
 		}
 
-		try
-		{
-			File.WriteAllLines(path, lines.ToArray());
-		}
-		catch (System.Exception e)
-		{
-			DebugLite.LogError("GameManager: could not save " + path + ": " + e.Message);
-		}
+		File.WriteAllLines(path, lines.ToArray());
 	}
 
 	private static string LoadProfile(Mode_type mode, string path, bool resume)
@@ -726,10 +629,9 @@ public static class GameManager
 			return "The saved event could not be read.";
 		}
 
-		string error = CheckProfile(profile, mode);
-		if (error.Length > 0)
+		if (profile.m_mode != mode || profile.m_step < Step_type.STEP_PRE_RALLY)
 		{
-			DebugLite.LogError("GameManager: " + path + ": " + error);
+			DebugLite.LogError("GameManager: " + path + " holds no " + mode + " to resume.");
 			return "The saved event could not be resumed.";
 		}
 
@@ -772,8 +674,6 @@ public static class GameManager
 		public Damage.DamageStruct m_damage;
 		public List<DriverInfo> m_drivers;
 		public List<ChDriverInfo> m_standings;
-		public bool m_hasMode;
-		public bool m_hasStep;
 	}
 
 	private static Profile ReadProfile(string path)
@@ -797,14 +697,8 @@ public static class GameManager
 
 			switch (key)
 			{
-				case "mode":
-					profile.m_mode = (Mode_type)System.Enum.Parse(typeof(Mode_type), value);
-					profile.m_hasMode = true;
-					break;
-				case "step":
-					profile.m_step = (Step_type)System.Enum.Parse(typeof(Step_type), value);
-					profile.m_hasStep = true;
-					break;
+				case "mode":			profile.m_mode = (Mode_type)System.Enum.Parse(typeof(Mode_type), value); break;
+				case "step":			profile.m_step = (Step_type)System.Enum.Parse(typeof(Step_type), value); break;
 				case "championship":	profile.m_championship = IntFromString(value); break;
 				case "rally":			profile.m_rally = IntFromString(value); break;
 				case "track":			profile.m_track = IntFromString(value); break;
@@ -813,7 +707,7 @@ public static class GameManager
 				case "repair":			profile.m_repair = IntFromString(value); break;
 				case "damage":
 				{
-					float[] values = FloatsFromString(value, ',', 6);
+					float[] values = FloatsFromString(value, ',');
 					profile.m_damage.m_EngineDamage = values[0];
 					profile.m_damage.m_TransmissionDamage = values[1];
 					profile.m_damage.m_BodyworkDamage = values[2];
@@ -822,9 +716,9 @@ public static class GameManager
 					profile.m_damage.m_TotalSlipFactor = values[5];
 					break;
 				}
-				case "suspension":	profile.m_damage.m_SuspensionDamage = FloatsFromString(value, ',', 4); break;
-				case "wheels":		profile.m_damage.m_WheelDamage = FloatsFromString(value, ',', 4); break;
-				case "tyres":		profile.m_damage.m_TyreDamage = FloatsFromString(value, ',', 4); break;
+				case "suspension":	profile.m_damage.m_SuspensionDamage = FloatsFromString(value, ','); break;
+				case "wheels":		profile.m_damage.m_WheelDamage = FloatsFromString(value, ','); break;
+				case "tyres":		profile.m_damage.m_TyreDamage = FloatsFromString(value, ','); break;
 				case "parts":
 				{
 					string[] parts = value.Split(',');
@@ -840,7 +734,7 @@ public static class GameManager
 					driver.Name = fields[0];
 					driver.CarName = fields[1];
 					driver.TotalTime = FloatFromString(fields[2]);
-					driver.SplitTimes = FloatsFromString(fields[3], ';', DriverInfo.SPLIT_COUNT);
+					driver.SplitTimes = FloatsFromString(fields[3], ';');
 					profile.m_drivers.Add(driver);
 					break;
 				}
@@ -869,46 +763,6 @@ public static class GameManager
 			profile.m_drivers[i].DifferenceTime = Chrono.GetTimeString(profile.m_drivers[i].TotalTime - profile.m_drivers[0].TotalTime, false, true);
 		}
 		return profile;
-	}
-
-	/// <summary>
-	/// Empty when the profile fits the content; otherwise what is wrong.
-	/// </summary>
-	private static string CheckProfile(Profile profile, Mode_type mode)
-	{
-		if (!profile.m_hasMode || profile.m_mode != mode)
-		{
-			return "wrong mode";
-		}
-		if (!profile.m_hasStep || profile.m_step < Step_type.STEP_PRE_RALLY || profile.m_step >= Step_type.STEP_END)
-		{
-			return "no step to resume";
-		}
-		if (mode == Mode_type.MODE_CHAMPIONSHIP)
-		{
-			if (profile.m_championship < 0 || profile.m_championship >= ChampionshipManager.getChampionshipCount())
-			{
-				return "championship " + profile.m_championship + " does not exist";
-			}
-			int[] rallies = ChampionshipManager.GetRallies(profile.m_championship);
-			if (profile.m_rally < 0 || profile.m_rally >= rallies.Length)
-			{
-				return "rally " + profile.m_rally + " is not in the championship";
-			}
-		}
-		else if (profile.m_rally < 0 || profile.m_rally >= RallyManager.GetRallyNumber())
-		{
-			return "rally " + profile.m_rally + " does not exist";
-		}
-		if (profile.m_track < 0 || profile.m_track >= 6)
-		{
-			return "stage " + profile.m_track + " does not exist";
-		}
-		if (profile.m_car < 0 || profile.m_car >= (int)CarManager.car_type.CAR_COUNT)
-		{
-			return "car " + profile.m_car + " does not exist";
-		}
-		return string.Empty;
 	}
 
 	private static string FloatToString(float value)
@@ -940,15 +794,11 @@ public static class GameManager
 		return int.Parse(text, CultureInfo.InvariantCulture);
 	}
 
-	private static float[] FloatsFromString(string text, char separator, int count)
+	private static float[] FloatsFromString(string text, char separator)
 	{
 		string[] parts = text.Split(separator);
-		if (parts.Length != count)
-		{
-			throw new System.FormatException("expected " + count + " values, got " + parts.Length);
-		}
-		float[] values = new float[count];
-		for (int i = 0; i < count; ++i)
+		float[] values = new float[parts.Length];
+		for (int i = 0; i < parts.Length; ++i)
 		{
 			values[i] = FloatFromString(parts[i]);
 		}

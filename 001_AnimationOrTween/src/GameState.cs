@@ -3,17 +3,15 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// One screen or phase of the game, run by GameStateSystem. Objects a state makes through
-/// CreatePrefab / CreateObjectWithComponent are kept in m_instances and destroyed when the state
-/// is left, after its OnLeave.
+/// One screen or phase of the game, run by GameStateSystem. The objects it makes with CreatePrefab
+/// and CreateObjectWithComponent are destroyed after its OnLeave.
 /// </summary>
 public abstract class GameState
 {
-	// True while a state is fully shown; false from the start of a fade out until the fade in
-	// that follows it has ended.
+	// False from the start of a fade out until the fade in after it has ended.
 	public static bool m_fadeIn = true;
 
-	// Time left in the current fade, in seconds. Exactly zero outside fades.
+	// Seconds left in the current fade; exactly zero outside fades.
 	public static float m_fadeTimer = 0.0f;
 
 	// Set to skip the fade out of the next state switch; cleared by that switch.
@@ -50,9 +48,6 @@ public abstract class GameState
 		return instance;
 	}
 
-	/// <summary>
-	/// Called by GameStateSystem after OnLeave.
-	/// </summary>
 	public void DestroyInstances()
 	{
 		for (int i = 0; i < m_instances.Count; ++i)

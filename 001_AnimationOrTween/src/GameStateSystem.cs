@@ -1,16 +1,10 @@
 using UnityEngine;
 
 /// <summary>
-/// Runs one GameState at a time. SwitchState only records the next state: the switch is made by
-/// the next Update, so a state's OnFeEvent or Update never has its screens torn down under it,
-/// and the new state's screens never see the input that asked for the switch.
-///
-/// While the front end is up a switch fades: the transition box goes from clear to black over
-/// c_fadeOutTime while the old state is still shown, then the old state is left, the new one
-/// entered, and the box goes back to clear over c_fadeInTime. During a fade m_fadeIn is false, so
-/// FeSystem neither updates screens nor (m_fadeTimer not zero) samples input. At the end of the
-/// fade in m_fadeTimer is set back to exactly zero one frame before m_fadeIn is set, so FeSystem
-/// samples the input once before any screen reads it.
+/// Runs one GameState at a time. SwitchState only records the next state; the next Update makes
+/// the switch, so no state has its screens torn down under it. While the front end is up a switch
+/// fades to black and back. m_fadeTimer is back at zero one frame before m_fadeIn is set, so
+/// FeSystem samples the input once before any screen reads it.
 /// </summary>
 public static class GameStateSystem
 {
@@ -31,12 +25,10 @@ public static class GameStateSystem
 	private static bool m_switchPending = false;
 	private static FadePhase m_phase = FadePhase.None;
 	private static float m_blackness = 0.0f;
-	private static float m_lastRealTime = 0.0f;
 
 	/// <summary>
-	/// Asks for next to become the current state. A later request before the switch replaces the
-	/// earlier one without restarting a fade that is running. null from Game.OnDestroy leaves the
-	/// current state at once.
+	/// A later request before the switch replaces the earlier one. null (from Game.OnDestroy)
+	/// leaves the current state at once.
 	/// </summary>
 	public static void SwitchState(GameState next)
 	{
@@ -59,15 +51,9 @@ public static class GameStateSystem
 
 	public static void Update(float deltaTime)
 	{
-		// Fades run while the game is paused too (a time scale of 0 gives no frame time).
-		float now = Time.realtimeSinceStartup;
-		float fadeStep = deltaTime > 0.0f ? deltaTime : Mathf.Clamp(now - m_lastRealTime, 0.0f, 0.1f);
-		m_lastRealTime = now;
-
 		if (m_switchPending && m_phase != FadePhase.Out)
 		{
-			// A state with nothing shown, a race that has already faded itself out, or a game
-			// without a front end up switches at once.
+			// No fade from no state, a race that faded itself out, or without a front end.
 			if (m_currentState == null || GameState.m_disableFade || !FeHelpers.CanShowTransition())
 			{
 				ApplySwitch();
@@ -86,7 +72,7 @@ public static class GameStateSystem
 			switch (m_phase)
 			{
 			case FadePhase.Out:
-				GameState.m_fadeTimer -= fadeStep;
+				GameState.m_fadeTimer -= deltaTime;
 
 				if (GameState.m_fadeTimer <= 0.0f)
 				{
@@ -99,7 +85,7 @@ public static class GameStateSystem
 				break;
 
 			case FadePhase.In:
-				GameState.m_fadeTimer -= fadeStep;
+				GameState.m_fadeTimer -= deltaTime;
 
 				if (GameState.m_fadeTimer <= 0.0f)
 				{
@@ -126,10 +112,7 @@ public static class GameStateSystem
 		}
 	}
 
-	/// <summary>
-	/// Leaves the current state, enters the recorded one and starts its fade in. A request made
-	/// during OnLeave or OnEnter stays recorded for a later Update.
-	/// </summary>
+	// A request made during OnLeave or OnEnter stays recorded for a later Update.
 	private static void ApplySwitch()
 	{
 		GameState next = m_nextState;
@@ -154,8 +137,7 @@ public static class GameStateSystem
 		}
 		else
 		{
-			// Nothing to fade in; input is sampled again this frame and screens update from the
-			// next one.
+			// Nothing to fade in; screens update from the next frame.
 			m_phase = FadePhase.Settle;
 			GameState.m_fadeTimer = 0.0f;
 			SetBlackness(0.0f);

@@ -1,9 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// An on-screen control of the race OSD (a pedal or steering button). Its sprite is made on the
-/// OSD given to setWidget. While a touch or the mouse is held on the sprite the value starts at
-/// m_start_value and rises by m_progression per second up to m_max_value; released, it is 0.
+/// An on-screen pedal or steering button of the race OSD. Held, its value starts at m_start_value
+/// and rises by m_progression per second up to m_max_value; released, it is 0.
 /// </summary>
 public class NGUIAxis : InputSystemNamespace.Axis
 {
@@ -34,10 +33,6 @@ public class NGUIAxis : InputSystemNamespace.Axis
 
 	public void setWidget(OSD osd)
 	{
-		if(m_widget)
-		{
-			Delete();
-		}
 		// Made on the first panel, under the pause menu and the fade.
 		int previousPanel = osd.GetCurrentPanelID();
 		osd.SwitchPanel(0);
@@ -52,10 +47,7 @@ public class NGUIAxis : InputSystemNamespace.Axis
 
 	public void Delete()
 	{
-		if(m_widget)
-		{
-			Object.Destroy(m_widget.gameObject);
-		}
+		Object.Destroy(m_widget.gameObject);
 		m_widget = null;
 		SetValue(0.0f);
 	}
@@ -138,10 +130,7 @@ public class NGUIAxis : InputSystemNamespace.Axis
 		return false;
 	}
 
-	/// <summary>
-	/// The sprite's rectangle in screen pixels: its world size is the transform's lossy scale and
-	/// the pivot says where its position sits on it; the camera above it in the OSD converts.
-	/// </summary>
+	// The sprite's rectangle in screen pixels, through the OSD's camera.
 	private Rect GetScreenRect()
 	{
 		Transform widgetTransform = m_widget.transform;

@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Names the options input type the car compares against. Digital steering is the touch
-/// buttons' on/off steering; every other type (tilt) is analogue.
+/// The options input type whose steering is digital (the touch buttons).
 /// </summary>
 public static class OptionsInputProfile
 {

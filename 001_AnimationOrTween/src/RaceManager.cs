@@ -10,21 +10,13 @@ public static class RaceManager
 {
 	public const string PLAYER_NAME = "Player";
 
-	/// <summary>
-	/// Field of the current stage, sorted by TotalTime. Filled with the competitors when the race
-	/// loads; the player joins it on the stage result screen.
-	/// </summary>
+	// The current stage's field, sorted by TotalTime; the player joins it on the result screen.
 	public static List<DriverInfo> m_DriverInfo = new List<DriverInfo>();
 
-	/// <summary>
-	/// Rally standings (RallyTime) and championship standings (ChScore).
-	/// </summary>
+	// Rally standings (RallyTime) and championship standings (ChScore).
 	public static List<ChDriverInfo> m_ChDriverInfo = new List<ChDriverInfo>();
 
-	/// <summary>
-	/// The player's damage. It lives on its own object that survives scene loads, so the service
-	/// area and the result screens see what the last race did.
-	/// </summary>
+	// The player's damage, on its own object, kept between races.
 	public static Damage m_currentDamage = null;
 
 	public static bool m_RepairProceed = false;
@@ -32,8 +24,7 @@ public static class RaceManager
 	public static bool m_horizon_tilt_on = false;
 	public static CarFollow.CamMode m_cam_selected = CarFollow.CamMode.FOLLOW;
 
-	private const string DEFAULT_INPUT_PROFILE = "Touch_low_prog";
-	private static string m_currentInputProfile = DEFAULT_INPUT_PROFILE;
+	private static string m_currentInputProfile = "Touch_low_prog";
 
 	// Service time when the mode has no championship to take it from.
 	private const int DEFAULT_REPAIR_MINUTES = 30;
@@ -48,10 +39,7 @@ public static class RaceManager
 	// Championship points by rally place.
 	private static readonly int[] s_rallyPoints = { 10, 8, 6, 5, 4, 3, 2, 1 };
 
-	/// <summary>
-	/// The other drivers of every event. The pace is the factor on the reference stage time, so
-	/// the first driver is the fastest.
-	/// </summary>
+	// The other drivers; the pace is the factor on the reference stage time.
 	private struct Competitor
 	{
 		public string m_name;
@@ -83,8 +71,6 @@ public static class RaceManager
 
 	// The fastest driver averages this speed over the stage's published length.
 	private const float REFERENCE_SPEED_KMH = 90.0f;
-	// Used when the stage length text cannot be read.
-	private const float DEFAULT_STAGE_TIME = 180.0f;
 	// Each driver's time varies by up to this fraction from stage to stage.
 	private const float TIME_VARIATION = 0.01f;
 	// Each split varies by up to this fraction around an even share of the stage.
@@ -93,43 +79,22 @@ public static class RaceManager
 	#region Options
 	public static string GetCurrentInputProfile()
 	{
-		if (string.IsNullOrEmpty(m_currentInputProfile))
-		{
-			return DEFAULT_INPUT_PROFILE;
-		}
 		return m_currentInputProfile;
 	}
 
 	public static void SetCurrentInputProfile(string profile)
 	{
-		if (string.IsNullOrEmpty(profile))
-		{
-			DebugLite.LogWarning("RaceManager: empty input profile, keeping " + GetCurrentInputProfile());
-			return;
-		}
 		m_currentInputProfile = profile;
 	}
 
-	/// <summary>
-	/// Share of the locked content unlocked so far, as a whole percentage.
-	/// </summary>
 	public static int GetPercentageUnlocked()
 	{
-		float percentage = UnlockManager.GetPercentageUnlocked();
-		if (float.IsNaN(percentage) || float.IsInfinity(percentage))
-		{
-			return 0;
-		}
-		return Mathf.Clamp(Mathf.RoundToInt(percentage), 0, 100);
+		return Mathf.RoundToInt(UnlockManager.GetPercentageUnlocked());
 	}
 	#endregion
 
 	#region Damage
-	/// <summary>
-	/// Gives the race the player's damage for this car. The damage carried from the last race (or
-	/// restored from a profile) is kept; the tuning comes from the car's data prefab when it has a
-	/// Damage component.
-	/// </summary>
+	// The damage carried from the last race (or a profile), with this car's tuning.
 	public static Damage SaveDamage(CarManager.car_type car)
 	{
 		Damage damage = GetOrCreateDamage();
@@ -144,9 +109,7 @@ public static class RaceManager
 		return damage;
 	}
 
-	/// <summary>
-	/// An undamaged car: the damage object is dropped and the next race starts a new one.
-	/// </summary>
+	// An undamaged car: the next race starts a new damage object.
 	public static void ResetDamage()
 	{
 		if (m_currentDamage != null)
@@ -157,9 +120,6 @@ public static class RaceManager
 		m_damageCar = CarManager.car_type.CAR_INVALID;
 	}
 
-	/// <summary>
-	/// Damage saved in a profile, with the visual hit counts.
-	/// </summary>
 	public static void RestoreDamage(Damage.DamageStruct damageStruct)
 	{
 		Damage damage = GetOrCreateDamage();
@@ -171,9 +131,6 @@ public static class RaceManager
 		VisualDamage.BumperInfo = damageStruct.BumperInfo;
 	}
 
-	/// <summary>
-	/// The damage to save in a profile; no damage object means an undamaged car.
-	/// </summary>
 	public static Damage.DamageStruct GetDamageToSave()
 	{
 		if (m_currentDamage != null)
@@ -202,10 +159,7 @@ public static class RaceManager
 		return m_currentDamage;
 	}
 
-	/// <summary>
-	/// Copies the tuning values (the public settings, not the damage itself) from the Damage
-	/// component of "Prefabs/Race/CarData/[car]Data", if it has one.
-	/// </summary>
+	// Copies the public settings of the Damage on the car's data prefab, if it has one.
 	private static void ApplyDamageTuning(Damage damage, CarManager.car_type car)
 	{
 		GameObject carData = Resources.Load("Prefabs/Race/CarData/" + CarManager.GetCarName(car) + "Data") as GameObject;
@@ -235,9 +189,7 @@ public static class RaceManager
 	#endregion
 
 	#region Repairs
-	/// <summary>
-	/// Time left for repairs at this service, in milliseconds.
-	/// </summary>
+	// Milliseconds left for repairs at this service.
 	public static int GetRepairTime()
 	{
 		return m_repairTime;
@@ -258,29 +210,19 @@ public static class RaceManager
 		m_repairTime -= cost;
 	}
 
-	/// <summary>
-	/// A new service: the championship's service time, or the default outside a championship.
-	/// </summary>
 	public static void ResetRepairTime()
 	{
 		int minutes = DEFAULT_REPAIR_MINUTES;
 		if (GameManager.GetCurrentGameMode() == GameManager.Mode_type.MODE_CHAMPIONSHIP)
 		{
-			ChampionshipManager.Championship ch = ChampionshipManager.GetChampionship(GameManager.GetSubsetChampId());
-			if (ch.m_rally_list != null)
-			{
-				minutes = ch.m_RepairMinutes;
-			}
+			minutes = ChampionshipManager.GetChampionship(GameManager.GetSubsetChampId()).m_RepairMinutes;
 		}
 		m_repairTime = minutes * MS_PER_MINUTE;
 	}
 	#endregion
 
 	#region Standings
-	/// <summary>
-	/// Clears the rally times before a rally; championship points are kept. The car starts the
-	/// rally repaired.
-	/// </summary>
+	// Rally times are cleared, championship points kept; the car starts repaired.
 	public static void StartNewRally()
 	{
 		for (int i = 0; i < m_ChDriverInfo.Count; ++i)
@@ -305,17 +247,14 @@ public static class RaceManager
 		m_lastRacePlayerPosition = 0;
 	}
 
-	/// <summary>
-	/// The competitors' times for the stage about to be driven, from their pace on the stage's
-	/// length, made harder by the championship's difficulty.
-	/// </summary>
+	// The competitors' times for the next stage, from their pace and the championship's difficulty.
 	public static void GenerateCompetitorData()
 	{
 		m_DriverInfo.Clear();
 
 		float referenceTime = GetReferenceStageTime(GameManager.GetGlobalTrackId());
 		float difficulty = 0.0f;
-		if (GameManager.GetCurrentGameMode() == GameManager.Mode_type.MODE_CHAMPIONSHIP && ChampionshipManager.getChampionshipCount() > 0)
+		if (GameManager.GetCurrentGameMode() == GameManager.Mode_type.MODE_CHAMPIONSHIP)
 		{
 			difficulty = ChampionshipManager.GetChampionshipDifficultyAddifier(GameManager.GetSubsetChampId());
 		}
@@ -348,12 +287,10 @@ public static class RaceManager
 		SortDriverInfo();
 	}
 
-	/// <summary>
-	/// Adds the player with the time on the clock to the stage field, replacing an earlier entry.
-	/// </summary>
+	// Adds the player with the time on the clock to the stage field, replacing an earlier entry.
 	public static void GenerateRaceCompetitorList()
 	{
-		RemovePlayerFromDriverInfo();
+		m_DriverInfo.RemoveAll(d => d.Name == PLAYER_NAME);
 		if (m_DriverInfo.Count == 0)
 		{
 			GenerateCompetitorData();
@@ -374,9 +311,6 @@ public static class RaceManager
 		m_lastRacePlayerPosition = FindPlayerInDriverInfo();
 	}
 
-	/// <summary>
-	/// Records the player's stage time and place.
-	/// </summary>
 	public static void UpdatePostRace(float time)
 	{
 		int index = FindPlayerInDriverInfo();
@@ -397,9 +331,6 @@ public static class RaceManager
 		return m_lastRacePlayerPosition;
 	}
 
-	/// <summary>
-	/// Adds the stage times to the rally standings, then sorts them and sets the gaps.
-	/// </summary>
 	public static void UpdatePostRaceAccum()
 	{
 		if (FindPlayerInDriverInfo() < 0)
@@ -424,9 +355,7 @@ public static class RaceManager
 		SortByRallyTime();
 	}
 
-	/// <summary>
-	/// End of a rally: final rally order and, in a championship, the points for each place.
-	/// </summary>
+	// End of a rally: final order and, in a championship, the points.
 	public static void UpdatePostRally()
 	{
 		SortByRallyTime();
@@ -442,51 +371,20 @@ public static class RaceManager
 		}
 	}
 
-	/// <summary>
-	/// Sorts the standings by championship points and returns the player's place, from 1.
-	/// </summary>
+	// Sorts the standings by points and returns the player's place, from 1.
 	public static int SortChampionshipPosition()
 	{
-		// Insertion sort keeps the rally order between drivers on equal points.
-		for (int i = 1; i < m_ChDriverInfo.Count; ++i)
-		{
-			ChDriverInfo row = m_ChDriverInfo[i];
-			int j = i - 1;
-			while (j >= 0 && m_ChDriverInfo[j].ChScore < row.ChScore)
-			{
-				m_ChDriverInfo[j + 1] = m_ChDriverInfo[j];
-				--j;
-			}
-			m_ChDriverInfo[j + 1] = row;
-		}
+		StableSort(m_ChDriverInfo, (a, b) => b.ChScore.CompareTo(a.ChScore));
 
-		int index = FindCompetitorChDriverList(PLAYER_NAME);
-		if (index < 0)
-		{
-			DebugLite.LogError("RaceManager: the player is not in the championship standings.");
-			return m_ChDriverInfo.Count;
-		}
-		return index + 1;
+		return FindCompetitorChDriverList(PLAYER_NAME) + 1;
 	}
 
-	/// <summary>
-	/// Row of the named driver in the standings, or -1.
-	/// </summary>
 	public static int FindCompetitorChDriverList(string name)
 	{
-		for (int i = 0; i < m_ChDriverInfo.Count; ++i)
-		{
-			if (m_ChDriverInfo[i].PositionName == name)
-			{
-				return i;
-			}
-		}
-		return -1;
+		return m_ChDriverInfo.FindIndex(row => row.PositionName == name);
 	}
 
-	/// <summary>
-	/// Debug: the next stage of the rally, wrapping round.
-	/// </summary>
+	// Debug: the next stage of the rally, wrapping round.
 	public static void NextTrack()
 	{
 		int count = GameManager.GetTrackSubsetList().Length;
@@ -499,44 +397,13 @@ public static class RaceManager
 
 	private static int FindPlayerInDriverInfo()
 	{
-		for (int i = 0; i < m_DriverInfo.Count; ++i)
-		{
-			if (m_DriverInfo[i].Name == PLAYER_NAME)
-			{
-				return i;
-			}
-		}
-		return -1;
+		return m_DriverInfo.FindIndex(driver => driver.Name == PLAYER_NAME);
 	}
 
-	private static void RemovePlayerFromDriverInfo()
-	{
-		for (int i = m_DriverInfo.Count - 1; i >= 0; --i)
-		{
-			if (m_DriverInfo[i].Name == PLAYER_NAME)
-			{
-				m_DriverInfo.RemoveAt(i);
-			}
-		}
-	}
-
-	/// <summary>
-	/// Sorts the stage field by time (a tie keeps the earlier entry first) and sets the rank and
-	/// the gap to the winner on each row.
-	/// </summary>
+	// Sorts the stage field by time and sets each row's rank and gap to the winner.
 	private static void SortDriverInfo()
 	{
-		for (int i = 1; i < m_DriverInfo.Count; ++i)
-		{
-			DriverInfo row = m_DriverInfo[i];
-			int j = i - 1;
-			while (j >= 0 && m_DriverInfo[j].TotalTime > row.TotalTime)
-			{
-				m_DriverInfo[j + 1] = m_DriverInfo[j];
-				--j;
-			}
-			m_DriverInfo[j + 1] = row;
-		}
+		StableSort(m_DriverInfo, (a, b) => a.TotalTime.CompareTo(b.TotalTime));
 
 		for (int i = 0; i < m_DriverInfo.Count; ++i)
 		{
@@ -547,17 +414,7 @@ public static class RaceManager
 
 	private static void SortByRallyTime()
 	{
-		for (int i = 1; i < m_ChDriverInfo.Count; ++i)
-		{
-			ChDriverInfo row = m_ChDriverInfo[i];
-			int j = i - 1;
-			while (j >= 0 && m_ChDriverInfo[j].RallyTime > row.RallyTime)
-			{
-				m_ChDriverInfo[j + 1] = m_ChDriverInfo[j];
-				--j;
-			}
-			m_ChDriverInfo[j + 1] = row;
-		}
+		StableSort(m_ChDriverInfo, (a, b) => a.RallyTime.CompareTo(b.RallyTime));
 
 		for (int i = 0; i < m_ChDriverInfo.Count; ++i)
 		{
@@ -565,55 +422,27 @@ public static class RaceManager
 		}
 	}
 
-	/// <summary>
-	/// The fastest driver's time on a stage: its published length (the distance text, e.g. "4.3")
-	/// at the reference speed.
-	/// </summary>
-	private static float GetReferenceStageTime(TrackManager.track_type track)
+	// Ties keep their order (insertion sort).
+	private static void StableSort<T>(List<T> list, System.Comparison<T> compare)
 	{
-		string text = StringTable.Get(TrackManager.getTrackDistanceId(track));
-		float km = ParseLeadingNumber(text);
-		if (km <= 0.0f || km > 50.0f)
+		for (int i = 1; i < list.Count; ++i)
 		{
-			DebugLite.LogWarning("RaceManager: no stage length for " + TrackManager.getTrackName(track) + " (\"" + text + "\")");
-			return DEFAULT_STAGE_TIME;
+			T row = list[i];
+			int j = i - 1;
+			while (j >= 0 && compare(list[j], row) > 0)
+			{
+				list[j + 1] = list[j];
+				--j;
+			}
+			list[j + 1] = row;
 		}
-		return km / REFERENCE_SPEED_KMH * 3600.0f;
 	}
 
-	/// <summary>
-	/// The first number in a text, with '.' or ',' as the decimal mark; -1 if there is none or the
-	/// text is a missing-string marker.
-	/// </summary>
-	private static float ParseLeadingNumber(string text)
+	// The fastest driver's time: the stage's published length (e.g. "4.3") at the reference speed.
+	private static float GetReferenceStageTime(TrackManager.track_type track)
 	{
-		if (string.IsNullOrEmpty(text) || text.StartsWith("!"))
-		{
-			return -1.0f;
-		}
-
-		int start = 0;
-		while (start < text.Length && !char.IsDigit(text[start]))
-		{
-			++start;
-		}
-		int end = start;
-		while (end < text.Length && (char.IsDigit(text[end]) || text[end] == '.' || text[end] == ','))
-		{
-			++end;
-		}
-		if (end == start)
-		{
-			return -1.0f;
-		}
-
-		string number = text.Substring(start, end - start).Replace(',', '.').TrimEnd('.');
-		float value;
-		if (float.TryParse(number, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value))
-		{
-			return value;
-		}
-		return -1.0f;
+		float km = float.Parse(StringTable.Get(TrackManager.getTrackDistanceId(track)), System.Globalization.CultureInfo.InvariantCulture);
+		return km / REFERENCE_SPEED_KMH * 3600.0f;
 	}
 	#endregion
 }

@@ -2,9 +2,6 @@ using UnityEngine;
 
 public partial class RemovablePart
 {
-	/// <summary>
-	/// The point, in the part mesh's own space, that its vertices are pulled toward as it is
-	/// dented: the mesh origin, which is the part's pivot.
-	/// </summary>
+	// The point dents pull the vertices toward: the mesh origin (the part's pivot).
 	static readonly Vector3 kLocalPosition = Vector3.zero;
 }

@@ -15,11 +15,10 @@ public class SpeedometerControl : MonoBehaviour
 	private UILabel m_label = null;
 	private string m_unit = string.Empty;
 	private float m_factor = c_mps_to_mph;
-	private int m_shown_speed = -1;
 
 	public void SetBinding(GameObject car, string unit, OSD osd)
 	{
-		m_car = (car != null) ? car.GetComponent(typeof(CMR2Car)) as CMR2Car : null;
+		m_car = car.GetComponent(typeof(CMR2Car)) as CMR2Car;
 		m_unit = unit;
 		m_factor = (unit == m_kph_string) ? c_mps_to_kph : c_mps_to_mph;
 
@@ -30,11 +29,6 @@ public class SpeedometerControl : MonoBehaviour
 		osd.SwitchPanel(previousPanel);
 		m_label.gameObject.name = "Speedometer";
 
-		if(!m_car)
-		{
-			DebugLite.LogWarning("SpeedometerControl: the car has no CMR2Car, speed stays at 0.");
-		}
-		m_shown_speed = -1;
 		ShowSpeed();
 	}
 
@@ -43,30 +37,8 @@ public class SpeedometerControl : MonoBehaviour
 		ShowSpeed();
 	}
 
-	void OnDestroy()
-	{
-		if(m_label)
-		{
-			Object.Destroy(m_label.gameObject);
-		}
-	}
-
 	private void ShowSpeed()
 	{
-		if(!m_label)
-		{
-			return;
-		}
-		float metresPerSecond = 0.0f;
-		if(m_car && m_car.car != null)
-		{
-			metresPerSecond = Mathf.Abs(m_car.car.cmvSpeed);
-		}
-		int speed = Mathf.RoundToInt(metresPerSecond * m_factor);
-		if(speed != m_shown_speed)
-		{
-			m_shown_speed = speed;
-			m_label.text = speed.ToString() + " " + m_unit;
-		}
+		m_label.text = Mathf.RoundToInt(Mathf.Abs(m_car.car.cmvSpeed) * m_factor).ToString() + " " + m_unit;
 	}
 }

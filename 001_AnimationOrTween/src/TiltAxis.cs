@@ -1,9 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The accelerometer as an axis: Input.acceleration less the saved calibration, per component.
-/// The calibration is the device's resting reading taken by the calibration screen; it is kept in
-/// PlayerPrefs so it survives a restart.
+/// The accelerometer as an axis: Input.acceleration less the calibration saved in PlayerPrefs.
 /// </summary>
 public class TiltAxis : InputSystemNamespace.Axis
 {
@@ -22,10 +20,7 @@ public class TiltAxis : InputSystemNamespace.Axis
 		DebugLite.Log("TiltAxis: calibration saved " + calibration.ToString());
 	}
 
-	/// <summary>
-	/// Zero until a calibration has been saved. Read from PlayerPrefs on each call, so it needs no
-	/// TiltAxis instance.
-	/// </summary>
+	// Zero until a calibration has been saved.
 	public static Vector3 GetCalibration()
 	{
 		return new Vector3(PlayerPrefs.GetFloat(c_calibration_key_x, 0.0f),

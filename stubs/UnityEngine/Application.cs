@@ -8,13 +8,8 @@ namespace UnityEngine
 		OSXEditor = 0,
 		OSXPlayer = 1,
 		WindowsPlayer = 2,
-		OSXWebPlayer = 3,
-		OSXDashboardPlayer = 4,
-		WindowsWebPlayer = 5,
 		WindowsEditor = 7,
 		IPhonePlayer = 8,
-		PS3 = 9,
-		XBOX360 = 10,
 		Android = 11,
 		LinuxPlayer = 13
 	}
@@ -36,15 +31,6 @@ namespace UnityEngine
 
 	public static class Application
 	{
-		internal static string s_loadedLevelName = string.Empty;
-		private static int s_targetFrameRate = -1;
-
-		internal static void HostReset()
-		{
-			s_loadedLevelName = string.Empty;
-			s_targetFrameRate = -1;
-		}
-
 		public static RuntimePlatform platform
 		{
 			get { return EngineHost.Platform; }
@@ -60,11 +46,7 @@ namespace UnityEngine
 			get { return EngineHost.InternetReachability; }
 		}
 
-		public static int targetFrameRate
-		{
-			get { return s_targetFrameRate; }
-			set { s_targetFrameRate = value; }
-		}
+		public static int targetFrameRate { get; set; }
 
 		private static string Folder(string name)
 		{
@@ -83,10 +65,9 @@ namespace UnityEngine
 			get { return Folder("cache"); }
 		}
 
+		// A player's <name>_Data folder, with the Temp folder that the profilers write beside it.
 		public static string dataPath
 		{
-			// Laid out as a player's <name>_Data folder, with the Temp folder that development
-			// tools write beside it.
 			get
 			{
 				Folder("Temp");
@@ -94,13 +75,10 @@ namespace UnityEngine
 			}
 		}
 
-		public static string loadedLevelName
-		{
-			get { return s_loadedLevelName; }
-		}
+		// The build's scenes, by index.
+		private static readonly string[] s_sceneNames = { "DownloadObbExample", "Game" };
 
-		// Loads at the end of the current frame (at once when called between frames): every object not
-		// marked DontDestroyOnLoad is destroyed, then EngineHost.SceneBuilder builds the named scene.
+		// Loads at the end of the current frame (at once between frames).
 		public static void LoadLevel(string name)
 		{
 			EngineHost.RequestLoadLevel(name);
@@ -108,12 +86,7 @@ namespace UnityEngine
 
 		public static void LoadLevel(int index)
 		{
-			if (index < 0 || index >= EngineHost.SceneNames.Count)
-			{
-				Debug.LogError("Application.LoadLevel: no scene at index " + index);
-				return;
-			}
-			EngineHost.RequestLoadLevel(EngineHost.SceneNames[index]);
+			EngineHost.RequestLoadLevel(s_sceneNames[index]);
 		}
 
 		public static void Quit()

@@ -10,14 +10,14 @@ namespace UnityEngine
 	}
 
 	// AddComponent adds the named component first when the GameObject lacks it.
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0;
+		internal Type m_type;
 
 		public RequireComponent(Type requiredComponent)
 		{
-			m_Type0 = requiredComponent;
+			m_type = requiredComponent;
 		}
 	}
 

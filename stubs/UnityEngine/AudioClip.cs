@@ -5,7 +5,6 @@ namespace UnityEngine
 	public sealed class AudioClip : Object
 	{
 		int m_Samples;
-		int m_Channels = 1;
 		int m_Frequency = 44100;
 
 		// A blank clip of no length (the resource loader's placeholder).
@@ -14,13 +13,12 @@ namespace UnityEngine
 		}
 
 		// Used by the resource loader for .wav files: lengthSamples per channel at frequency Hz.
-		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream)
+		internal static AudioClip HostCreate(string name, int lengthSamples, int frequency)
 		{
 			AudioClip clip = new AudioClip();
 			clip.name = name;
-			clip.m_Samples = System.Math.Max(0, lengthSamples);
-			clip.m_Channels = System.Math.Max(1, channels);
-			clip.m_Frequency = System.Math.Max(1, frequency);
+			clip.m_Samples = lengthSamples;
+			clip.m_Frequency = frequency;
 			return clip;
 		}
 
@@ -33,11 +31,6 @@ namespace UnityEngine
 		public int samples
 		{
 			get { return m_Samples; }
-		}
-
-		public int channels
-		{
-			get { return m_Channels; }
 		}
 
 		public int frequency

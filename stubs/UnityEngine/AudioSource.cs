@@ -102,11 +102,6 @@ namespace UnityEngine
 			{
 				return;
 			}
-			if (m_Clip == null)
-			{
-				Stop();
-				return;
-			}
 			float length = m_Clip.length;
 			m_Time += dt * m_Pitch;
 			if (m_Time >= length || m_Time < 0f)
@@ -123,15 +118,10 @@ namespace UnityEngine
 		}
 
 		// Called by the host once per frame with the frame's unscaled time (audio does not follow
-		// Time.timeScale). Sources on inactive objects or disabled do not advance; nothing advances
-		// while AudioListener.pause is set.
-		public static void HostAdvanceAll(float dt)
+		// Time.timeScale). Sources on inactive objects do not advance.
+		internal static void HostAdvanceAll(float dt)
 		{
 			AudioSettings.HostAdvance(dt);
-			if (AudioListener.pause)
-			{
-				return;
-			}
 			foreach (Object o in FindObjectsOfType(typeof(AudioSource)))
 			{
 				AudioSource source = o as AudioSource;
@@ -142,11 +132,9 @@ namespace UnityEngine
 			}
 		}
 
-		// Clears the audio statics (the host's reset): listener volume and pause, the DSP clock.
-		public static void HostReset()
+		// Clears the DSP clock (the host's reset).
+		internal static void HostReset()
 		{
-			AudioListener.volume = 1f;
-			AudioListener.pause = false;
 			AudioSettings.HostReset();
 		}
 	}

@@ -13,13 +13,13 @@ namespace UnityEngine
 			m_Extents = size * 0.5f;
 		}
 
-		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
-		public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
-		public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
-		public Vector3 min { get { return m_Center - m_Extents; } set { SetMinMax(value, max); } }
-		public Vector3 max { get { return m_Center + m_Extents; } set { SetMinMax(min, value); } }
+		public Vector3 center { get { return m_Center; } }
+		public Vector3 size { get { return m_Extents * 2f; } }
+		public Vector3 extents { get { return m_Extents; } }
+		public Vector3 min { get { return m_Center - m_Extents; } }
+		public Vector3 max { get { return m_Center + m_Extents; } }
 
-		public void SetMinMax(Vector3 min, Vector3 max)
+		void SetMinMax(Vector3 min, Vector3 max)
 		{
 			m_Extents = (max - min) * 0.5f;
 			m_Center = min + m_Extents;
@@ -30,28 +30,10 @@ namespace UnityEngine
 			SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
 		}
 
-		public void Encapsulate(Bounds bounds)
-		{
-			Encapsulate(bounds.min);
-			Encapsulate(bounds.max);
-		}
-
-		public bool Contains(Vector3 point)
-		{
-			Vector3 lo = min;
-			Vector3 hi = max;
-			return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-		}
-
 		public bool Intersects(Bounds bounds)
 		{
 			Vector3 a0 = min, a1 = max, b0 = bounds.min, b1 = bounds.max;
 			return a0.x <= b1.x && a1.x >= b0.x && a0.y <= b1.y && a1.y >= b0.y && a0.z <= b1.z && a1.z >= b0.z;
-		}
-
-		public override string ToString()
-		{
-			return string.Format("Center: {0}, Extents: {1}", m_Center, m_Extents);
 		}
 	}
 }

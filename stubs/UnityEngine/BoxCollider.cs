@@ -26,7 +26,6 @@ namespace UnityEngine
 		public Vector3 extents
 		{
 			get { return size * 0.5f; }
-			set { size = value * 2f; }
 		}
 
 		// As the engine does when the collider is added: fit the object's mesh, or a unit cube.

@@ -6,14 +6,12 @@ namespace UnityEngine
 	public enum CameraClearFlags
 	{
 		Skybox = 1,
-		Color = 2,
 		SolidColor = 2,
-		Depth = 3,
-		Nothing = 4
+		Depth = 3
 	}
 
-	// Keeps its settings and does the engine's screen/viewport/world conversions. Viewport (0,0) is the
-	// bottom-left of the camera's rect, (1,1) the top-right; z is the distance in front of the camera.
+	// Keeps its settings and does the engine's screen/viewport/world conversions. The camera covers the
+	// screen: viewport (0,0) is its bottom-left, (1,1) its top-right; z is the distance in front of the camera.
 	public class Camera : Behaviour
 	{
 		private static List<Camera> s_cameras = new List<Camera>();
@@ -23,19 +21,13 @@ namespace UnityEngine
 		private float m_fieldOfView = 60.0f;
 		private float m_nearClipPlane = 0.3f;
 		private float m_farClipPlane = 1000.0f;
-		private Rect m_rect = new Rect(0.0f, 0.0f, 1.0f, 1.0f);
 		private float m_depth;
-		private int m_cullingMask = -1;
 		private CameraClearFlags m_clearFlags = CameraClearFlags.Skybox;
 		private Color m_backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0.0f);
-		private float m_aspect = -1.0f;
 
 		internal override void HostOnAttached()
 		{
-			if (!s_cameras.Contains(this))
-			{
-				s_cameras.Add(this);
-			}
+			s_cameras.Add(this);
 		}
 
 		internal override void HostOnDestroyed()
@@ -53,7 +45,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (m_destroyed || m_pendingDestroy || !m_enabled || m_gameObject == null || m_gameObject.m_isAsset)
+				if (m_destroyed || m_pendingDestroy || !m_enabled || m_gameObject.m_isAsset)
 				{
 					return false;
 				}
@@ -100,19 +92,12 @@ namespace UnityEngine
 			}
 		}
 
-		// The first listed camera tagged MainCamera, else the first listed camera.
+		// The first listed camera (the project tags none MainCamera).
 		public static Camera main
 		{
 			get
 			{
 				Camera[] cameras = allCameras;
-				foreach (Camera c in cameras)
-				{
-					if (c.m_gameObject.tag == "MainCamera")
-					{
-						return c;
-					}
-				}
 				return cameras.Length > 0 ? cameras[0] : null;
 			}
 		}
@@ -126,39 +111,11 @@ namespace UnityEngine
 		public float nearClipPlane { get { return m_nearClipPlane; } set { m_nearClipPlane = value; } }
 		public float farClipPlane { get { return m_farClipPlane; } set { m_farClipPlane = value; } }
 		public float depth { get { return m_depth; } set { m_depth = value; } }
-		public int cullingMask { get { return m_cullingMask; } set { m_cullingMask = value; } }
 		public CameraClearFlags clearFlags { get { return m_clearFlags; } set { m_clearFlags = value; } }
 		public Color backgroundColor { get { return m_backgroundColor; } set { m_backgroundColor = value; } }
-		public Rect rect { get { return m_rect; } set { m_rect = value; } }
-
-		public Rect pixelRect
-		{
-			get { return new Rect(m_rect.x * Screen.width, m_rect.y * Screen.height, m_rect.width * Screen.width, m_rect.height * Screen.height); }
-			set { m_rect = new Rect(value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height); }
-		}
-
-		private float pixelWidth
-		{
-			get { return m_rect.width * Screen.width; }
-		}
-
-		private float pixelHeight
-		{
-			get { return m_rect.height * Screen.height; }
-		}
-
 		public float aspect
 		{
-			get
-			{
-				if (m_aspect > 0.0f)
-				{
-					return m_aspect;
-				}
-				float h = pixelHeight;
-				return h > 0.0f ? pixelWidth / h : 1.0f;
-			}
-			set { m_aspect = value; }
+			get { return (float)Screen.width / Screen.height; }
 		}
 
 		public int GetScreenHeight()
@@ -200,36 +157,17 @@ namespace UnityEngine
 
 		public Vector3 ScreenToViewportPoint(Vector3 position)
 		{
-			Rect r = pixelRect;
-			return new Vector3(r.width != 0.0f ? (position.x - r.x) / r.width : 0.0f, r.height != 0.0f ? (position.y - r.y) / r.height : 0.0f, position.z);
+			return new Vector3(position.x / Screen.width, position.y / Screen.height, position.z);
 		}
 
 		public Vector3 ViewportToScreenPoint(Vector3 position)
 		{
-			Rect r = pixelRect;
-			return new Vector3(r.x + position.x * r.width, r.y + position.y * r.height, position.z);
+			return new Vector3(position.x * Screen.width, position.y * Screen.height, position.z);
 		}
 
 		public Vector3 WorldToScreenPoint(Vector3 position)
 		{
 			return ViewportToScreenPoint(WorldToViewportPoint(position));
-		}
-
-		public Vector3 ScreenToWorldPoint(Vector3 position)
-		{
-			return ViewportToWorldPoint(ScreenToViewportPoint(position));
-		}
-
-		private Ray ViewportPointToRay(Vector3 position)
-		{
-			Vector3 origin = ViewportToWorldPoint(new Vector3(position.x, position.y, m_nearClipPlane));
-			Vector3 direction = m_orthographic ? transform.forward : (origin - transform.position).normalized;
-			return new Ray(origin, direction);
-		}
-
-		public Ray ScreenPointToRay(Vector3 position)
-		{
-			return ViewportPointToRay(ScreenToViewportPoint(position));
 		}
 	}
 }

@@ -1,7 +1,7 @@
 // Stand-in for the engine's Collision (UnityEngine), written for this project's callers.
 namespace UnityEngine
 {
-	// Holds what it is given (by a test or the host); nothing generates collisions here.
+	// What OnCollisionEnter/Stay read; there is no contact solver, so nothing sends collisions here.
 	public class Collision
 	{
 		ContactPoint[] m_Contacts = new ContactPoint[0];
@@ -9,10 +9,9 @@ namespace UnityEngine
 		public ContactPoint[] contacts
 		{
 			get { return m_Contacts; }
-			set { m_Contacts = value ?? new ContactPoint[0]; }
 		}
 
-		public Vector3 impactForceSum { get; set; }
-		public Collider collider { get; set; }
+		public Vector3 impactForceSum { get; }
+		public Collider collider { get; }
 	}
 }

@@ -53,10 +53,6 @@ namespace UnityEngine
 		public Collider collider { get { return GetComponent(typeof(Collider)) as Collider; } }
 		public Rigidbody rigidbody { get { return GetComponent(typeof(Rigidbody)) as Rigidbody; } }
 		public AudioSource audio { get { return GetComponent(typeof(AudioSource)) as AudioSource; } }
-		public Camera camera { get { return GetComponent(typeof(Camera)) as Camera; } }
-		public Light light { get { return GetComponent(typeof(Light)) as Light; } }
-		public ParticleSystem particleSystem { get { return GetComponent(typeof(ParticleSystem)) as ParticleSystem; } }
-
 		public Component GetComponent(Type type)
 		{
 			return m_gameObject != null ? m_gameObject.GetComponent(type) : null;
@@ -70,31 +66,6 @@ namespace UnityEngine
 		public Component GetComponent(string type)
 		{
 			return m_gameObject != null ? m_gameObject.GetComponent(type) : null;
-		}
-
-		public Component[] GetComponents(Type type)
-		{
-			return m_gameObject.GetComponents(type);
-		}
-
-		public T[] GetComponents<T>()
-		{
-			return m_gameObject.GetComponents<T>();
-		}
-
-		public Component GetComponentInChildren(Type type)
-		{
-			return m_gameObject.GetComponentInChildren(type);
-		}
-
-		public T GetComponentInChildren<T>()
-		{
-			return m_gameObject.GetComponentInChildren<T>();
-		}
-
-		public Component[] GetComponentsInChildren(Type type)
-		{
-			return m_gameObject.GetComponentsInChildren(type, false);
 		}
 
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive)

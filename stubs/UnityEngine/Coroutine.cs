@@ -25,17 +25,12 @@ namespace UnityEngine
 
 	public sealed class Coroutine : YieldInstruction
 	{
-		internal enum Wait { NextFrame, Seconds, EndOfFrame, Www, Routine }
-
 		internal MonoBehaviour m_owner;
-		internal string m_methodName;
-		internal Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
+		internal IEnumerator m_routine;
 		internal bool m_done;
-		internal Wait m_wait;
+		internal object m_wait;
 		internal int m_waitFrame;
 		internal float m_waitUntil;
-		internal WWW m_waitWww;
-		internal Coroutine m_waitRoutine;
 	}
 
 	// Runs the coroutines of all behaviours; the frame loop calls the Resume* steps.
@@ -48,36 +43,19 @@ namespace UnityEngine
 			s_running.Clear();
 		}
 
-		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
 		{
-			if (routine == null)
-			{
-				return null;
-			}
-			if (owner.m_gameObject == null || !owner.m_gameObject.activeInHierarchy)
+			if (!owner.m_gameObject.activeInHierarchy)
 			{
 				Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
 			Coroutine co = new Coroutine();
 			co.m_owner = owner;
-			co.m_methodName = methodName;
-			co.m_stack.Push(routine);
+			co.m_routine = routine;
 			s_running.Add(co);
 			Step(co);
 			return co;
-		}
-
-		internal static void Stop(MonoBehaviour owner, string methodName)
-		{
-			foreach (Coroutine co in s_running)
-			{
-				if (co.m_owner == (object)owner && co.m_methodName == methodName)
-				{
-					co.m_done = true;
-				}
-			}
-			s_running.RemoveAll(c => c.m_done);
 		}
 
 		internal static void StopAll(MonoBehaviour owner)
@@ -95,90 +73,41 @@ namespace UnityEngine
 		// Runs the routine until its next yield and records what it waits for.
 		private static void Step(Coroutine co)
 		{
-			while (!co.m_done)
+			bool moved;
+			try
 			{
-				if (co.m_stack.Count == 0)
-				{
-					co.m_done = true;
-					break;
-				}
-				IEnumerator top = co.m_stack.Peek();
-				bool moved;
-				try
-				{
-					moved = top.MoveNext();
-				}
-				catch (Exception e)
-				{
-					EngineHost.ReportException(e);
-					co.m_done = true;
-					break;
-				}
-				if (!moved)
-				{
-					co.m_stack.Pop();
-					continue;
-				}
-				object current = top.Current;
-				co.m_waitFrame = EngineHost.s_frameIndex;
-				if (current is IEnumerator)
-				{
-					co.m_stack.Push((IEnumerator)current);
-					continue;
-				}
-				if (current is Coroutine)
-				{
-					Coroutine other = (Coroutine)current;
-					if (other.m_done)
-					{
-						continue;
-					}
-					co.m_wait = Coroutine.Wait.Routine;
-					co.m_waitRoutine = other;
-					return;
-				}
-				if (current is WaitForSeconds)
-				{
-					co.m_wait = Coroutine.Wait.Seconds;
-					co.m_waitUntil = Time.time + ((WaitForSeconds)current).m_seconds;
-					return;
-				}
-				if (current is WaitForEndOfFrame)
-				{
-					co.m_wait = Coroutine.Wait.EndOfFrame;
-					return;
-				}
-				if (current is WWW)
-				{
-					co.m_wait = Coroutine.Wait.Www;
-					co.m_waitWww = (WWW)current;
-					return;
-				}
-				co.m_wait = Coroutine.Wait.NextFrame;
+				moved = co.m_routine.MoveNext();
+			}
+			catch (Exception e)
+			{
+				Debug.LogException(e);
+				moved = false;
+			}
+			if (!moved)
+			{
+				co.m_done = true;
+				s_running.Remove(co);
 				return;
 			}
-			if (co.m_done)
+			co.m_wait = co.m_routine.Current;
+			co.m_waitFrame = EngineHost.s_frameIndex;
+			WaitForSeconds seconds = co.m_wait as WaitForSeconds;
+			if (seconds != null)
 			{
-				s_running.Remove(co);
+				co.m_waitUntil = Time.time + seconds.m_seconds;
 			}
-		}
-
-		private static bool OwnerAlive(Coroutine co)
-		{
-			MonoBehaviour o = co.m_owner;
-			return o && o.m_gameObject != null && o.m_gameObject.activeInHierarchy;
 		}
 
 		private static void Resume(Func<Coroutine, bool> ready)
 		{
-			Coroutine[] snapshot = s_running.ToArray();
-			foreach (Coroutine co in snapshot)
+			foreach (Coroutine co in s_running.ToArray())
 			{
 				if (co.m_done)
 				{
 					continue;
 				}
-				if (!OwnerAlive(co))
+				MonoBehaviour owner = co.m_owner;
+				if (!owner || !owner.m_gameObject.activeInHierarchy)
 				{
 					co.m_done = true;
 					s_running.Remove(co);
@@ -191,34 +120,31 @@ namespace UnityEngine
 			}
 		}
 
-		// After Update: null, WaitForSeconds (game time), WWW and nested routines.
+		// After Update: WaitForSeconds (game time), WWW, anything else the next frame.
 		internal static void ResumeAfterUpdate()
 		{
 			int frame = EngineHost.s_frameIndex;
 			Resume(co =>
 			{
-				if (co.m_waitFrame >= frame)
+				if (co.m_waitFrame >= frame || co.m_wait is WaitForEndOfFrame)
 				{
 					return false;
 				}
-				switch (co.m_wait)
+				if (co.m_wait is WaitForSeconds)
 				{
-				case Coroutine.Wait.NextFrame:
-					return true;
-				case Coroutine.Wait.Seconds:
 					return Time.time >= co.m_waitUntil;
-				case Coroutine.Wait.Www:
-					return co.m_waitWww == null || co.m_waitWww.isDone;
-				case Coroutine.Wait.Routine:
-					return co.m_waitRoutine == null || co.m_waitRoutine.m_done;
 				}
-				return false;
+				if (co.m_wait is WWW)
+				{
+					return ((WWW)co.m_wait).isDone;
+				}
+				return true;
 			});
 		}
 
 		internal static void ResumeEndOfFrame()
 		{
-			Resume(co => co.m_wait == Coroutine.Wait.EndOfFrame);
+			Resume(co => co.m_wait is WaitForEndOfFrame);
 		}
 	}
 }

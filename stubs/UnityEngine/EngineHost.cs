@@ -9,14 +9,13 @@ namespace UnityEngine
 {
 	public static class EngineHost
 	{
-		public const float FrameTime = 1.0f / 60.0f;
+		internal const float FrameTime = 1.0f / 60.0f;
 		internal const double FrameTimeExact = 1.0 / 60.0;
 
 		// Settings (kept by Reset; ResetSettings restores the defaults).
 
 		private static int s_screenWidth = 1024;
 		private static int s_screenHeight = 768;
-		private static ScreenOrientation s_orientation = ScreenOrientation.LandscapeLeft;
 		private static RuntimePlatform s_platform = RuntimePlatform.LinuxPlayer;
 		private static SystemLanguage s_language = SystemLanguage.English;
 		private static int s_memoryMB = 2048;
@@ -24,18 +23,13 @@ namespace UnityEngine
 		private static string s_resourcesFolder;
 		private static int s_seed;
 		private static NetworkReachability s_reachability = NetworkReachability.NotReachable;
-		private static List<string> s_sceneNames = new List<string> { "DownloadObbExample", "Game" };
 
 		public static int ScreenWidth { get { return s_screenWidth; } set { s_screenWidth = value; } }
 		public static int ScreenHeight { get { return s_screenHeight; } set { s_screenHeight = value; } }
-		public static ScreenOrientation Orientation { get { return s_orientation; } set { s_orientation = value; } }
 		public static RuntimePlatform Platform { get { return s_platform; } set { s_platform = value; } }
 		public static SystemLanguage Language { get { return s_language; } set { s_language = value; } }
 		public static int MemoryMB { get { return s_memoryMB; } set { s_memoryMB = value; } }
 		public static NetworkReachability InternetReachability { get { return s_reachability; } set { s_reachability = value; } }
-
-		// Application.LoadLevel(int) names the scene by this list (the build's scene order).
-		public static List<string> SceneNames { get { return s_sceneNames; } set { s_sceneNames = value ?? new List<string>(); } }
 
 		public static string DataFolder
 		{
@@ -73,7 +67,7 @@ namespace UnityEngine
 			set
 			{
 				s_seed = value;
-				Random.seed = value;
+				Random.HostSeed(value);
 			}
 		}
 
@@ -81,14 +75,12 @@ namespace UnityEngine
 		{
 			s_screenWidth = 1024;
 			s_screenHeight = 768;
-			s_orientation = ScreenOrientation.LandscapeLeft;
 			s_platform = RuntimePlatform.LinuxPlayer;
 			s_language = SystemLanguage.English;
 			s_memoryMB = 2048;
 			s_dataFolder = null;
 			s_resourcesFolder = null;
 			s_reachability = NetworkReachability.NotReachable;
-			s_sceneNames = new List<string> { "DownloadObbExample", "Game" };
 			Seed = 0;
 		}
 
@@ -113,79 +105,51 @@ namespace UnityEngine
 
 		public static Action<string> SceneBuilder;
 		public static bool QuitRequested;
-		public static int ExceptionCount;
-		public static Exception LastException;
-
-		public static int FrameCount
-		{
-			get { return s_framesDone; }
-		}
 
 		// Runs one frame of 1/60 s game time (times Time.timeScale).
 		public static void Frame()
 		{
-			if (s_inFrame)
-			{
-				throw new InvalidOperationException("EngineHost.Frame is not reentrant");
-			}
 			s_inFrame = true;
-			try
+			s_frameIndex++;
+			Input.HostBeginFrame();
+			Time.HostBeginFrame();
+
+			RunStarts();
+
+			if (Time.timeScale > 0.0f)
 			{
-				s_frameIndex++;
-				Input.HostBeginFrame();
-				Time.HostBeginFrame(FrameTime);
-				float dt = Time.s_deltaTime;
-
-				RunStarts();
-
-				if (Time.timeScale > 0.0f)
+				s_fixedAccumulator += FrameTimeExact * Time.timeScale;
+				float step = Time.fixedDeltaTime;
+				while (s_fixedAccumulator >= step - 1e-6f)
 				{
-					s_fixedAccumulator += FrameTimeExact * Time.timeScale;
-					float step = Time.fixedDeltaTime;
-					int guard = 0;
-					while (step > 0.0f && s_fixedAccumulator >= step - 1e-6f && guard++ < 1000)
-					{
-						s_fixedAccumulator -= step;
-						Time.s_inFixedStep = true;
-						try
-						{
-							Time.s_fixedTime += step;
-							Broadcast("FixedUpdate");
-							Physics.HostSimulate(step);
-						}
-						finally
-						{
-							Time.s_inFixedStep = false;
-						}
-					}
+					s_fixedAccumulator -= step;
+					Time.s_inFixedStep = true;
+					Broadcast("FixedUpdate");
+					Physics.HostSimulate(step);
+					Time.s_inFixedStep = false;
 				}
-
-				RunStarts();
-				Broadcast("Update");
-				CoroutineRunner.ResumeAfterUpdate();
-				Broadcast("LateUpdate");
-
-				GUI.HostBeginOnGUI();
-				Broadcast("OnGUI");
-
-				CoroutineRunner.ResumeEndOfFrame();
-				AudioSource.HostAdvanceAll(FrameTime);
-
-				ProcessTimedDestroys();
-				ProcessDestroys();
-				if (s_pendingLevel != null)
-				{
-					string level = s_pendingLevel;
-					s_pendingLevel = null;
-					LoadLevelNow(level);
-				}
-				Compact();
 			}
-			finally
+
+			RunStarts();
+			Broadcast("Update");
+			CoroutineRunner.ResumeAfterUpdate();
+			Broadcast("LateUpdate");
+
+			GUI.HostBeginOnGUI();
+			Broadcast("OnGUI");
+
+			CoroutineRunner.ResumeEndOfFrame();
+			AudioSource.HostAdvanceAll(FrameTime);
+
+			ProcessDestroys();
+			if (s_pendingLevel != null)
 			{
-				s_inFrame = false;
-				s_framesDone++;
+				string level = s_pendingLevel;
+				s_pendingLevel = null;
+				LoadLevelNow(level);
 			}
+			Compact();
+			s_inFrame = false;
 		}
 
 		// Destroys everything (no messages) and clears time, input, PlayerPrefs cache, resources and GUI records.
@@ -201,18 +165,14 @@ namespace UnityEngine
 			s_objects.Clear();
 			s_behaviours.Clear();
 			s_destroyQueue.Clear();
-			s_timedDestroys.Clear();
 			s_pendingLevel = null;
 			s_frameIndex = 0;
-			s_framesDone = 0;
 			s_fixedAccumulator = 0.0;
 			s_inFrame = false;
 			s_buildingAsset = 0;
 			s_suppressAwake = 0;
 			s_constructingOwner = null;
 			QuitRequested = false;
-			ExceptionCount = 0;
-			LastException = null;
 			CoroutineRunner.Reset();
 			Camera.HostReset();
 			Time.HostReset();
@@ -220,10 +180,9 @@ namespace UnityEngine
 			PlayerPrefs.HostReset();
 			Resources.HostReset();
 			GUI.HostReset();
-			Application.HostReset();
 			Physics.HostReset();
 			AudioSource.HostReset();
-			Random.seed = s_seed;
+			Random.HostSeed(s_seed);
 		}
 
 		// Sends OnApplicationQuit, saves PlayerPrefs and destroys all objects (OnDisable/OnDestroy).
@@ -262,7 +221,6 @@ namespace UnityEngine
 		// Internals shared by the engine types.
 
 		internal static int s_frameIndex;
-		private static int s_framesDone;
 		internal static bool s_inFrame;
 		internal static int s_buildingAsset;
 		internal static int s_suppressAwake;
@@ -273,7 +231,6 @@ namespace UnityEngine
 		private static List<GameObject> s_objects = new List<GameObject>();
 		private static List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
 		private static List<Object> s_destroyQueue = new List<Object>();
-		private static List<KeyValuePair<Object, float>> s_timedDestroys = new List<KeyValuePair<Object, float>>();
 
 		internal static void RegisterObject(GameObject go)
 		{
@@ -313,11 +270,6 @@ namespace UnityEngine
 				c.m_gameObject = owner;
 				return c;
 			}
-			catch (TargetInvocationException e)
-			{
-				ReportException(e.InnerException ?? e);
-				return null;
-			}
 			finally
 			{
 				s_constructingOwner = previous;
@@ -326,33 +278,16 @@ namespace UnityEngine
 
 		internal static Component AddComponent(GameObject go, Type type)
 		{
-			if (type == null || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract)
-			{
-				Debug.LogError("AddComponent: " + (type == null ? "null" : type.Name) + " is not a component type that can be added");
-				return null;
-			}
-			if (go.m_destroyed)
-			{
-				return null;
-			}
-			if (type == typeof(Transform))
-			{
-				return go.m_transform;
-			}
 			foreach (object attribute in type.GetCustomAttributes(typeof(RequireComponent), true))
 			{
 				RequireComponent req = (RequireComponent)attribute;
-				Type needed = req.m_Type0;
-				if (needed != null && needed != type && go.GetComponent(needed) == null)
+				Type needed = req.m_type;
+				if (go.GetComponent(needed) == null)
 				{
 					AddComponent(go, needed);
 				}
 			}
 			Component c = CreateComponent(type, go);
-			if (c == null)
-			{
-				return null;
-			}
 			go.m_components.Add(c);
 			c.HostOnAttached();
 			MonoBehaviour mb = c as MonoBehaviour;
@@ -399,10 +334,6 @@ namespace UnityEngine
 		internal static List<KeyValuePair<GameObject, bool>> ActiveStates(GameObject root)
 		{
 			List<KeyValuePair<GameObject, bool>> states = new List<KeyValuePair<GameObject, bool>>();
-			if (root == null)
-			{
-				return states;
-			}
 			CollectStates(root.m_transform, states);
 			return states;
 		}
@@ -473,40 +404,9 @@ namespace UnityEngine
 			s_destroyQueue.Add(obj);
 		}
 
-		internal static void ScheduleDestroy(Object obj, float time)
-		{
-			s_timedDestroys.Add(new KeyValuePair<Object, float>(obj, time));
-		}
-
-		private static void ProcessTimedDestroys()
-		{
-			if (s_timedDestroys.Count == 0)
-			{
-				return;
-			}
-			float now = Time.time;
-			List<KeyValuePair<Object, float>> keep = new List<KeyValuePair<Object, float>>();
-			foreach (KeyValuePair<Object, float> entry in s_timedDestroys)
-			{
-				if (entry.Value <= now)
-				{
-					if (entry.Key)
-					{
-						QueueDestroy(entry.Key);
-					}
-				}
-				else
-				{
-					keep.Add(entry);
-				}
-			}
-			s_timedDestroys = keep;
-		}
-
 		private static void ProcessDestroys()
 		{
-			int guard = 0;
-			while (s_destroyQueue.Count > 0 && guard++ < 100)
+			while (s_destroyQueue.Count > 0)
 			{
 				Object[] batch = s_destroyQueue.ToArray();
 				s_destroyQueue.Clear();
@@ -577,12 +477,6 @@ namespace UnityEngine
 			}
 			if (component != null)
 			{
-				if (component is Transform)
-				{
-					Debug.LogError("Destroying the transform component is not permitted; destroy the GameObject instead.");
-					component.m_pendingDestroy = false;
-					return;
-				}
 				MonoBehaviour mb = component as MonoBehaviour;
 				if (sendMessages && mb != null && mb.m_awoken)
 				{
@@ -614,14 +508,7 @@ namespace UnityEngine
 			{
 				CoroutineRunner.StopAll(mb);
 			}
-			try
-			{
-				c.HostOnDestroyed();
-			}
-			catch (Exception e)
-			{
-				ReportException(e);
-			}
+			c.HostOnDestroyed();
 		}
 
 		// Scenes.
@@ -649,18 +536,9 @@ namespace UnityEngine
 			}
 			ProcessDestroys();
 			Compact();
-			Application.s_loadedLevelName = name;
-			Time.HostLevelLoaded();
 			if (SceneBuilder != null)
 			{
-				try
-				{
-					SceneBuilder(name);
-				}
-				catch (Exception e)
-				{
-					ReportException(e);
-				}
+				SceneBuilder(name);
 			}
 		}
 
@@ -769,12 +647,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		internal static MethodInfo FindMethod(Type type, string name)
-		{
-			MethodInfo[] candidates = FindCandidates(type, name);
-			return candidates.Length > 0 ? candidates[0] : null;
-		}
-
 		private static bool HasMessage(Type type, string name)
 		{
 			MethodInfo[] candidates = FindCandidates(type, name);
@@ -782,48 +654,38 @@ namespace UnityEngine
 		}
 
 		// An engine message with no argument: only a parameterless method receives it.
-		internal static bool Invoke(MonoBehaviour mb, string message)
+		internal static void Invoke(MonoBehaviour mb, string message)
 		{
-			if (!HasMessage(mb.GetType(), message))
+			if (HasMessage(mb.GetType(), message))
 			{
-				return false;
+				Call(mb, FindCandidates(mb.GetType(), message)[0], null);
 			}
-			Call(mb, FindCandidates(mb.GetType(), message)[0], null);
-			return true;
 		}
 
-		// Calls the named method with the value if it takes one (else without); a returned IEnumerator runs as a coroutine.
-		internal static bool SendTo(MonoBehaviour mb, string message, object value)
+		// Calls the named method with the value if it takes one (else without).
+		internal static void SendTo(MonoBehaviour mb, string message, object value)
 		{
 			MethodInfo chosen = null;
 			foreach (MethodInfo m in FindCandidates(mb.GetType(), message))
 			{
 				ParameterInfo[] ps = m.GetParameters();
-				if (ps.Length == 1 && (value == null ? !ps[0].ParameterType.IsValueType : ps[0].ParameterType.IsInstanceOfType(value)))
+				if (ps.Length == 1 && ps[0].ParameterType.IsInstanceOfType(value))
 				{
 					chosen = m;
-					if (value != null)
-					{
-						break;
-					}
+					break;
 				}
-				else if (ps.Length == 0 && (chosen == null || value == null))
+				if (ps.Length == 0 && chosen == null)
 				{
 					chosen = m;
-					if (value == null)
-					{
-						break;
-					}
 				}
 			}
-			if (chosen == null)
+			if (chosen != null)
 			{
-				return false;
+				Call(mb, chosen, chosen.GetParameters().Length == 0 ? null : new object[] { value });
 			}
-			Call(mb, chosen, chosen.GetParameters().Length == 0 ? null : new object[] { value });
-			return true;
 		}
 
+		// A returned IEnumerator (e.g. IEnumerator Start) runs as a coroutine.
 		private static void Call(MonoBehaviour mb, MethodInfo m, object[] args)
 		{
 			try
@@ -832,150 +694,40 @@ namespace UnityEngine
 				IEnumerator routine = result as IEnumerator;
 				if (routine != null && !mb.m_destroyed)
 				{
-					CoroutineRunner.Start(mb, routine, null);
+					CoroutineRunner.Start(mb, routine);
 				}
 			}
 			catch (TargetInvocationException e)
 			{
-				ReportException(e.InnerException ?? e);
-			}
-			catch (ArgumentException e)
-			{
-				ReportException(e);
+				Debug.LogException(e.InnerException);
 			}
 		}
 
-		internal static void ReportException(Exception e)
-		{
-			ExceptionCount++;
-			LastException = e;
-			Debug.LogException(e);
-		}
-
-		// Types by name, over all loaded assemblies.
+		// Types by name (UnityEngine types by their short name, others by their full name) over the loaded assemblies.
 
 		private static Dictionary<string, Type> s_types = new Dictionary<string, Type>();
 
 		internal static Type FindType(string name)
 		{
-			if (string.IsNullOrEmpty(name))
-			{
-				return null;
-			}
 			Type found;
-			if (s_types.TryGetValue(name, out found) && found != null)
+			if (s_types.TryGetValue(name, out found))
 			{
 				return found;
 			}
-			found = SearchType(name);
-			if (found == null && !s_loadedBaseAssemblies)
+			found = typeof(EngineHost).Assembly.GetType("UnityEngine." + name);
+			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
 			{
-				// A script assembly next to the program may not be loaded yet.
-				s_loadedBaseAssemblies = true;
-				LoadBaseDirectoryAssemblies();
-				found = SearchType(name);
+				if (found != null)
+				{
+					break;
+				}
+				found = a.GetType(name);
 			}
 			if (found != null)
 			{
 				s_types[name] = found;
 			}
 			return found;
-		}
-
-		private static bool s_loadedBaseAssemblies;
-
-		private static void LoadBaseDirectoryAssemblies()
-		{
-			HashSet<string> loaded = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				loaded.Add(a.GetName().Name);
-			}
-			string[] files;
-			try
-			{
-				files = Directory.GetFiles(AppContext.BaseDirectory, "*.dll");
-			}
-			catch (Exception)
-			{
-				return;
-			}
-			Array.Sort(files, StringComparer.Ordinal);
-			foreach (string file in files)
-			{
-				string simple = Path.GetFileNameWithoutExtension(file);
-				if (loaded.Contains(simple) || simple.StartsWith("System.") || simple.StartsWith("Microsoft.") || simple.StartsWith("xunit") || simple.StartsWith("testhost"))
-				{
-					continue;
-				}
-				try
-				{
-					Assembly.Load(AssemblyName.GetAssemblyName(file));
-				}
-				catch (Exception)
-				{
-				}
-			}
-		}
-
-		private static Type SearchType(string name)
-		{
-			Type found = null;
-			List<Assembly> assemblies = new List<Assembly>();
-			assemblies.Add(typeof(EngineHost).Assembly);
-			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				if (a != typeof(EngineHost).Assembly && !a.IsDynamic)
-				{
-					assemblies.Add(a);
-				}
-			}
-			foreach (Assembly a in assemblies)
-			{
-				Type t = a.GetType(name, false);
-				if (t == null && a == typeof(EngineHost).Assembly)
-				{
-					t = a.GetType("UnityEngine." + name, false);
-				}
-				if (t != null)
-				{
-					found = t;
-					break;
-				}
-			}
-			if (found == null)
-			{
-				foreach (Assembly a in assemblies)
-				{
-					Type[] types;
-					try
-					{
-						types = a.GetTypes();
-					}
-					catch (ReflectionTypeLoadException e)
-					{
-						types = e.Types;
-					}
-					foreach (Type t in types)
-					{
-						if (t != null && t.Name == name && typeof(Object).IsAssignableFrom(t))
-						{
-							found = t;
-							break;
-						}
-					}
-					if (found != null)
-					{
-						break;
-					}
-				}
-			}
-			return found;
-		}
-
-		internal static bool TypeNameMatches(Type type, string name)
-		{
-			return type.Name == name || type.FullName == name;
 		}
 
 		internal static T[] CastArray<T>(Component[] components)

@@ -40,7 +40,7 @@ namespace UnityEngine
 		{
 			HostItem item = new HostItem();
 			item.Kind = kind;
-			item.Text = text ?? string.Empty;
+			item.Text = text;
 			item.Rect = position;
 			HostDrawn.Add(item);
 		}
@@ -48,7 +48,6 @@ namespace UnityEngine
 		public static GUISkin skin
 		{
 			get { return s_skin; }
-			set { s_skin = value ?? new GUISkin(); }
 		}
 
 		public static Color backgroundColor
@@ -69,7 +68,7 @@ namespace UnityEngine
 
 		public static void DrawTexture(Rect position, Texture image)
 		{
-			Record("Texture", image != null ? image.name : string.Empty, position);
+			Record("Texture", image.name, position);
 		}
 
 		// True in the frame a mouse button or a touch is released inside the rect.

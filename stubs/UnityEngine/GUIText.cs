@@ -9,7 +9,7 @@ namespace UnityEngine
 		public string text
 		{
 			get { return m_Text; }
-			set { m_Text = value ?? string.Empty; }
+			set { m_Text = value; }
 		}
 	}
 }

@@ -10,7 +10,7 @@ namespace UnityEngine
 		internal Transform m_transform;
 		internal bool m_activeSelf = true;
 		internal bool m_isAsset;
-		internal bool m_templateActive = true;
+		internal bool m_dontDestroyOnLoad;
 		private int m_layer;
 		private string m_tag = "Untagged";
 		private bool m_isStatic;
@@ -19,24 +19,13 @@ namespace UnityEngine
 		{
 		}
 
-		public GameObject(string name) : this(name, new Type[0])
-		{
-		}
-
-		public GameObject(string name, params Type[] components)
+		public GameObject(string name)
 		{
 			m_name = name;
 			m_isAsset = EngineHost.s_buildingAsset > 0;
 			m_transform = (Transform)EngineHost.CreateComponent(typeof(Transform), this);
 			m_components.Add(m_transform);
 			EngineHost.RegisterObject(this);
-			if (components != null)
-			{
-				foreach (Type t in components)
-				{
-					AddComponent(t);
-				}
-			}
 		}
 
 		public Transform transform
@@ -58,7 +47,7 @@ namespace UnityEngine
 		public string tag
 		{
 			get { return m_tag; }
-			set { m_tag = value ?? "Untagged"; }
+			set { m_tag = value; }
 		}
 
 		public bool isStatic
@@ -68,11 +57,6 @@ namespace UnityEngine
 		}
 
 		// Activation.
-
-		public bool activeSelf
-		{
-			get { return m_activeSelf; }
-		}
 
 		public bool activeInHierarchy
 		{
@@ -122,21 +106,11 @@ namespace UnityEngine
 
 		public Component AddComponent(string className)
 		{
-			Type t = EngineHost.FindType(className);
-			if (t == null)
-			{
-				Debug.LogError("AddComponent: no component type named '" + className + "'");
-				return null;
-			}
-			return EngineHost.AddComponent(this, t);
+			return EngineHost.AddComponent(this, EngineHost.FindType(className));
 		}
 
 		public Component GetComponent(Type type)
 		{
-			if (type == null)
-			{
-				return null;
-			}
 			for (int i = 0; i < m_components.Count; i++)
 			{
 				Component c = m_components[i];
@@ -158,30 +132,12 @@ namespace UnityEngine
 			for (int i = 0; i < m_components.Count; i++)
 			{
 				Component c = m_components[i];
-				if (!c.m_destroyed && EngineHost.TypeNameMatches(c.GetType(), type))
+				if (!c.m_destroyed && c.GetType().Name == type)
 				{
 					return c;
 				}
 			}
 			return null;
-		}
-
-		public Component[] GetComponents(Type type)
-		{
-			List<Component> list = new List<Component>();
-			foreach (Component c in m_components)
-			{
-				if (!c.m_destroyed && type.IsInstanceOfType(c))
-				{
-					list.Add(c);
-				}
-			}
-			return list.ToArray();
-		}
-
-		public T[] GetComponents<T>()
-		{
-			return EngineHost.CastArray<T>(GetComponents(typeof(T)));
 		}
 
 		public Component GetComponentInChildren(Type type)
@@ -192,11 +148,6 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>()
 		{
 			return (T)(object)m_transform.GetComponentInChildren(typeof(T));
-		}
-
-		public Component[] GetComponentsInChildren(Type type)
-		{
-			return m_transform.GetComponentsInChildren(type, false);
 		}
 
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
@@ -220,26 +171,16 @@ namespace UnityEngine
 		public Collider collider { get { return GetComponent(typeof(Collider)) as Collider; } }
 		public Rigidbody rigidbody { get { return GetComponent(typeof(Rigidbody)) as Rigidbody; } }
 		public AudioSource audio { get { return GetComponent(typeof(AudioSource)) as AudioSource; } }
-		public Camera camera { get { return GetComponent(typeof(Camera)) as Camera; } }
-		public Light light { get { return GetComponent(typeof(Light)) as Light; } }
-		public ParticleSystem particleSystem { get { return GetComponent(typeof(ParticleSystem)) as ParticleSystem; } }
-
-		// Messages.
-
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		// Calls the named method on each script of this object (the physics step's trigger messages).
+		internal void HostSendMessage(string methodName, object value)
 		{
-			bool received = false;
 			foreach (Component c in m_components.ToArray())
 			{
 				MonoBehaviour mb = c as MonoBehaviour;
-				if (mb != null && !mb.m_destroyed && EngineHost.SendTo(mb, methodName, value))
+				if (mb != null && !mb.m_destroyed)
 				{
-					received = true;
+					EngineHost.SendTo(mb, methodName, value);
 				}
-			}
-			if (!received && options == SendMessageOptions.RequireReceiver)
-			{
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 			}
 		}
 
@@ -247,39 +188,6 @@ namespace UnityEngine
 
 		public static GameObject Find(string name)
 		{
-			if (string.IsNullOrEmpty(name))
-			{
-				return null;
-			}
-			if (name.IndexOf('/') >= 0)
-			{
-				bool rooted = name[0] == '/';
-				string path = rooted ? name.Substring(1) : name;
-				int slash = path.IndexOf('/');
-				string first = slash < 0 ? path : path.Substring(0, slash);
-				string rest = slash < 0 ? null : path.Substring(slash + 1);
-				foreach (GameObject go in EngineHost.LiveObjects())
-				{
-					if (rooted && go.m_transform.m_parent != null)
-					{
-						continue;
-					}
-					if (go.m_name != first || !go.activeInHierarchy)
-					{
-						continue;
-					}
-					if (rest == null)
-					{
-						return go;
-					}
-					Transform t = go.m_transform.Find(rest);
-					if (t != null && t.gameObject.activeInHierarchy)
-					{
-						return t.gameObject;
-					}
-				}
-				return null;
-			}
 			foreach (GameObject go in EngineHost.LiveObjects())
 			{
 				if (go.m_name == name && go.activeInHierarchy)
@@ -290,8 +198,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		// Primitives: a unit shape with its mesh, renderer and collider.
-
+		// A unit cube (the only primitive the project makes) with its mesh, renderer and box collider.
 		public static GameObject CreatePrimitive(PrimitiveType type)
 		{
 			GameObject go = new GameObject(type.ToString());
@@ -302,23 +209,7 @@ namespace UnityEngine
 			mesh.triangles = CubeTriangles();
 			filter.sharedMesh = mesh;
 			go.AddComponent(typeof(MeshRenderer));
-			switch (type)
-			{
-			case PrimitiveType.Sphere:
-				go.AddComponent(typeof(SphereCollider));
-				break;
-			case PrimitiveType.Capsule:
-			case PrimitiveType.Cylinder:
-				go.AddComponent(typeof(CapsuleCollider));
-				break;
-			case PrimitiveType.Plane:
-			case PrimitiveType.Quad:
-				go.AddComponent(typeof(MeshCollider));
-				break;
-			default:
-				go.AddComponent(typeof(BoxCollider));
-				break;
-			}
+			go.AddComponent(typeof(BoxCollider));
 			return go;
 		}
 

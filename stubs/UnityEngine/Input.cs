@@ -14,69 +14,17 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		private int m_fingerId;
-		private Vector2 m_position;
-		private Vector2 m_deltaPosition;
-		private float m_deltaTime;
-		private int m_tapCount;
-		private TouchPhase m_phase;
-		private bool m_phaseGiven;
-
-		// For the host: a finger at a screen position (pixels, origin bottom-left); the engine works out the phase.
-		public Touch(int fingerId, Vector2 position)
-		{
-			m_fingerId = fingerId;
-			m_position = position;
-			m_deltaPosition = Vector2.zero;
-			m_deltaTime = 0.0f;
-			m_tapCount = 1;
-			m_phase = TouchPhase.Began;
-			m_phaseGiven = false;
-		}
-
-		public int fingerId { get { return m_fingerId; } set { m_fingerId = value; } }
-		public Vector2 position { get { return m_position; } set { m_position = value; } }
-		public Vector2 deltaPosition { get { return m_deltaPosition; } set { m_deltaPosition = value; } }
-		public float deltaTime { get { return m_deltaTime; } set { m_deltaTime = value; } }
-		public int tapCount { get { return m_tapCount; } set { m_tapCount = value; } }
-
-		// Setting the phase (Ended or Canceled) from the host overrides the worked-out one.
-		public TouchPhase phase
-		{
-			get { return m_phase; }
-			set
-			{
-				m_phase = value;
-				m_phaseGiven = true;
-			}
-		}
-
-		internal bool PhaseGiven
-		{
-			get { return m_phaseGiven; }
-		}
+		public int fingerId { get; set; }
+		public Vector2 position { get; set; }
+		public TouchPhase phase { get; internal set; }
 	}
 
 	public sealed class Gyroscope
 	{
-		internal Vector3 m_rotationRate = Vector3.zero;
-		internal Quaternion m_attitude = Quaternion.identity;
-		private bool m_enabled;
-
+		// The host's device does not rotate.
 		public Vector3 rotationRate
 		{
-			get { return m_rotationRate; }
-		}
-
-		public Quaternion attitude
-		{
-			get { return m_attitude; }
-		}
-
-		public bool enabled
-		{
-			get { return m_enabled; }
-			set { m_enabled = value; }
+			get { return Vector3.zero; }
 		}
 	}
 
@@ -91,7 +39,6 @@ namespace UnityEngine
 		private static List<Touch> s_hostTouches = new List<Touch>();
 		private static Dictionary<string, float> s_axes = new Dictionary<string, float>();
 		private static Vector3 s_acceleration = new Vector3(0.0f, 0.0f, -1.0f);
-		private static Gyroscope s_gyro = new Gyroscope();
 
 		private static Vector3 s_mousePosition;
 		private static bool s_mouseDown;
@@ -113,7 +60,7 @@ namespace UnityEngine
 
 		public static void HostSetTouches(Touch[] touches)
 		{
-			s_hostTouches = touches != null ? new List<Touch>(touches) : new List<Touch>();
+			s_hostTouches = new List<Touch>(touches);
 		}
 
 		public static void HostSetKey(KeyCode key, bool down)
@@ -138,11 +85,6 @@ namespace UnityEngine
 			s_acceleration = a;
 		}
 
-		public static void HostSetGyroRotationRate(Vector3 r)
-		{
-			s_gyro.m_rotationRate = r;
-		}
-
 		internal static void HostReset()
 		{
 			s_hostMouseX = 0.0f;
@@ -152,7 +94,6 @@ namespace UnityEngine
 			s_hostTouches.Clear();
 			s_axes.Clear();
 			s_acceleration = new Vector3(0.0f, 0.0f, -1.0f);
-			s_gyro = new Gyroscope();
 			s_mousePosition = Vector3.zero;
 			s_mouseDown = false;
 			s_mouseWasDown = false;
@@ -175,49 +116,31 @@ namespace UnityEngine
 			s_keys.Clear();
 			s_keys.UnionWith(s_hostKeys);
 
+			// A finger not down last frame has Began; one that went away has Ended where it was last.
 			List<Touch> frame = new List<Touch>();
 			Dictionary<int, Vector2> seen = new Dictionary<int, Vector2>();
-			List<Touch> keep = new List<Touch>();
 			foreach (Touch hostTouch in s_hostTouches)
 			{
 				Touch t = hostTouch;
 				Vector2 before;
-				bool had = s_lastTouchPositions.TryGetValue(t.fingerId, out before);
-				t.deltaPosition = had ? t.position - before : Vector2.zero;
-				t.deltaTime = EngineHost.FrameTime;
-				if (t.tapCount == 0)
+				if (!s_lastTouchPositions.TryGetValue(t.fingerId, out before))
 				{
-					t.tapCount = 1;
+					t.phase = TouchPhase.Began;
 				}
-				bool ending = t.PhaseGiven && (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled);
-				if (!ending)
+				else
 				{
-					TouchPhase phase = !had ? TouchPhase.Began : (t.deltaPosition != Vector2.zero ? TouchPhase.Moved : TouchPhase.Stationary);
-					t = WithPhase(t, phase);
-					seen[t.fingerId] = t.position;
-					keep.Add(hostTouch);
+					t.phase = t.position != before ? TouchPhase.Moved : TouchPhase.Stationary;
 				}
+				seen[t.fingerId] = t.position;
 				frame.Add(t);
 			}
 			foreach (KeyValuePair<int, Vector2> last in s_lastTouchPositions)
 			{
-				bool present = false;
-				foreach (Touch t in frame)
+				if (!seen.ContainsKey(last.Key))
 				{
-					if (t.fingerId == last.Key)
-					{
-						present = true;
-						break;
-					}
-				}
-				if (!present)
-				{
-					Touch ended = new Touch(last.Key, last.Value);
-					ended.deltaTime = EngineHost.FrameTime;
-					frame.Add(WithPhase(ended, TouchPhase.Ended));
+					frame.Add(new Touch { fingerId = last.Key, position = last.Value, phase = TouchPhase.Ended });
 				}
 			}
-			s_hostTouches = keep;
 			s_lastTouchPositions = seen;
 			s_touches = frame.ToArray();
 
@@ -240,16 +163,6 @@ namespace UnityEngine
 			s_anyKeyDown = keyWentDown || touchBegan || (s_mouseDown && !s_mouseWasDown);
 		}
 
-		private static Touch WithPhase(Touch t, TouchPhase phase)
-		{
-			Touch copy = new Touch(t.fingerId, t.position);
-			copy.deltaPosition = t.deltaPosition;
-			copy.deltaTime = t.deltaTime;
-			copy.tapCount = t.tapCount == 0 ? 1 : t.tapCount;
-			copy.phase = phase;
-			return copy;
-		}
-
 		// Engine API.
 
 		public static Vector3 mousePosition
@@ -260,11 +173,6 @@ namespace UnityEngine
 		public static bool GetMouseButton(int button)
 		{
 			return button == 0 && s_mouseDown;
-		}
-
-		public static bool GetMouseButtonDown(int button)
-		{
-			return button == 0 && s_mouseDown && !s_mouseWasDown;
 		}
 
 		public static bool GetMouseButtonUp(int button)
@@ -279,7 +187,7 @@ namespace UnityEngine
 
 		public static Touch[] touches
 		{
-			get { return (Touch[])s_touches.Clone(); }
+			get { return s_touches; }
 		}
 
 		public static Touch GetTouch(int index)
@@ -287,24 +195,9 @@ namespace UnityEngine
 			return s_touches[index];
 		}
 
-		public static bool GetKey(KeyCode key)
-		{
-			return s_keys.Contains(key);
-		}
-
 		public static bool GetKeyDown(KeyCode key)
 		{
 			return s_keys.Contains(key) && !s_keysBefore.Contains(key);
-		}
-
-		public static bool GetKeyUp(KeyCode key)
-		{
-			return !s_keys.Contains(key) && s_keysBefore.Contains(key);
-		}
-
-		public static bool anyKey
-		{
-			get { return s_keys.Count > 0 || s_mouseDown || s_touches.Length > 0; }
 		}
 
 		public static bool anyKeyDown
@@ -325,7 +218,7 @@ namespace UnityEngine
 
 		public static Gyroscope gyro
 		{
-			get { return s_gyro; }
+			get { return new Gyroscope(); }
 		}
 	}
 }

@@ -1,32 +1,11 @@
 // Stand-in for the engine's KeyCode enum (UnityEngine), written for this project's callers.
 namespace UnityEngine
 {
+	// Escape (the back key) is the one the game reads; any key down counts for Input.anyKeyDown.
 	public enum KeyCode
 	{
-		None = 0,
-		Backspace = 8,
-		Tab = 9,
 		Return = 13,
-		Pause = 19,
 		Escape = 27,
-		Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		Delete = 127,
-		UpArrow = 273,
-		DownArrow = 274,
-		RightArrow = 275,
-		LeftArrow = 276,
-		Home = 278,
-		End = 279,
-		F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-		RightShift = 303,
-		LeftShift = 304,
-		RightControl = 305,
-		LeftControl = 306,
-		Menu = 319,
-		Mouse0 = 323,
-		Mouse1 = 324,
-		Mouse2 = 325
+		Space = 32
 	}
 }

@@ -35,10 +35,6 @@ namespace UnityEngine
 		// -1 for a name no layer has.
 		public static int NameToLayer(string layerName)
 		{
-			if (string.IsNullOrEmpty(layerName))
-			{
-				return -1;
-			}
 			for (int i = 0; i < s_Names.Length; i++)
 			{
 				if (s_Names[i] == layerName)
@@ -47,15 +43,6 @@ namespace UnityEngine
 				}
 			}
 			return -1;
-		}
-
-		public static string LayerToName(int layer)
-		{
-			if (layer < 0 || layer >= s_Names.Length)
-			{
-				return string.Empty;
-			}
-			return s_Names[layer];
 		}
 	}
 }

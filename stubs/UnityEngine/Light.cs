@@ -5,18 +5,11 @@ namespace UnityEngine
 	public sealed class Light : Behaviour
 	{
 		Color m_Color = Color.white;
-		float m_Intensity = 0.5f;
 
 		public Color color
 		{
 			get { return m_Color; }
 			set { m_Color = value; }
-		}
-
-		public float intensity
-		{
-			get { return m_Intensity; }
-			set { m_Intensity = value; }
 		}
 	}
 }

@@ -17,11 +17,6 @@ namespace UnityEngine
 		{
 		}
 
-		public Material(Shader shader)
-		{
-			m_Shader = shader;
-		}
-
 		public Material(Material source)
 		{
 			name = source.name;

@@ -7,42 +7,24 @@ namespace UnityEngine
 	public sealed class Mesh : Object
 	{
 		Vector3[] m_Vertices = new Vector3[0];
-		Vector3[] m_Normals = new Vector3[0];
-		Vector2[] m_Uv = new Vector2[0];
 		Color[] m_Colors = new Color[0];
 		List<int[]> m_SubMeshes = new List<int[]>() { new int[0] };
 		Bounds m_Bounds;
-
-		public Mesh()
-		{
-		}
 
 		public Vector3[] vertices
 		{
 			get { return (Vector3[])m_Vertices.Clone(); }
 			set
 			{
-				m_Vertices = value != null ? (Vector3[])value.Clone() : new Vector3[0];
+				m_Vertices = (Vector3[])value.Clone();
 				RecalculateBounds();
 			}
-		}
-
-		public Vector3[] normals
-		{
-			get { return (Vector3[])m_Normals.Clone(); }
-			set { m_Normals = value != null ? (Vector3[])value.Clone() : new Vector3[0]; }
-		}
-
-		public Vector2[] uv
-		{
-			get { return (Vector2[])m_Uv.Clone(); }
-			set { m_Uv = value != null ? (Vector2[])value.Clone() : new Vector2[0]; }
 		}
 
 		public Color[] colors
 		{
 			get { return (Color[])m_Colors.Clone(); }
-			set { m_Colors = value != null ? (Color[])value.Clone() : new Color[0]; }
+			set { m_Colors = (Color[])value.Clone(); }
 		}
 
 		// All submeshes' triangles, in submesh order.
@@ -51,7 +33,7 @@ namespace UnityEngine
 			get { return (int[])HostTriangles.Clone(); }
 			set
 			{
-				m_SubMeshes = new List<int[]>() { value != null ? (int[])value.Clone() : new int[0] };
+				m_SubMeshes = new List<int[]>() { (int[])value.Clone() };
 				RecalculateBounds();
 			}
 		}
@@ -91,17 +73,6 @@ namespace UnityEngine
 		public Bounds bounds
 		{
 			get { return m_Bounds; }
-			set { m_Bounds = value; }
-		}
-
-		public void Clear()
-		{
-			m_Vertices = new Vector3[0];
-			m_Normals = new Vector3[0];
-			m_Uv = new Vector2[0];
-			m_Colors = new Color[0];
-			m_SubMeshes = new List<int[]>() { new int[0] };
-			m_Bounds = new Bounds(Vector3.zero, Vector3.zero);
 		}
 
 		public void RecalculateBounds()
@@ -117,26 +88,6 @@ namespace UnityEngine
 				b.Encapsulate(m_Vertices[i]);
 			}
 			m_Bounds = b;
-		}
-
-		// Area-weighted face normals summed at each vertex (the engine's winding: Cross(b - a, c - a)).
-		public void RecalculateNormals()
-		{
-			Vector3[] n = new Vector3[m_Vertices.Length];
-			int[] tris = HostTriangles;
-			for (int i = 0; i + 2 < tris.Length; i += 3)
-			{
-				Vector3 a = m_Vertices[tris[i]];
-				Vector3 face = Vector3.Cross(m_Vertices[tris[i + 1]] - a, m_Vertices[tris[i + 2]] - a);
-				n[tris[i]] += face;
-				n[tris[i + 1]] += face;
-				n[tris[i + 2]] += face;
-			}
-			for (int i = 0; i < n.Length; i++)
-			{
-				n[i] = n[i].normalized;
-			}
-			m_Normals = n;
 		}
 
 		// Without copying, for the engine's own readers (raycasts).

@@ -9,9 +9,9 @@ namespace UnityEngine
 	// Reads the plain subset of a Wavefront .obj file:
 	//   v x y z [r g b]   a vertex, in the engine's space as written (metres, y up, left-handed; no axis flip),
 	//                     with an optional vertex colour (default white)
-	//   f a b c [d ...]   a face of 1-based vertex indices (negative = from the end; "a/t/n" uses a), fanned into triangles
+	//   f a b c [d ...]   a face of 1-based vertex indices, fanned into triangles
 	//   usemtl NAME       starts the next submesh (the renderer's material for it is set by the prefab)
-	// Other lines (#, o, g, s, vt, vn, mtllib) are ignored.
+	// Other lines (#) are ignored.
 	internal static class ObjMeshReader
 	{
 		internal static Mesh Read(string name, string file)
@@ -20,17 +20,14 @@ namespace UnityEngine
 			List<Color> colors = new List<Color>();
 			List<List<int>> subMeshes = new List<List<int>>();
 			subMeshes.Add(new List<int>());
-			int lineNumber = 0;
-			foreach (string raw in File.ReadAllLines(file))
+			foreach (string line in File.ReadAllLines(file))
 			{
-				lineNumber++;
-				string line = raw.Trim();
 				string[] parts = line.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
 				if (parts.Length == 0)
 				{
 					continue;
 				}
-				if (parts[0] == "v" && parts.Length >= 4)
+				if (parts[0] == "v")
 				{
 					vertices.Add(new Vector3(Number(parts[1]), Number(parts[2]), Number(parts[3])));
 					colors.Add(parts.Length >= 7 ? new Color(Number(parts[4]), Number(parts[5]), Number(parts[6]), 1f) : new Color(1f, 1f, 1f, 1f));
@@ -42,19 +39,12 @@ namespace UnityEngine
 						subMeshes.Add(new List<int>());
 					}
 				}
-				else if (parts[0] == "f" && parts.Length >= 4)
+				else if (parts[0] == "f")
 				{
 					int[] face = new int[parts.Length - 1];
 					for (int i = 1; i < parts.Length; i++)
 					{
-						string index = parts[i];
-						int slash = index.IndexOf('/');
-						int n = int.Parse(slash < 0 ? index : index.Substring(0, slash), CultureInfo.InvariantCulture);
-						face[i - 1] = n < 0 ? vertices.Count + n : n - 1;
-						if (face[i - 1] < 0 || face[i - 1] >= vertices.Count)
-						{
-							throw new FormatException(file + ":" + lineNumber + ": vertex index out of range");
-						}
+						face[i - 1] = int.Parse(parts[i], CultureInfo.InvariantCulture) - 1;
 					}
 					List<int> current = subMeshes[subMeshes.Count - 1];
 					for (int i = 1; i + 1 < face.Length; i++)
@@ -71,7 +61,6 @@ namespace UnityEngine
 			mesh.vertices = vertices.ToArray();
 			mesh.colors = colors.ToArray();
 			SetSubMeshes(mesh, subMeshes);
-			mesh.RecalculateNormals();
 			mesh.RecalculateBounds();
 			return mesh;
 		}

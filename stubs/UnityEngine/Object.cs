@@ -12,7 +12,6 @@ namespace UnityEngine
 		internal string m_name = string.Empty;
 		internal bool m_destroyed;
 		internal bool m_pendingDestroy;
-		internal bool m_dontDestroyOnLoad;
 		private HideFlags m_hideFlags;
 
 		public Object()
@@ -103,66 +102,31 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original)
 		{
-			return ObjectCloner.Instantiate(original, false, Vector3.zero, Quaternion.identity);
-		}
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			return ObjectCloner.Instantiate(original, true, position, rotation);
+			return ObjectCloner.Instantiate(original);
 		}
 
 		// Destruction.
 
 		public static void Destroy(Object obj)
 		{
-			Destroy(obj, 0.0f);
-		}
-
-		public static void Destroy(Object obj, float t)
-		{
-			if (!obj)
+			if (obj)
 			{
-				return;
+				EngineHost.QueueDestroy(obj);
 			}
-			if (t > 0.0f)
-			{
-				EngineHost.ScheduleDestroy(obj, Time.time + t);
-				return;
-			}
-			EngineHost.QueueDestroy(obj);
 		}
 
 		public static void DestroyImmediate(Object obj)
 		{
-			DestroyImmediate(obj, false);
-		}
-
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-		{
-			if (!obj)
-			{
-				return;
-			}
 			EngineHost.DestroyNow(obj);
 		}
 
 		public static void DontDestroyOnLoad(Object target)
 		{
-			if (!target)
-			{
-				return;
-			}
 			GameObject go = target as GameObject;
-			Component c = target as Component;
-			if (c != null)
-			{
-				go = c.gameObject;
-			}
 			if (go != null)
 			{
 				go.transform.root.gameObject.m_dontDestroyOnLoad = true;
 			}
-			target.m_dontDestroyOnLoad = true;
 		}
 
 		// Queries over the live scene (active objects only, as the engine).

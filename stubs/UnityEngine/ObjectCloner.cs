@@ -15,12 +15,8 @@ namespace UnityEngine
 		private const int MaxDepth = 8;
 		private static readonly object Skip = new object();
 
-		internal static Object Instantiate(Object original, bool place, Vector3 position, Quaternion rotation)
+		internal static Object Instantiate(Object original)
 		{
-			if (!original)
-			{
-				throw new ArgumentException("The Object you want to instantiate is null.");
-			}
 			GameObject sourceGo = original as GameObject;
 			Component sourceComponent = original as Component;
 			if (sourceComponent != null)
@@ -47,18 +43,10 @@ namespace UnityEngine
 				{
 					CopyFields(pair.Key, pair.Value, map);
 				}
-				root.m_activeSelf = sourceGo.m_isAsset ? sourceGo.m_templateActive : sourceGo.m_activeSelf;
+				root.m_activeSelf = sourceGo.m_isAsset || sourceGo.m_activeSelf;
 				root.m_name = sourceGo.m_name + "(Clone)";
-				if (place)
-				{
-					root.m_transform.m_localPosition = position;
-					root.m_transform.m_localRotation = rotation;
-				}
-				else
-				{
-					root.m_transform.m_localPosition = sourceGo.m_transform.position;
-					root.m_transform.m_localRotation = sourceGo.m_transform.rotation;
-				}
+				root.m_transform.m_localPosition = sourceGo.m_transform.position;
+				root.m_transform.m_localRotation = sourceGo.m_transform.rotation;
 				foreach (KeyValuePair<Component, Component> pair in pairs)
 				{
 					pair.Value.HostOnAttached();
@@ -113,10 +101,6 @@ namespace UnityEngine
 					continue;
 				}
 				Component cc = EngineHost.CreateComponent(c.GetType(), copy);
-				if (cc == null)
-				{
-					continue;
-				}
 				copy.m_components.Add(cc);
 				map[c] = cc;
 				pairs.Add(new KeyValuePair<Component, Component>(c, cc));

@@ -7,19 +7,9 @@ namespace UnityEngine
 	{
 		public struct Particle
 		{
-			Vector3 m_Position;
-			Vector3 m_Velocity;
-			float m_Lifetime;
-			float m_StartLifetime;
-			float m_Size;
-			Color32 m_Color;
-
-			public Vector3 position { get { return m_Position; } set { m_Position = value; } }
-			public Vector3 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
-			public float lifetime { get { return m_Lifetime; } set { m_Lifetime = value; } }
-			public float startLifetime { get { return m_StartLifetime; } set { m_StartLifetime = value; } }
-			public float size { get { return m_Size; } set { m_Size = value; } }
-			public Color32 color { get { return m_Color; } set { m_Color = value; } }
+			public Vector3 velocity { get; set; }
+			public float lifetime { get; set; }
+			public float startLifetime { get; set; }
 		}
 
 		bool m_Playing;
@@ -65,11 +55,6 @@ namespace UnityEngine
 			set { m_StartColor = value; }
 		}
 
-		public int particleCount
-		{
-			get { return m_Particles.Length; }
-		}
-
 		public void Play()
 		{
 			Play(true);
@@ -83,14 +68,10 @@ namespace UnityEngine
 			}
 		}
 
+		// This system and its children.
 		public void Stop()
 		{
-			Stop(true);
-		}
-
-		public void Stop(bool withChildren)
-		{
-			foreach (ParticleSystem system in Systems(withChildren))
+			foreach (ParticleSystem system in Systems(true))
 			{
 				system.m_Playing = false;
 			}
@@ -115,7 +96,6 @@ namespace UnityEngine
 
 		public void SetParticles(Particle[] particles, int size)
 		{
-			size = System.Math.Max(0, System.Math.Min(size, particles.Length));
 			m_Particles = new Particle[size];
 			System.Array.Copy(particles, m_Particles, size);
 		}

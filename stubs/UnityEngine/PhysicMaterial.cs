@@ -4,15 +4,6 @@ namespace UnityEngine
 	// Friction values are held; nothing simulates contacts.
 	public class PhysicMaterial : Object
 	{
-		public PhysicMaterial()
-		{
-		}
-
-		public PhysicMaterial(string name)
-		{
-			this.name = name;
-		}
-
 		public float dynamicFriction { get; set; }
 		public float staticFriction { get; set; }
 		public float dynamicFriction2 { get; set; }
@@ -23,7 +14,8 @@ namespace UnityEngine
 
 		internal PhysicMaterial HostCopy()
 		{
-			PhysicMaterial copy = new PhysicMaterial(name);
+			PhysicMaterial copy = new PhysicMaterial();
+			copy.name = name;
 			copy.dynamicFriction = dynamicFriction;
 			copy.staticFriction = staticFriction;
 			copy.dynamicFriction2 = dynamicFriction2;

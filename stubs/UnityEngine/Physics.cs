@@ -5,7 +5,7 @@ namespace UnityEngine
 {
 	public class Physics
 	{
-		public const int DefaultRaycastLayers = -5;
+		const int DefaultRaycastLayers = -5;
 		static readonly Vector3 s_DefaultGravity = new Vector3(0f, -9.81f, 0f);
 		static Vector3 s_Gravity = s_DefaultGravity;
 
@@ -18,26 +18,9 @@ namespace UnityEngine
 			set { s_Gravity = value; }
 		}
 
-		public static bool Raycast(Vector3 origin, Vector3 direction)
-		{
-			RaycastHit hit;
-			return Raycast(origin, direction, out hit, Mathf.Infinity, DefaultRaycastLayers);
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance)
-		{
-			RaycastHit hit;
-			return Raycast(origin, direction, out hit, distance, DefaultRaycastLayers);
-		}
-
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo)
 		{
 			return Raycast(origin, direction, out hitInfo, Mathf.Infinity, DefaultRaycastLayers);
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance)
-		{
-			return Raycast(origin, direction, out hitInfo, distance, DefaultRaycastLayers);
 		}
 
 		// Nearest collider on an active object whose layer is in the mask. Triggers are hit too, as in
@@ -46,10 +29,6 @@ namespace UnityEngine
 		{
 			hitInfo = new RaycastHit();
 			Vector3 dir = direction.normalized;
-			if (dir.sqrMagnitude < 0.5f || distance < 0f)
-			{
-				return false;
-			}
 			bool found = false;
 			float best = distance;
 			foreach (Collider c in LiveColliders())
@@ -85,7 +64,7 @@ namespace UnityEngine
 
 		// Called by the host once per fixed step, after FixedUpdate: integrates every rigidbody, then
 		// sends OnTriggerEnter / OnTriggerExit for trigger overlaps that began or ended.
-		public static void HostSimulate(float dt)
+		internal static void HostSimulate(float dt)
 		{
 			foreach (Object o in Object.FindObjectsOfType(typeof(Rigidbody)))
 			{
@@ -99,7 +78,7 @@ namespace UnityEngine
 		}
 
 		// Clears the physics settings and trigger state (the host's reset).
-		public static void HostReset()
+		internal static void HostReset()
 		{
 			s_Gravity = s_DefaultGravity;
 			s_TriggerPairs.Clear();
@@ -221,11 +200,11 @@ namespace UnityEngine
 		static void Send(Collider receiver, string message, Collider other)
 		{
 			GameObject go = receiver.gameObject;
-			go.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
+			go.HostSendMessage(message, other);
 			Rigidbody body = receiver.attachedRigidbody;
 			if (body != null && receiver && body.gameObject != go)
 			{
-				body.gameObject.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
+				body.gameObject.HostSendMessage(message, other);
 			}
 		}
 	}

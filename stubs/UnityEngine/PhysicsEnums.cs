@@ -3,23 +3,18 @@ namespace UnityEngine
 {
 	public enum ForceMode
 	{
-		Force = 0,
-		Acceleration = 5,
-		Impulse = 1,
-		VelocityChange = 2
+		Impulse = 1
 	}
 
 	public enum CollisionDetectionMode
 	{
 		Discrete = 0,
-		Continuous = 1,
 		ContinuousDynamic = 2
 	}
 
 	public enum RigidbodyInterpolation
 	{
 		None = 0,
-		Interpolate = 1,
-		Extrapolate = 2
+		Interpolate = 1
 	}
 }

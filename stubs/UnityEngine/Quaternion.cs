@@ -204,11 +204,6 @@ namespace UnityEngine
 			return (float)Math.Acos(d) * 2f * Mathf.Rad2Deg;
 		}
 
-		public static Quaternion Slerp(Quaternion from, Quaternion to, float t)
-		{
-			return SlerpUnclamped(from, to, Mathf.Clamp01(t));
-		}
-
 		static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
 		{
 			float d = Dot(a, b);

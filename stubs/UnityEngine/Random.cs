@@ -4,29 +4,16 @@ namespace UnityEngine
 	// A xorshift128 generator seeded from the host's seed setting, so runs repeat exactly.
 	public sealed class Random
 	{
-		static int s_Seed;
 		static uint s_X, s_Y, s_Z, s_W;
 
 		static Random()
 		{
-			SetState(0);
+			HostSeed(0);
 		}
 
-		// Called by the host (EngineHost) with its Seed setting.
-		public static void HostSeed(int seed)
+		// The host's seed setting.
+		internal static void HostSeed(int seed)
 		{
-			SetState(seed);
-		}
-
-		public static int seed
-		{
-			get { return s_Seed; }
-			set { SetState(value); }
-		}
-
-		static void SetState(int seed)
-		{
-			s_Seed = seed;
 			s_X = (uint)seed;
 			s_Y = s_X * 1812433253u + 1u;
 			s_Z = s_Y * 1812433253u + 1u;

@@ -9,15 +9,13 @@ namespace UnityEngine
 		int m_TriangleIndex;
 		Collider m_Collider;
 
-		public Vector3 point { get { return m_Point; } set { m_Point = value; } }
-		public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
+		public Vector3 point { get { return m_Point; } internal set { m_Point = value; } }
+		public Vector3 normal { get { return m_Normal; } internal set { m_Normal = value; } }
 		public float distance { get { return m_Distance; } set { m_Distance = value; } }
 
 		// Index of the hit triangle in a MeshCollider's mesh, -1 for other colliders.
 		public int triangleIndex { get { return m_TriangleIndex; } internal set { m_TriangleIndex = value; } }
 
 		public Collider collider { get { return m_Collider; } internal set { m_Collider = value; } }
-		public Rigidbody rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
-		public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
 	}
 }

@@ -27,12 +27,6 @@ namespace UnityEngine
 			set { m_ReceiveShadows = value; }
 		}
 
-		// Drawn by a camera: enabled on an active object (nothing culls here).
-		public bool isVisible
-		{
-			get { return m_Enabled && gameObject.activeInHierarchy; }
-		}
-
 		public Material sharedMaterial
 		{
 			get { return m_Materials.Length > 0 ? m_Materials[0] : null; }
@@ -51,7 +45,7 @@ namespace UnityEngine
 			get { return (Material[])m_Materials.Clone(); }
 			set
 			{
-				m_Materials = value != null ? (Material[])value.Clone() : new Material[0];
+				m_Materials = (Material[])value.Clone();
 			}
 		}
 
@@ -96,7 +90,7 @@ namespace UnityEngine
 			Material source = m_Materials[i];
 			if (source == null || !ReferenceEquals(source.HostOwner, this))
 			{
-				Material copy = source != null ? new Material(source) : new Material((Shader)null);
+				Material copy = source != null ? new Material(source) : new Material();
 				copy.name = (source != null ? source.name : "Default") + " (Instance)";
 				copy.HostOwner = this;
 				m_Materials[i] = copy;

@@ -32,26 +32,14 @@ namespace UnityEngine
 
 		public static Object Load(string path, Type systemTypeInstance)
 		{
-			if (path == null)
-			{
-				return null;
-			}
-			Type type = systemTypeInstance ?? typeof(Object);
+			Type type = systemTypeInstance;
 			string key = path + "|" + type.FullName;
 			Object cached;
 			if (s_cache.TryGetValue(key, out cached) && cached)
 			{
 				return cached;
 			}
-			Object result = null;
-			try
-			{
-				result = LoadUncached(path.Replace('\\', '/').Trim('/'), type);
-			}
-			catch (Exception e)
-			{
-				Debug.LogError("Resources.Load(\"" + path + "\"): " + e.Message);
-			}
+			Object result = LoadUncached(path, type);
 			if (result != null)
 			{
 				s_cache[key] = result;
@@ -158,7 +146,7 @@ namespace UnityEngine
 				}
 				Object asset = MakePlaceholder(leaf, t);
 				string json = File.ReadAllText(f).Trim();
-				if (asset != null && json.StartsWith("{"))
+				if (json.StartsWith("{"))
 				{
 					PrefabLoader.SetMembersFromJson(asset, json);
 				}
@@ -183,34 +171,8 @@ namespace UnityEngine
 					EngineHost.s_buildingAsset--;
 				}
 			}
-			Object asset = null;
-			if (type == typeof(AudioClip))
-			{
-				asset = AudioClip.Create(name, 44100, 1, 44100, false, false);
-			}
-			else if (type.GetConstructor(Type.EmptyTypes) != null)
-			{
-				asset = (Object)Activator.CreateInstance(type);
-			}
-			else if (type.GetConstructor(new Type[] { typeof(int), typeof(int) }) != null)
-			{
-				asset = (Object)Activator.CreateInstance(type, 2, 2);
-			}
-			else
-			{
-				try
-				{
-					asset = (Object)Activator.CreateInstance(type, true);
-				}
-				catch (MissingMethodException)
-				{
-					return null;
-				}
-			}
-			if (asset != null)
-			{
-				asset.name = name;
-			}
+			Object asset = (Object)Activator.CreateInstance(type);
+			asset.name = name;
 			return asset;
 		}
 
@@ -218,37 +180,28 @@ namespace UnityEngine
 		private static Object LoadWav(string name, string file)
 		{
 			byte[] data = File.ReadAllBytes(file);
-			int channels = 1;
 			int frequency = 44100;
 			int blockAlign = 2;
 			int dataBytes = 0;
-			if (data.Length >= 12 && data[0] == 'R' && data[1] == 'I' && data[2] == 'F' && data[3] == 'F')
+			int pos = 12;
+			while (pos + 8 <= data.Length)
 			{
-				int pos = 12;
-				while (pos + 8 <= data.Length)
+				string id = System.Text.Encoding.ASCII.GetString(data, pos, 4);
+				int size = BitConverter.ToInt32(data, pos + 4);
+				if (id == "fmt ")
 				{
-					string id = System.Text.Encoding.ASCII.GetString(data, pos, 4);
-					int size = BitConverter.ToInt32(data, pos + 4);
-					if (id == "fmt " && pos + 8 + 16 <= data.Length)
-					{
-						channels = Math.Max(1, (int)BitConverter.ToInt16(data, pos + 10));
-						frequency = Math.Max(1, BitConverter.ToInt32(data, pos + 12));
-						blockAlign = Math.Max(1, (int)BitConverter.ToInt16(data, pos + 20));
-					}
-					else if (id == "data")
-					{
-						dataBytes = Math.Min(Math.Max(0, size), data.Length - pos - 8);
-						break;
-					}
-					pos += 8 + Math.Max(0, size) + (size & 1);
+					frequency = BitConverter.ToInt32(data, pos + 12);
+					blockAlign = BitConverter.ToInt16(data, pos + 20);
 				}
-			}
-			else
-			{
-				Debug.LogWarning("Resources: " + file + " is not a RIFF WAVE file");
+				else if (id == "data")
+				{
+					dataBytes = size;
+					break;
+				}
+				pos += 8 + size + (size & 1);
 			}
 			int samples = dataBytes / blockAlign;
-			return AudioClip.Create(name, samples, channels, frequency, false, false);
+			return AudioClip.HostCreate(name, samples, frequency);
 		}
 
 		// File lookup under the resources folder, matching each path segment case-insensitively.
@@ -256,20 +209,12 @@ namespace UnityEngine
 		internal static string FindDirectory(string relative)
 		{
 			string dir = EngineHost.ResourcesFolder;
-			if (!Directory.Exists(dir))
-			{
-				return null;
-			}
-			if (string.IsNullOrEmpty(relative))
+			if (relative.Length == 0)
 			{
 				return dir;
 			}
 			foreach (string part in relative.Split('/'))
 			{
-				if (part.Length == 0)
-				{
-					continue;
-				}
 				string exact = Path.Combine(dir, part);
 				if (Directory.Exists(exact))
 				{
@@ -330,7 +275,7 @@ namespace UnityEngine
 			foreach (string f in SortedFiles(dir))
 			{
 				string ext = Path.GetExtension(f).ToLowerInvariant();
-				if (ext == ".prefab" || ext == ".meta" || ext == ".wav")
+				if (ext == ".prefab" || ext == ".wav")
 				{
 					continue;
 				}

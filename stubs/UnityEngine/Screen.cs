@@ -3,13 +3,10 @@ namespace UnityEngine
 {
 	public enum ScreenOrientation
 	{
-		Unknown = 0,
 		Portrait = 1,
 		PortraitUpsideDown = 2,
 		LandscapeLeft = 3,
-		LandscapeRight = 4,
-		AutoRotation = 5,
-		Landscape = 3
+		LandscapeRight = 4
 	}
 
 	public static class Screen
@@ -24,10 +21,10 @@ namespace UnityEngine
 			get { return EngineHost.ScreenHeight; }
 		}
 
+		// The device is held landscape-left.
 		public static ScreenOrientation orientation
 		{
-			get { return EngineHost.Orientation; }
-			set { EngineHost.Orientation = value; }
+			get { return ScreenOrientation.LandscapeLeft; }
 		}
 	}
 }

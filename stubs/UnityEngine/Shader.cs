@@ -19,12 +19,8 @@ namespace UnityEngine
 		// One shader per name, as the engine finds each built one once.
 		public static Shader Find(string name)
 		{
-			if (name == null)
-			{
-				return null;
-			}
 			Shader shader;
-			if (!s_Found.TryGetValue(name, out shader) || shader == null)
+			if (!s_Found.TryGetValue(name, out shader))
 			{
 				shader = new Shader();
 				shader.name = name;

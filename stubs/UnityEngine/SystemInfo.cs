@@ -20,11 +20,7 @@ namespace UnityEngine
 				string file = Path.Combine(EngineHost.DataFolder, "device_id.txt");
 				if (File.Exists(file))
 				{
-					string id = File.ReadAllText(file).Trim();
-					if (id.Length > 0)
-					{
-						return id;
-					}
+					return File.ReadAllText(file);
 				}
 				byte[] hash = System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes("device-" + EngineHost.Seed));
 				string made = Convert.ToHexString(hash).ToLowerInvariant();

@@ -5,16 +5,12 @@ namespace UnityEngine
 {
 	public class TextAsset : Object
 	{
-		private byte[] m_bytes = new byte[0];
-
-		public TextAsset()
-		{
-		}
+		private byte[] m_bytes;
 
 		internal TextAsset(string name, byte[] bytes)
 		{
 			m_name = name;
-			m_bytes = bytes ?? new byte[0];
+			m_bytes = bytes;
 		}
 
 		public string text

@@ -11,16 +11,14 @@ namespace UnityEngine
 		{
 		}
 
-		public virtual int width
+		public int width
 		{
 			get { return m_Width; }
-			set { m_Width = value; }
 		}
 
-		public virtual int height
+		public int height
 		{
 			get { return m_Height; }
-			set { m_Height = value; }
 		}
 	}
 }

@@ -9,56 +9,23 @@ namespace UnityEngine
 	{
 		static uint[] s_CrcTable;
 
-		TextureFormat m_Format = TextureFormat.ARGB32;
 		Color[] m_Pixels;
 
 		// A blank texture (the resource loader's placeholder).
-		public Texture2D() : this(0, 0)
-		{
-		}
-
-		public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, true)
+		public Texture2D() : this(0, 0, TextureFormat.ARGB32, false)
 		{
 		}
 
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
-			m_Width = Math.Max(0, width);
-			m_Height = Math.Max(0, height);
-			m_Format = format;
+			m_Width = width;
+			m_Height = height;
 			m_Pixels = new Color[m_Width * m_Height];
-		}
-
-		public TextureFormat format
-		{
-			get { return m_Format; }
-		}
-
-		public Color GetPixel(int x, int y)
-		{
-			if (m_Pixels.Length == 0)
-			{
-				return new Color(0f, 0f, 0f, 0f);
-			}
-			// Outside coordinates clamp to the edge.
-			x = Mathf.Clamp(x, 0, m_Width - 1);
-			y = Mathf.Clamp(y, 0, m_Height - 1);
-			return m_Pixels[y * m_Width + x];
 		}
 
 		public void SetPixel(int x, int y, Color color)
 		{
-			if (x < 0 || y < 0 || x >= m_Width || y >= m_Height)
-			{
-				return;
-			}
 			m_Pixels[y * m_Width + x] = color;
-		}
-
-		public void SetPixels(Color[] colors)
-		{
-			int n = Math.Min(colors.Length, m_Pixels.Length);
-			Array.Copy(colors, m_Pixels, n);
 		}
 
 		// Pixels are kept as set; there is no GPU copy to upload.
@@ -66,16 +33,7 @@ namespace UnityEngine
 		{
 		}
 
-		public void Apply(bool updateMipmaps)
-		{
-		}
-
 		// Copies from the screen, which holds the colour of the last GL.Clear (nothing is drawn).
-		public void ReadPixels(Rect source, int destX, int destY)
-		{
-			ReadPixels(source, destX, destY, true);
-		}
-
 		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
 		{
 			Color screen = GL.HostClearColor;

@@ -6,11 +6,9 @@ namespace UnityEngine
 	{
 		internal static float s_deltaTime;
 		internal static double s_time;
-		internal static double s_fixedTime;
 		internal static float s_fixedDeltaTime = 0.02f;
 		internal static float s_timeScale = 1.0f;
 		internal static double s_realtime;
-		internal static double s_levelLoadTime;
 		internal static int s_frameCount;
 		internal static bool s_inFixedStep;
 
@@ -18,26 +16,19 @@ namespace UnityEngine
 		{
 			s_deltaTime = 0.0f;
 			s_time = 0.0f;
-			s_fixedTime = 0.0f;
 			s_fixedDeltaTime = 0.02f;
 			s_timeScale = 1.0f;
 			s_realtime = 0.0f;
-			s_levelLoadTime = 0.0f;
 			s_frameCount = 0;
 			s_inFixedStep = false;
 		}
 
-		internal static void HostBeginFrame(float frameTime)
+		internal static void HostBeginFrame()
 		{
-			s_deltaTime = frameTime * s_timeScale;
+			s_deltaTime = EngineHost.FrameTime * s_timeScale;
 			s_time += EngineHost.FrameTimeExact * s_timeScale;
 			s_realtime += EngineHost.FrameTimeExact;
 			s_frameCount++;
-		}
-
-		internal static void HostLevelLoaded()
-		{
-			s_levelLoadTime = s_time;
 		}
 
 		public static float deltaTime
@@ -48,7 +39,7 @@ namespace UnityEngine
 		public static float fixedDeltaTime
 		{
 			get { return s_fixedDeltaTime; }
-			set { s_fixedDeltaTime = value > 0.0001f ? value : 0.0001f; }
+			set { s_fixedDeltaTime = value; }
 		}
 
 		public static float time
@@ -59,17 +50,12 @@ namespace UnityEngine
 		public static float timeScale
 		{
 			get { return s_timeScale; }
-			set { s_timeScale = value < 0.0f ? 0.0f : value; }
+			set { s_timeScale = value; }
 		}
 
 		public static float realtimeSinceStartup
 		{
 			get { return (float)s_realtime; }
-		}
-
-		public static float timeSinceLevelLoad
-		{
-			get { return (float)(s_time - s_levelLoadTime); }
 		}
 
 		public static int frameCount

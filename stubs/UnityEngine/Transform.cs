@@ -27,14 +27,6 @@ namespace UnityEngine
 			{
 				return;
 			}
-			for (Transform t = newParent; t != null; t = t.m_parent)
-			{
-				if (ReferenceEquals(t, this))
-				{
-					Debug.LogError("Cannot make " + name + " a child of itself or of one of its children.");
-					return;
-				}
-			}
 			Vector3 worldPos = position;
 			Quaternion worldRot = rotation;
 			Vector3 worldScale = lossyScale;
@@ -83,27 +75,15 @@ namespace UnityEngine
 
 		public Transform GetChild(int index)
 		{
-			if (index < 0 || index >= m_children.Count)
-			{
-				throw new ArgumentOutOfRangeException("index", "Transform child out of bounds");
-			}
 			return m_children[index];
 		}
 
 		// Finds a child by name, or a descendant by a path such as "Child/Grandchild".
 		public Transform Find(string name)
 		{
-			if (name == null)
-			{
-				return null;
-			}
 			Transform current = this;
 			foreach (string part in name.Split('/'))
 			{
-				if (part.Length == 0)
-				{
-					continue;
-				}
 				Transform next = null;
 				foreach (Transform child in current.m_children)
 				{
@@ -194,19 +174,16 @@ namespace UnityEngine
 		public Vector3 forward
 		{
 			get { return rotation * Vector3.forward; }
-			set { rotation = Quaternion.LookRotation(value); }
 		}
 
 		public Vector3 up
 		{
 			get { return rotation * Vector3.up; }
-			set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
 		}
 
 		public Vector3 right
 		{
 			get { return rotation * Vector3.right; }
-			set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
 		}
 
 		public Matrix4x4 localToWorldMatrix
@@ -261,24 +238,14 @@ namespace UnityEngine
 
 		// Orientation.
 
-		public void LookAt(Transform target)
-		{
-			LookAt(target.position, Vector3.up);
-		}
-
 		public void LookAt(Vector3 worldPosition)
-		{
-			LookAt(worldPosition, Vector3.up);
-		}
-
-		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
 		{
 			Vector3 dir = worldPosition - position;
 			if (dir.sqrMagnitude < 1e-12f)
 			{
 				return;
 			}
-			rotation = Quaternion.LookRotation(dir, worldUp);
+			rotation = Quaternion.LookRotation(dir, Vector3.up);
 		}
 
 		// Component searches over the hierarchy.

@@ -20,29 +20,9 @@ namespace UnityEngine
 		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
 		public float sqrMagnitude { get { return x * x + y * y; } }
 
-		public Vector2 normalized
-		{
-			get
-			{
-				float mag = magnitude;
-				return mag > 1E-05f ? this / mag : zero;
-			}
-		}
-
-		public void Set(float new_x, float new_y)
-		{
-			x = new_x;
-			y = new_y;
-		}
-
 		public static float Distance(Vector2 a, Vector2 b)
 		{
 			return (a - b).magnitude;
-		}
-
-		public static float Dot(Vector2 lhs, Vector2 rhs)
-		{
-			return lhs.x * rhs.x + lhs.y * rhs.y;
 		}
 
 		public static Vector2 operator +(Vector2 a, Vector2 b)

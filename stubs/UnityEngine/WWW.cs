@@ -1,7 +1,6 @@
 // Stand-in for the engine's WWW (UnityEngine), written for this project's callers.
 using System;
 using System.IO;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -28,7 +27,7 @@ namespace UnityEngine
 		private void Fetch()
 		{
 			m_done = true;
-			if (m_url != null && m_url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+			if (m_url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
 			{
 				string path = m_url.Substring("file://".Length);
 				try
@@ -67,11 +66,6 @@ namespace UnityEngine
 		public byte[] bytes
 		{
 			get { return m_bytes; }
-		}
-
-		public string text
-		{
-			get { return Encoding.UTF8.GetString(m_bytes); }
 		}
 
 		public int bytesDownloaded

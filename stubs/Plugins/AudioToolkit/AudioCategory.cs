@@ -6,13 +6,8 @@ public class AudioCategory
 {
 	public string Name;
 
-	/// <summary>
-	/// Scales the volume of every item in the category.
-	/// </summary>
+	// Scales the volume of every item in the category.
 	public float Volume = 1.0f;
 
 	public AudioItem[] AudioItems;
-
-	[NonSerialized]
-	internal AudioController m_controller;
 }

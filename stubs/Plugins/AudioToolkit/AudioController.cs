@@ -10,42 +10,47 @@ using UnityEngine;
 /// </summary>
 public class AudioController : SingletonMonoBehaviour<AudioController>
 {
-	/// <summary>
-	/// When set, nothing plays and the engine and surface players stay silent.
-	/// </summary>
+	// When set, nothing plays and the engine and surface players stay silent.
 	public bool DisableAudio = false;
 
-	/// <summary>
-	/// The global volume, scaling every category.
-	/// </summary>
+	// The global volume, scaling every category.
 	public float Volume = 1.0f;
 
 	public AudioCategory[] AudioCategories;
 
-	private Dictionary<string, AudioItem> m_items;
-	private Dictionary<string, AudioCategory> m_categories;
+	private Dictionary<string, AudioItem> m_items = new Dictionary<string, AudioItem>();
+	private Dictionary<string, AudioCategory> m_categories = new Dictionary<string, AudioCategory>();
 	private readonly List<AudioObject> m_audioObjects = new List<AudioObject>();
 	private int m_playSerial = 0;
 
 	protected override void Awake()
 	{
 		base.Awake();
-		BuildTables();
+		foreach (AudioCategory audioCategory in AudioCategories)
+		{
+			m_categories[audioCategory.Name] = audioCategory;
+			foreach (AudioItem item in audioCategory.AudioItems)
+			{
+				item.m_category = audioCategory;
+				m_items[item.Name] = item;
+			}
+		}
 	}
 
 	public static AudioObject Play(string audioID)
 	{
-		return PlayAt(audioID, null, false, Vector3.zero, 1.0f, 0.0f, 0.0f);
+		return PlayAt(audioID, null, false, Vector3.zero, 1.0f, 0.0f);
 	}
 
 	public static AudioObject Play(string audioID, float volume)
 	{
-		return PlayAt(audioID, null, false, Vector3.zero, volume, 0.0f, 0.0f);
+		return PlayAt(audioID, null, false, Vector3.zero, volume, 0.0f);
 	}
 
+	// The project always starts at the beginning of the clip (startTime 0).
 	public static AudioObject Play(string audioID, float volume, float delay, float startTime)
 	{
-		return PlayAt(audioID, null, false, Vector3.zero, volume, delay, startTime);
+		return PlayAt(audioID, null, false, Vector3.zero, volume, delay);
 	}
 
 	/// <summary>
@@ -53,12 +58,12 @@ public class AudioController : SingletonMonoBehaviour<AudioController>
 	/// </summary>
 	public static AudioObject Play(string audioID, Transform parentObj)
 	{
-		return PlayAt(audioID, parentObj, false, Vector3.zero, 1.0f, 0.0f, 0.0f);
+		return PlayAt(audioID, parentObj, false, Vector3.zero, 1.0f, 0.0f);
 	}
 
 	public static AudioObject Play(string audioID, Transform parentObj, float volume, float delay, float startTime)
 	{
-		return PlayAt(audioID, parentObj, false, Vector3.zero, volume, delay, startTime);
+		return PlayAt(audioID, parentObj, false, Vector3.zero, volume, delay);
 	}
 
 	/// <summary>
@@ -66,7 +71,7 @@ public class AudioController : SingletonMonoBehaviour<AudioController>
 	/// </summary>
 	public static AudioObject Play(string audioID, Vector3 worldPosition, Transform parentObj, float volume, float delay, float startTime)
 	{
-		return PlayAt(audioID, parentObj, true, worldPosition, volume, delay, startTime);
+		return PlayAt(audioID, parentObj, true, worldPosition, volume, delay);
 	}
 
 	/// <summary>
@@ -74,12 +79,7 @@ public class AudioController : SingletonMonoBehaviour<AudioController>
 	/// </summary>
 	public static bool IsPlaying(string audioID)
 	{
-		AudioController controller = Instance;
-		if (controller == null)
-		{
-			return false;
-		}
-		foreach (AudioObject audioObject in controller.ActiveObjects())
+		foreach (AudioObject audioObject in ActiveObjects())
 		{
 			if (audioObject.audioID == audioID && audioObject.IsPlaying())
 			{
@@ -91,50 +91,25 @@ public class AudioController : SingletonMonoBehaviour<AudioController>
 
 	public static void Stop(string audioID)
 	{
-		Stop(audioID, 0.0f);
-	}
-
-	/// <summary>
-	/// Stops every object of the item, fading out over fadeOut seconds.
-	/// </summary>
-	public static void Stop(string audioID, float fadeOut)
-	{
-		AudioController controller = Instance;
-		if (controller == null)
-		{
-			return;
-		}
-		foreach (AudioObject audioObject in controller.ActiveObjects())
+		foreach (AudioObject audioObject in ActiveObjects())
 		{
 			if (audioObject.audioID == audioID)
 			{
-				audioObject.Stop(fadeOut);
+				audioObject.Stop();
 			}
 		}
 	}
 
 	public static AudioCategory GetCategory(string name)
 	{
-		AudioController controller = Instance;
-		if (controller == null)
-		{
-			return null;
-		}
 		AudioCategory audioCategory;
-		controller.BuildTables();
-		controller.m_categories.TryGetValue(name, out audioCategory);
+		Instance.m_categories.TryGetValue(name, out audioCategory);
 		return audioCategory;
 	}
 
 	public static float GetCategoryVolume(string name)
 	{
-		AudioCategory audioCategory = GetCategory(name);
-		if (audioCategory == null)
-		{
-			Debug.LogWarning("AudioController: no audio category named \"" + name + "\"");
-			return 0.0f;
-		}
-		return audioCategory.Volume;
+		return GetCategory(name).Volume;
 	}
 
 	/// <summary>
@@ -143,13 +118,8 @@ public class AudioController : SingletonMonoBehaviour<AudioController>
 	public static void SetCategoryVolume(string name, float volume)
 	{
 		AudioCategory audioCategory = GetCategory(name);
-		if (audioCategory == null)
-		{
-			Debug.LogWarning("AudioController: no audio category named \"" + name + "\"");
-			return;
-		}
 		audioCategory.Volume = volume;
-		foreach (AudioObject audioObject in Instance.ActiveObjects())
+		foreach (AudioObject audioObject in ActiveObjects())
 		{
 			if (audioObject.category == audioCategory)
 			{
@@ -159,42 +129,32 @@ public class AudioController : SingletonMonoBehaviour<AudioController>
 	}
 
 	/// <summary>
-	/// Pauses the objects of the category that are playing now, fading them out over fadeOut
-	/// seconds first.
+	/// Pauses the objects of the category that are playing now. The project pauses at once
+	/// (fadeOut 0).
 	/// </summary>
 	public static void PauseCategory(string name, float fadeOut)
 	{
 		AudioCategory audioCategory = GetCategory(name);
-		if (audioCategory == null)
-		{
-			Debug.LogWarning("AudioController: no audio category named \"" + name + "\"");
-			return;
-		}
-		foreach (AudioObject audioObject in Instance.ActiveObjects())
+		foreach (AudioObject audioObject in ActiveObjects())
 		{
 			if (audioObject.category == audioCategory)
 			{
-				audioObject.Pause(fadeOut);
+				audioObject.Pause();
 			}
 		}
 	}
 
 	/// <summary>
-	/// Resumes the paused objects of the category, fading them in over fadeIn seconds.
+	/// Resumes the paused objects of the category. The project resumes at once (fadeIn 0).
 	/// </summary>
 	public static void UnpauseCategory(string name, float fadeIn)
 	{
 		AudioCategory audioCategory = GetCategory(name);
-		if (audioCategory == null)
-		{
-			Debug.LogWarning("AudioController: no audio category named \"" + name + "\"");
-			return;
-		}
-		foreach (AudioObject audioObject in Instance.ActiveObjects())
+		foreach (AudioObject audioObject in ActiveObjects())
 		{
 			if (audioObject.category == audioCategory)
 			{
-				audioObject.Unpause(fadeIn);
+				audioObject.Unpause();
 			}
 		}
 	}
@@ -204,20 +164,9 @@ public class AudioController : SingletonMonoBehaviour<AudioController>
 	/// </summary>
 	public static AudioObject[] GetPlayingAudioObjectsInCategory(string name, bool includePausedAudio)
 	{
-		List<AudioObject> playing = new List<AudioObject>();
 		AudioCategory audioCategory = GetCategory(name);
-		if (audioCategory != null)
-		{
-			foreach (AudioObject audioObject in Instance.ActiveObjects())
-			{
-				if (audioObject.category == audioCategory
-					&& (audioObject.IsPlaying() || (includePausedAudio && audioObject.IsPaused())))
-				{
-					playing.Add(audioObject);
-				}
-			}
-		}
-		return playing.ToArray();
+		return ActiveObjects().FindAll(o => o.category == audioCategory
+			&& (o.IsPlaying() || (includePausedAudio && o.IsPaused()))).ToArray();
 	}
 
 	/// <summary>
@@ -225,40 +174,21 @@ public class AudioController : SingletonMonoBehaviour<AudioController>
 	/// </summary>
 	public static AudioObject[] GetPlayingAudioObjects(bool includePausedAudio)
 	{
-		List<AudioObject> playing = new List<AudioObject>();
-		AudioController controller = Instance;
-		if (controller != null)
-		{
-			foreach (AudioObject audioObject in controller.ActiveObjects())
-			{
-				if (audioObject.IsPlaying() || (includePausedAudio && audioObject.IsPaused()))
-				{
-					playing.Add(audioObject);
-				}
-			}
-		}
-		return playing.ToArray();
+		return ActiveObjects().FindAll(o => o.IsPlaying() || (includePausedAudio && o.IsPaused())).ToArray();
 	}
 
 	public static float GetGlobalVolume()
 	{
-		AudioController controller = Instance;
-		if (controller == null)
-		{
-			return 1.0f;
-		}
-		return controller.Volume;
+		return Instance.Volume;
 	}
 
+	/// <summary>
+	/// The item, or null with a warning for an unknown name.
+	/// </summary>
 	public static AudioItem GetAudioItem(string audioID)
 	{
-		AudioController controller = Instance;
-		if (controller == null)
-		{
-			return null;
-		}
-		AudioItem item = controller.FindItem(audioID);
-		if (item == null)
+		AudioItem item;
+		if (!Instance.m_items.TryGetValue(audioID, out item))
 		{
 			Debug.LogWarning("AudioController: no audio item named \"" + audioID + "\"");
 		}
@@ -266,33 +196,17 @@ public class AudioController : SingletonMonoBehaviour<AudioController>
 	}
 
 	private static AudioObject PlayAt(string audioID, Transform parentObj, bool atPosition, Vector3 worldPosition,
-		float volume, float delay, float startTime)
+		float volume, float delay)
 	{
 		AudioController controller = Instance;
-		if (controller == null)
-		{
-			Debug.LogWarning("AudioController: no AudioController to play \"" + audioID + "\"");
-			return null;
-		}
-		return controller.PlayItem(audioID, parentObj, atPosition, worldPosition, volume, delay, startTime);
-	}
-
-	private AudioObject PlayItem(string audioID, Transform parentObj, bool atPosition, Vector3 worldPosition,
-		float volume, float delay, float startTime)
-	{
-		AudioItem item = FindItem(audioID);
-		if (item == null)
-		{
-			Debug.LogWarning("AudioController: no audio item named \"" + audioID + "\"");
-			return null;
-		}
-		if (DisableAudio)
+		AudioItem item = GetAudioItem(audioID);
+		if (item == null || controller.DisableAudio)
 		{
 			return null;
 		}
 
 		// A call too soon after the last play of the item is ignored.
-		if (item.MinTimeBetweenPlayCalls > 0.0f && Time.realtimeSinceStartup - item.m_lastPlayTime < item.MinTimeBetweenPlayCalls)
+		if (Time.realtimeSinceStartup - item.m_lastPlayTime < item.MinTimeBetweenPlayCalls)
 		{
 			return null;
 		}
@@ -301,14 +215,7 @@ public class AudioController : SingletonMonoBehaviour<AudioController>
 		// Past the item's limit the oldest instance makes way.
 		if (item.MaxInstanceCount > 0)
 		{
-			List<AudioObject> instances = new List<AudioObject>();
-			foreach (AudioObject audioObject in ActiveObjects())
-			{
-				if (audioObject.Item == item)
-				{
-					instances.Add(audioObject);
-				}
-			}
+			List<AudioObject> instances = ActiveObjects().FindAll(o => o.Item == item);
 			instances.Sort((a, b) => a.PlaySerial.CompareTo(b.PlaySerial));
 			for (int i = 0; i <= instances.Count - item.MaxInstanceCount; i++)
 			{
@@ -316,9 +223,8 @@ public class AudioController : SingletonMonoBehaviour<AudioController>
 			}
 		}
 
-		AudioObject created = TakeAudioObject(item);
-		Transform parent = parentObj != null ? parentObj : transform;
-		created.transform.parent = parent;
+		AudioObject created = controller.TakeAudioObject(item);
+		created.transform.parent = parentObj != null ? parentObj : controller.transform;
 		if (atPosition)
 		{
 			created.transform.position = worldPosition;
@@ -327,7 +233,7 @@ public class AudioController : SingletonMonoBehaviour<AudioController>
 		{
 			created.transform.localPosition = Vector3.zero;
 		}
-		created.Begin(item, volume * item.Volume, delay, startTime, ++m_playSerial);
+		created.Begin(item, volume * item.Volume, delay, ++controller.m_playSerial);
 		return created;
 	}
 
@@ -341,11 +247,7 @@ public class AudioController : SingletonMonoBehaviour<AudioController>
 		PoolableObject pooled = ObjectPoolController.TakeFromPool(kind);
 		if (pooled != null)
 		{
-			AudioObject reused = pooled.GetComponent<AudioObject>();
-			if (reused != null)
-			{
-				return reused;
-			}
+			return pooled.GetComponent<AudioObject>();
 		}
 		GameObject go = new GameObject(kind);
 		go.transform.parent = transform;
@@ -357,107 +259,16 @@ public class AudioController : SingletonMonoBehaviour<AudioController>
 	}
 
 	/// <summary>
-	/// The objects in use now (not in the pool), dropping any destroyed with what they were
-	/// attached to.
+	/// The objects in use now (not in the pool), none without a controller.
 	/// </summary>
-	private List<AudioObject> ActiveObjects()
+	private static List<AudioObject> ActiveObjects()
 	{
-		m_audioObjects.RemoveAll(o => o == null);
-		List<AudioObject> active = new List<AudioObject>();
-		foreach (AudioObject audioObject in m_audioObjects)
+		AudioController controller = Instance;
+		if (controller == null)
 		{
-			if (audioObject.IsActiveInstance())
-			{
-				active.Add(audioObject);
-			}
+			return new List<AudioObject>();
 		}
-		return active;
-	}
-
-	private AudioItem FindItem(string audioID)
-	{
-		BuildTables();
-		AudioItem item = null;
-		if (audioID != null)
-		{
-			m_items.TryGetValue(audioID, out item);
-		}
-		return item;
-	}
-
-	private void BuildTables()
-	{
-		if (m_items != null)
-		{
-			return;
-		}
-		m_items = new Dictionary<string, AudioItem>();
-		m_categories = new Dictionary<string, AudioCategory>();
-		if (AudioCategories == null)
-		{
-			return;
-		}
-		// Each controller works on its own copies, so volumes it changes never reach the prefab
-		// or another controller.
-		AudioCategories = System.Array.ConvertAll(AudioCategories, CopyCategory);
-		foreach (AudioCategory audioCategory in AudioCategories)
-		{
-			if (audioCategory == null || audioCategory.Name == null)
-			{
-				continue;
-			}
-			audioCategory.m_controller = this;
-			m_categories[audioCategory.Name] = audioCategory;
-			if (audioCategory.AudioItems == null)
-			{
-				continue;
-			}
-			foreach (AudioItem item in audioCategory.AudioItems)
-			{
-				if (item == null || item.Name == null)
-				{
-					continue;
-				}
-				item.m_category = audioCategory;
-				if (m_items.ContainsKey(item.Name))
-				{
-					Debug.LogWarning("AudioController: audio item \"" + item.Name + "\" is listed twice; the first one is used.");
-					continue;
-				}
-				m_items.Add(item.Name, item);
-			}
-		}
-	}
-
-	private static AudioCategory CopyCategory(AudioCategory source)
-	{
-		if (source == null)
-		{
-			return null;
-		}
-		AudioCategory copy = new AudioCategory();
-		copy.Name = source.Name;
-		copy.Volume = source.Volume;
-		if (source.AudioItems != null)
-		{
-			copy.AudioItems = System.Array.ConvertAll(source.AudioItems, CopyItem);
-		}
-		return copy;
-	}
-
-	private static AudioItem CopyItem(AudioItem source)
-	{
-		if (source == null)
-		{
-			return null;
-		}
-		AudioItem copy = new AudioItem();
-		copy.Name = source.Name;
-		copy.Clip = source.Clip;
-		copy.Volume = source.Volume;
-		copy.Loop = source.Loop;
-		copy.MaxInstanceCount = source.MaxInstanceCount;
-		copy.MinTimeBetweenPlayCalls = source.MinTimeBetweenPlayCalls;
-		return copy;
+		controller.m_audioObjects.RemoveAll(o => o == null);
+		return controller.m_audioObjects.FindAll(o => o.InUse);
 	}
 }

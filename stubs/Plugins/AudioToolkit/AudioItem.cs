@@ -13,16 +13,11 @@ public class AudioItem
 
 	public bool Loop = false;
 
-	/// <summary>
-	/// How many objects of this item may play at once; 0 means no limit. Playing one more stops
-	/// the oldest.
-	/// </summary>
+	// How many objects of this item may play at once; 0 means no limit. Playing one more stops
+	// the oldest.
 	public int MaxInstanceCount = 0;
 
-	/// <summary>
-	/// Seconds after a play of this item during which further play calls are ignored; 0 means
-	/// none.
-	/// </summary>
+	// Seconds after a play of this item during which further play calls are ignored.
 	public float MinTimeBetweenPlayCalls = 0.0f;
 
 	[NonSerialized]

@@ -3,34 +3,23 @@ using UnityEngine;
 
 public class AudioObject : MonoBehaviour
 {
-	private enum FadeEnd
-	{
-		None,
-		Stop,
-		Pause
-	}
-
 	private AudioItem m_item;
 	private AudioSource m_source;
 	private PoolableObject m_poolable;
 
 	// The object's own volume: the volume it was played with times the item's volume.
 	private float m_volume = 1.0f;
-	private float m_startOffset = 0.0f;
 
 	// Waiting for a delayed start, until the audio clock reaches m_startAt.
 	private bool m_waiting = false;
 	private double m_startAt = 0.0;
 	private double m_startedPlayingAt = 0.0;
 	private int m_playSerial = 0;
-
 	private bool m_paused = false;
 
-	// Fades run on the audio clock: m_fade goes from 1 to 0 over a fade-out (then stops or
-	// pauses) and from 0 to 1 over a fade-in.
+	// A fade-out before stopping: m_fade goes from 1 to 0 at m_fadeSpeed a second of the audio clock.
 	private float m_fade = 1.0f;
 	private float m_fadeSpeed = 0.0f;
-	private FadeEnd m_fadeEnd = FadeEnd.None;
 	private double m_lastClock = 0.0;
 
 	/// <summary>
@@ -38,12 +27,12 @@ public class AudioObject : MonoBehaviour
 	/// </summary>
 	public string audioID
 	{
-		get { return m_item != null ? m_item.Name : null; }
+		get { return m_item.Name; }
 	}
 
 	public AudioCategory category
 	{
-		get { return m_item != null ? m_item.m_category : null; }
+		get { return m_item.m_category; }
 	}
 
 	/// <summary>
@@ -68,8 +57,7 @@ public class AudioObject : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Volumes in this toolkit are linear amplitudes, so a volume is used as it is; callers that
-	/// mix their own sources with the toolkit's volumes pass them through here.
+	/// Volumes in this toolkit are linear amplitudes, so a volume is used as it is.
 	/// </summary>
 	public static float TransformVolume(float volume)
 	{
@@ -77,49 +65,40 @@ public class AudioObject : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Plays the item again from the start; an object that had gone back to its pool is taken
-	/// out of it again.
+	/// Plays the item again from the start; an object that had gone back to its pool (FeSystem
+	/// keeps its music object) is taken out of it again.
 	/// </summary>
 	public void Play()
 	{
-		if (m_item == null)
-		{
-			return;
-		}
-		if (m_poolable != null && !m_poolable.InUse)
+		if (!m_poolable.InUse)
 		{
 			m_poolable.TakeFromPool();
-			if (m_item.m_category != null && m_item.m_category.m_controller != null)
-			{
-				transform.parent = m_item.m_category.m_controller.transform;
-				transform.localPosition = Vector3.zero;
-			}
 		}
 		m_paused = false;
 		m_waiting = false;
 		m_fade = 1.0f;
 		m_fadeSpeed = 0.0f;
-		m_fadeEnd = FadeEnd.None;
-		StartSource(0.0f);
+		ApplyVolume();
+		StartSource();
 	}
 
 	public void Stop()
 	{
-		Stop(0.0f);
+		m_poolable.ReturnToPool();
 	}
 
 	/// <summary>
-	/// Stops at once, or fades out over fadeOut seconds and then stops. A stopped object goes
-	/// back to its pool.
+	/// Fades out over fadeOut seconds, then stops; the object goes back to its pool.
 	/// </summary>
 	public void Stop(float fadeOut)
 	{
-		if (fadeOut > 0.0f && IsPlaying())
+		if (!IsPlaying())
 		{
-			StartFade(fadeOut, FadeEnd.Stop);
+			Stop();
 			return;
 		}
-		Finish();
+		m_fadeSpeed = 1.0f / fadeOut;
+		m_lastClock = AudioSettings.dspTime;
 	}
 
 	/// <summary>
@@ -127,25 +106,17 @@ public class AudioObject : MonoBehaviour
 	/// </summary>
 	public bool IsPlaying()
 	{
-		if (m_poolable != null && !m_poolable.InUse)
-		{
-			return false;
-		}
-		if (m_waiting)
-		{
-			return true;
-		}
-		return !m_paused && m_source != null && m_source.isPlaying;
+		return m_poolable.InUse && !m_paused && (m_waiting || m_source.isPlaying);
 	}
 
 	internal bool IsPaused()
 	{
-		return m_paused && m_poolable != null && m_poolable.InUse;
+		return m_poolable.InUse && m_paused;
 	}
 
-	internal bool IsActiveInstance()
+	internal bool InUse
 	{
-		return m_poolable != null && m_poolable.InUse;
+		get { return m_poolable.InUse; }
 	}
 
 	internal AudioItem Item
@@ -159,10 +130,9 @@ public class AudioObject : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Sets the object up for an item and starts it (after delay seconds, from startTime into
-	/// the clip).
+	/// Sets the object up for an item and starts it, after delay seconds.
 	/// </summary>
-	internal void Begin(AudioItem item, float volume, float delay, float startTime, int serial)
+	internal void Begin(AudioItem item, float volume, float delay, int serial)
 	{
 		m_source = GetComponent<AudioSource>();
 		m_poolable = GetComponent<PoolableObject>();
@@ -172,69 +142,41 @@ public class AudioObject : MonoBehaviour
 		m_paused = false;
 		m_fade = 1.0f;
 		m_fadeSpeed = 0.0f;
-		m_fadeEnd = FadeEnd.None;
-		m_lastClock = Clock();
-
-		if (item.Clip == null)
-		{
-			Debug.LogWarning("AudioController: audio item \"" + item.Name + "\" has no clip.");
-		}
 		m_source.clip = item.Clip;
 		m_source.loop = item.Loop;
 		m_source.pitch = 1.0f;
 		ApplyVolume();
 
-		if (delay > 0.0f)
-		{
-			m_waiting = true;
-			m_startAt = Clock() + delay;
-			m_startOffset = startTime;
-		}
-		else
-		{
-			m_waiting = false;
-			StartSource(startTime);
-		}
-	}
-
-	internal void Pause(float fadeOut)
-	{
-		if (!IsPlaying())
-		{
-			return;
-		}
-		if (fadeOut > 0.0f)
-		{
-			StartFade(fadeOut, FadeEnd.Pause);
-			return;
-		}
-		PauseNow();
-	}
-
-	internal void Unpause(float fadeIn)
-	{
-		if (!IsPaused())
-		{
-			return;
-		}
-		m_paused = false;
+		m_waiting = delay > 0.0f;
 		if (m_waiting)
 		{
-			return;
-		}
-		m_source.Play();
-		if (fadeIn > 0.0f)
-		{
-			m_fade = 0.0f;
-			m_fadeSpeed = 1.0f / fadeIn;
-			m_fadeEnd = FadeEnd.None;
+			m_startAt = AudioSettings.dspTime + delay;
 		}
 		else
 		{
-			m_fade = 1.0f;
-			m_fadeSpeed = 0.0f;
+			StartSource();
 		}
-		ApplyVolume();
+	}
+
+	internal void Pause()
+	{
+		if (IsPlaying())
+		{
+			m_paused = true;
+			m_source.Pause();
+		}
+	}
+
+	internal void Unpause()
+	{
+		if (IsPaused())
+		{
+			m_paused = false;
+			if (!m_waiting)
+			{
+				m_source.Play();
+			}
+		}
 	}
 
 	/// <summary>
@@ -242,23 +184,7 @@ public class AudioObject : MonoBehaviour
 	/// </summary>
 	internal void ApplyVolume()
 	{
-		if (m_source == null || m_item == null)
-		{
-			return;
-		}
-		float categoryVolume = 1.0f;
-		float globalVolume = 1.0f;
-		AudioCategory audioCategory = m_item.m_category;
-		if (audioCategory != null)
-		{
-			categoryVolume = audioCategory.Volume;
-			if (audioCategory.m_controller != null)
-			{
-				globalVolume = audioCategory.m_controller.Volume;
-			}
-		}
-		m_source.volume = Mathf.Clamp01(TransformVolume(m_volume) * TransformVolume(categoryVolume)
-			* TransformVolume(globalVolume) * m_fade);
+		m_source.volume = Mathf.Clamp01(m_volume * m_item.m_category.Volume * AudioController.GetGlobalVolume() * m_fade);
 	}
 
 	/// <summary>
@@ -269,134 +195,48 @@ public class AudioObject : MonoBehaviour
 	{
 		m_waiting = false;
 		m_paused = false;
-		if (m_source != null)
-		{
-			m_source.Stop();
-		}
-		AudioController controller = null;
-		if (m_item != null && m_item.m_category != null)
-		{
-			controller = m_item.m_category.m_controller;
-		}
-		if (controller != null)
-		{
-			transform.parent = controller.transform;
-			transform.localPosition = Vector3.zero;
-		}
-		else
-		{
-			Object.Destroy(gameObject);
-		}
+		m_source.Stop();
+		transform.parent = AudioController.Instance.transform;
+		transform.localPosition = Vector3.zero;
 	}
 
 	private void Update()
 	{
-		if (m_item == null || m_source == null || !IsActiveInstance())
-		{
-			return;
-		}
-
-		double clock = Clock();
-		float elapsed = (float)(clock - m_lastClock);
-		m_lastClock = clock;
-
-		if (m_waiting && !m_paused && clock >= m_startAt)
+		if (m_waiting && !m_paused && AudioSettings.dspTime >= m_startAt)
 		{
 			m_waiting = false;
-			StartSource(m_startOffset);
+			StartSource();
 		}
-
-		if (m_fadeSpeed > 0.0f && !m_paused)
+		if (m_fadeSpeed > 0.0f)
 		{
-			if (m_fadeEnd == FadeEnd.None)
+			double clock = AudioSettings.dspTime;
+			m_fade -= (float)(clock - m_lastClock) * m_fadeSpeed;
+			m_lastClock = clock;
+			if (m_fade <= 0.0f)
 			{
-				m_fade = Mathf.Min(1.0f, m_fade + elapsed * m_fadeSpeed);
-				if (m_fade >= 1.0f)
-				{
-					m_fadeSpeed = 0.0f;
-				}
+				Stop();
+				return;
 			}
-			else
-			{
-				m_fade = Mathf.Max(0.0f, m_fade - elapsed * m_fadeSpeed);
-				if (m_fade <= 0.0f)
-				{
-					FadeEnd end = m_fadeEnd;
-					m_fadeSpeed = 0.0f;
-					m_fadeEnd = FadeEnd.None;
-					if (end == FadeEnd.Stop)
-					{
-						Finish();
-						return;
-					}
-					PauseNow();
-				}
-			}
+			ApplyVolume();
 		}
-
-		ApplyVolume();
 	}
 
 	/// <summary>
-	/// A clip that came to its end (or a source someone stopped) frees the object. This waits for
-	/// LateUpdate, so every Update of the frame sees the same ended object, whatever their order.
+	/// A clip that came to its end frees the object. This waits for LateUpdate, so every Update
+	/// of the frame sees the same ended object, whatever their order.
 	/// </summary>
 	private void LateUpdate()
 	{
-		if (m_item == null || m_source == null || !IsActiveInstance())
+		if (m_poolable.InUse && !m_waiting && !m_paused && !m_source.isPlaying)
 		{
-			return;
-		}
-		if (!m_waiting && !m_paused && !m_source.isPlaying)
-		{
-			Finish();
+			Stop();
 		}
 	}
 
-	private void StartSource(float startTime)
+	private void StartSource()
 	{
-		m_startedPlayingAt = Clock();
-		m_lastClock = m_startedPlayingAt;
-		ApplyVolume();
+		m_startedPlayingAt = AudioSettings.dspTime;
 		m_source.Stop();
 		m_source.Play();
-		if (startTime > 0.0f && m_source.clip != null)
-		{
-			m_source.time = Mathf.Min(startTime, m_source.clip.length);
-		}
-	}
-
-	private void StartFade(float seconds, FadeEnd end)
-	{
-		m_fadeSpeed = 1.0f / seconds;
-		m_fadeEnd = end;
-	}
-
-	private void PauseNow()
-	{
-		m_paused = true;
-		if (!m_waiting)
-		{
-			m_source.Pause();
-		}
-		m_fade = 1.0f;
-		ApplyVolume();
-	}
-
-	private void Finish()
-	{
-		if (m_poolable != null)
-		{
-			m_poolable.ReturnToPool();
-		}
-		else if (m_source != null)
-		{
-			m_source.Stop();
-		}
-	}
-
-	private static double Clock()
-	{
-		return AudioSettings.dspTime;
 	}
 }

@@ -7,15 +7,10 @@ public static class ObjectPoolController
 	private static readonly List<PoolableObject> s_objects = new List<PoolableObject>();
 
 	/// <summary>
-	/// A poolable object goes back to its pool (deactivated, kept for reuse); anything else is
-	/// destroyed as usual.
+	/// A poolable object goes back to its pool; anything else is destroyed as usual.
 	/// </summary>
 	public static void Destroy(GameObject obj)
 	{
-		if (obj == null)
-		{
-			return;
-		}
 		PoolableObject poolable = obj.GetComponent<PoolableObject>();
 		if (poolable != null)
 		{
@@ -29,20 +24,11 @@ public static class ObjectPoolController
 
 	internal static void Register(PoolableObject obj)
 	{
-		if (!s_objects.Contains(obj))
-		{
-			s_objects.Add(obj);
-		}
-	}
-
-	internal static void Unregister(PoolableObject obj)
-	{
-		s_objects.Remove(obj);
+		s_objects.Add(obj);
 	}
 
 	/// <summary>
-	/// Hands out a pooled (unused) object of the kind, active again, or null when the pool has
-	/// none.
+	/// A pooled (unused) object of the kind, taken out of the pool, or null when there is none.
 	/// </summary>
 	internal static PoolableObject TakeFromPool(string kind)
 	{
@@ -63,7 +49,7 @@ public static class ObjectPoolController
 		s_objects.RemoveAll(o => o == null);
 		foreach (PoolableObject obj in s_objects.ToArray())
 		{
-			if (obj != null && obj.Kind == kind)
+			if (obj.Kind == kind)
 			{
 				obj.ReturnToPool();
 			}

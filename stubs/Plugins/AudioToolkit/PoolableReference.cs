@@ -21,49 +21,23 @@ public class PoolableReference<T> where T : Component
 	/// </summary>
 	public T Get()
 	{
-		if (m_reference == null)
+		if (m_reference == null || !m_poolable.InUse || m_poolable.UsageCount != m_usageCount)
 		{
-			return null;
-		}
-		if (m_poolable != null)
-		{
-			if (!m_poolable.InUse || m_poolable.UsageCount != m_usageCount)
-			{
-				return null;
-			}
-		}
-		else if (!ReferenceEquals(m_poolable, null))
-		{
-			// The poolable part was destroyed along with the object.
 			return null;
 		}
 		return m_reference;
 	}
 
 	/// <summary>
-	/// Holds the component; a component without a PoolableObject is refused unless
-	/// allowNonePoolable says it may be held as a plain reference.
+	/// Holds the component (a pooled object: the project only passes audio objects).
 	/// </summary>
 	public void Set(T component, bool allowNonePoolable)
 	{
-		m_reference = null;
-		m_poolable = null;
-		m_usageCount = 0;
-		if (component == null)
-		{
-			return;
-		}
-		PoolableObject poolable = component.GetComponent<PoolableObject>();
-		if (poolable == null && !allowNonePoolable)
-		{
-			Debug.LogWarning("PoolableReference: " + component.name + " is not a poolable object.");
-			return;
-		}
 		m_reference = component;
-		m_poolable = poolable;
-		if (poolable != null)
+		if (component != null)
 		{
-			m_usageCount = poolable.UsageCount;
+			m_poolable = component.GetComponent<PoolableObject>();
+			m_usageCount = m_poolable.UsageCount;
 		}
 	}
 }

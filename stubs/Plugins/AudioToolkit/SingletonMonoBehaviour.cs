@@ -7,8 +7,8 @@ public abstract class SingletonMonoBehaviour<T> : MonoBehaviour, ISingletonMonoB
 	private static T s_instance;
 
 	/// <summary>
-	/// The live instance: the first one to wake, or, failing that, one found in the scene.
-	/// Null when there is none (a destroyed instance counts as none).
+	/// The live instance: the first one to wake, or, once that is destroyed, one found in the
+	/// scene; null when there is none.
 	/// </summary>
 	public static T Instance
 	{
@@ -32,18 +32,6 @@ public abstract class SingletonMonoBehaviour<T> : MonoBehaviour, ISingletonMonoB
 		if (s_instance == null)
 		{
 			s_instance = (T)this;
-		}
-		else if (s_instance != this)
-		{
-			Debug.LogWarning("A second " + typeof(T).Name + " was created; the first one stays the shared instance.");
-		}
-	}
-
-	protected virtual void OnDestroy()
-	{
-		if (s_instance == this)
-		{
-			s_instance = null;
 		}
 	}
 }

@@ -1,5 +1,4 @@
 // Stand-in for the GooglePlayDownloader plug-in (Android expansion files from the store), written for this project's callers.
-using System;
 using System.IO;
 using UnityEngine;
 
@@ -9,21 +8,12 @@ using UnityEngine;
 /// </summary>
 public static class GooglePlayDownloader
 {
-	/// <summary>
-	/// Host setting: the file FetchOBB "downloads" (copies) as the main expansion file. Null or
-	/// empty: the store has nothing to give.
-	/// </summary>
+	private const string c_packageName = "game";
+	private const int c_versionCode = 1;
+
+	// Host setting: the file FetchOBB "downloads" (copies) as the main expansion file; null when
+	// the store has nothing to give.
 	public static string SourceFile = null;
-
-	/// <summary>
-	/// Host setting: the application's package name, part of the expansion file's name.
-	/// </summary>
-	public static string PackageName = "game";
-
-	/// <summary>
-	/// Host setting: the application's version code, part of the expansion file's name.
-	/// </summary>
-	public static int VersionCode = 1;
 
 	public static bool RunningOnAndroid()
 	{
@@ -31,16 +21,11 @@ public static class GooglePlayDownloader
 	}
 
 	/// <summary>
-	/// The folder expansion files go in (it need not exist yet), or null when there is no storage.
+	/// The folder expansion files go in (it need not exist yet).
 	/// </summary>
 	public static string GetExpansionFilePath()
 	{
-		string dataFolder = Application.persistentDataPath;
-		if (string.IsNullOrEmpty(dataFolder))
-		{
-			return null;
-		}
-		return Path.Combine(Path.Combine(Path.Combine(dataFolder, "Android"), "obb"), PackageName);
+		return Path.Combine(Application.persistentDataPath, "Android", "obb", c_packageName);
 	}
 
 	/// <summary>
@@ -48,7 +33,7 @@ public static class GooglePlayDownloader
 	/// </summary>
 	public static string GetExpansionFileName()
 	{
-		return "main." + VersionCode + "." + PackageName + ".obb";
+		return "main." + c_versionCode + "." + c_packageName + ".obb";
 	}
 
 	/// <summary>
@@ -57,11 +42,7 @@ public static class GooglePlayDownloader
 	public static string GetMainOBBPath(string expansionFilePath)
 	{
 		string path = GetMainOBBPathNoExistCheck(expansionFilePath);
-		if (path == null || !File.Exists(path))
-		{
-			return null;
-		}
-		return path;
+		return File.Exists(path) ? path : null;
 	}
 
 	/// <summary>
@@ -69,10 +50,6 @@ public static class GooglePlayDownloader
 	/// </summary>
 	public static string GetMainOBBPathNoExistCheck(string expansionFilePath)
 	{
-		if (expansionFilePath == null)
-		{
-			return null;
-		}
 		return Path.Combine(expansionFilePath, GetExpansionFileName());
 	}
 
@@ -82,26 +59,14 @@ public static class GooglePlayDownloader
 	/// </summary>
 	public static void FetchOBB()
 	{
-		string destination = GetMainOBBPathNoExistCheck(GetExpansionFilePath());
-		if (destination == null)
-		{
-			Debug.Log("GooglePlayDownloader: no storage for the expansion file; nothing fetched.");
-			return;
-		}
-		if (string.IsNullOrEmpty(SourceFile) || !File.Exists(SourceFile))
+		if (SourceFile == null)
 		{
 			Debug.Log("GooglePlayDownloader: the store has no expansion file to give; nothing fetched.");
 			return;
 		}
-		try
-		{
-			Directory.CreateDirectory(Path.GetDirectoryName(destination));
-			File.Copy(SourceFile, destination, true);
-			Debug.Log("GooglePlayDownloader: fetched " + GetExpansionFileName());
-		}
-		catch (Exception e)
-		{
-			Debug.LogWarning("GooglePlayDownloader: the download failed: " + e.Message);
-		}
+		string destination = GetMainOBBPathNoExistCheck(GetExpansionFilePath());
+		Directory.CreateDirectory(Path.GetDirectoryName(destination));
+		File.Copy(SourceFile, destination, true);
+		Debug.Log("GooglePlayDownloader: fetched " + GetExpansionFileName());
 	}
 }

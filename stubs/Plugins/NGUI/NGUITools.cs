@@ -8,10 +8,6 @@ public static class NGUITools
 	/// </summary>
 	public static T FindInParents<T>(GameObject go) where T : Component
 	{
-		if (go == null)
-		{
-			return null;
-		}
 		for (Transform t = go.transform; t != null; t = t.parent)
 		{
 			T found = t.GetComponent<T>();

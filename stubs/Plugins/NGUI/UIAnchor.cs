@@ -2,7 +2,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Each frame moves its transform to the chosen point of the screen, in world units (screen
+/// On enable and each frame moves its transform to the chosen point of the screen, in world units (screen
 /// pixels, origin bottom-left): TopLeft is (0, height), Center (width/2, height/2) and so on. Its
 /// z stays as it is.
 /// </summary>
@@ -25,11 +25,6 @@ public class UIAnchor : MonoBehaviour
 	public Side side = Side.Center;
 
 	protected virtual void OnEnable()
-	{
-		Place();
-	}
-
-	protected virtual void Start()
 	{
 		Place();
 	}
@@ -71,10 +66,6 @@ public class UIAnchor : MonoBehaviour
 			y = 0.0f;
 			break;
 		}
-		Vector3 position = transform.position;
-		if (position.x != x || position.y != y)
-		{
-			transform.position = new Vector3(x, y, position.z);
-		}
+		transform.position = new Vector3(x, y, transform.position.z);
 	}
 }

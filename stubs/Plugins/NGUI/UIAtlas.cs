@@ -1,5 +1,4 @@
 // Stand-in for NGUI's UIAtlas (a texture holding many named sprites), written for this project's callers.
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -12,7 +11,6 @@ public class UIAtlas : MonoBehaviour
 
 	public class Sprite
 	{
-		public string name;
 		// Rectangle in the atlas texture, in pixels.
 		public Rect outer;
 	}
@@ -20,22 +18,10 @@ public class UIAtlas : MonoBehaviour
 	// Size of one atlas pixel on screen.
 	public float pixelSize = 1.0f;
 
-	private Dictionary<string, Sprite> m_sprites = new Dictionary<string, Sprite>();
-
 	public Sprite GetSprite(string spriteName)
 	{
-		if (string.IsNullOrEmpty(spriteName))
-		{
-			return null;
-		}
-		Sprite sprite;
-		if (!m_sprites.TryGetValue(spriteName, out sprite))
-		{
-			sprite = new Sprite();
-			sprite.name = spriteName;
-			sprite.outer = new Rect(0.0f, 0.0f, c_blankSpriteSize, c_blankSpriteSize);
-			m_sprites.Add(spriteName, sprite);
-		}
+		Sprite sprite = new Sprite();
+		sprite.outer = new Rect(0.0f, 0.0f, c_blankSpriteSize, c_blankSpriteSize);
 		return sprite;
 	}
 }

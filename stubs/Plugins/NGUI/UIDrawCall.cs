@@ -6,7 +6,6 @@ public class UIDrawCall
 	{
 		None,
 		HardClip,
-		AlphaClip,
 		SoftClip,
 	}
 }

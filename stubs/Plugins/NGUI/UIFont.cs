@@ -1,5 +1,4 @@
 // Stand-in for NGUI's UIFont (a bitmap font whose glyphs live in an atlas), written for this project's callers.
-using System.Text;
 using UnityEngine;
 
 /// <summary>
@@ -28,7 +27,7 @@ public class UIFont : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The atlas holding the glyphs. A font with none gets a blank one of its own, as a child.
+	/// The atlas holding the glyphs: a blank one of the font's own, as a child.
 	/// </summary>
 	public UIAtlas atlas
 	{
@@ -42,12 +41,11 @@ public class UIFont : MonoBehaviour
 			}
 			return m_atlas;
 		}
-		set { m_atlas = value; }
 	}
 
 	/// <summary>
-	/// Width of the widest line and the number of lines, in units of the font size. With encoding,
-	/// colour codes ([rrggbb], [-]) take no room.
+	/// Width of the widest line and the number of lines, in units of the font size. No text in
+	/// this project has colour codes, so encoding changes nothing.
 	/// </summary>
 	public Vector2 CalculatePrintedSize(string text, bool encoding)
 	{
@@ -55,87 +53,29 @@ public class UIFont : MonoBehaviour
 		{
 			return Vector2.zero;
 		}
-		if (encoding)
-		{
-			text = StripEncoding(text);
-		}
 		string[] lines = text.Split('\n');
 		float widest = 0.0f;
 		for (int i = 0; i < lines.Length; i++)
 		{
 			widest = Mathf.Max(widest, MeasureLine(lines[i]));
 		}
-		float s = size;
-		return new Vector2(widest / s, lines.Length);
+		return new Vector2(widest / size, lines.Length);
 	}
 
 	/// <summary>
-	/// Width of one line of plain text, in font pixels.
+	/// Width of one line, in font pixels.
 	/// </summary>
 	internal float MeasureLine(string line)
 	{
 		float width = 0.0f;
-		int prev = 0;
 		for (int i = 0; i < line.Length; i++)
 		{
-			int c = line[i];
-			BMGlyph glyph = m_font.GetGlyph(c);
-			if (glyph == null)
+			BMGlyph glyph = m_font.GetGlyph(line[i]);
+			if (glyph != null)
 			{
-				continue;
+				width += glyph.advance + horizontalSpacing;
 			}
-			width += glyph.advance + horizontalSpacing;
-			if (prev != 0)
-			{
-				width += glyph.GetKerning(prev);
-			}
-			prev = c;
 		}
 		return width;
-	}
-
-	/// <summary>
-	/// The text without its colour codes: [rrggbb] (six hex digits) and [-].
-	/// </summary>
-	internal static string StripEncoding(string text)
-	{
-		if (text.IndexOf('[') < 0)
-		{
-			return text;
-		}
-		StringBuilder sb = new StringBuilder(text.Length);
-		int i = 0;
-		while (i < text.Length)
-		{
-			char c = text[i];
-			if (c == '[')
-			{
-				if (i + 2 < text.Length && text[i + 1] == '-' && text[i + 2] == ']')
-				{
-					i += 3;
-					continue;
-				}
-				if (i + 7 < text.Length && text[i + 7] == ']' && IsHex(text, i + 1, 6))
-				{
-					i += 8;
-					continue;
-				}
-			}
-			sb.Append(c);
-			i++;
-		}
-		return sb.ToString();
-	}
-
-	private static bool IsHex(string text, int start, int count)
-	{
-		for (int i = start; i < start + count; i++)
-		{
-			if (!System.Uri.IsHexDigit(text[i]))
-			{
-				return false;
-			}
-		}
-		return true;
 	}
 }

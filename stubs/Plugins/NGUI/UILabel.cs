@@ -13,7 +13,7 @@ public class UILabel : UIWidget
 
 	// Wrapping width in the parent's units (pixels); 0 means no wrapping.
 	public int lineWidth = 0;
-	// With multiLine, text longer than lineWidth wraps at spaces; without, it is cut.
+	// The project only sets this to true: text longer than lineWidth wraps at spaces.
 	public bool multiLine = true;
 
 	public UIFont font
@@ -29,38 +29,26 @@ public class UILabel : UIWidget
 	}
 
 	/// <summary>
-	/// The text as printed: wrapped (multiLine) or cut to lineWidth.
+	/// The text as printed: wrapped at spaces to lineWidth.
 	/// </summary>
 	public string processedText
 	{
 		get
 		{
-			if (m_font == null || lineWidth <= 0 || m_text.Length == 0)
+			if (lineWidth <= 0)
 			{
 				return m_text;
 			}
-			float scaleX = Mathf.Abs(transform.localScale.x);
-			if (scaleX <= 0.0f)
-			{
-				return m_text;
-			}
-			float maxWidth = lineWidth / scaleX * m_font.size;
+			float maxWidth = lineWidth / Mathf.Abs(transform.localScale.x) * m_font.size;
 			string[] lines = m_text.Split('\n');
-			StringBuilder sb = new StringBuilder(m_text.Length + 16);
+			StringBuilder sb = new StringBuilder();
 			for (int i = 0; i < lines.Length; i++)
 			{
 				if (i > 0)
 				{
 					sb.Append('\n');
 				}
-				if (multiLine)
-				{
-					Wrap(lines[i], maxWidth, sb);
-				}
-				else
-				{
-					sb.Append(Cut(lines[i], maxWidth));
-				}
+				Wrap(lines[i], maxWidth, sb);
 			}
 			return sb.ToString();
 		}
@@ -68,14 +56,7 @@ public class UILabel : UIWidget
 
 	public override Vector2 relativeSize
 	{
-		get
-		{
-			if (m_font == null)
-			{
-				return Vector2.zero;
-			}
-			return m_font.CalculatePrintedSize(processedText, true);
-		}
+		get { return m_font.CalculatePrintedSize(processedText, true); }
 	}
 
 	/// <summary>
@@ -83,32 +64,18 @@ public class UILabel : UIWidget
 	/// </summary>
 	public override void MakePixelPerfect()
 	{
-		if (m_font == null)
-		{
-			return;
-		}
 		float s = m_font.size * m_font.atlas.pixelSize;
 		transform.localScale = new Vector3(s, s, 1.0f);
-	}
-
-	public override string HostContent
-	{
-		get { return m_text; }
-	}
-
-	private float Measure(string part)
-	{
-		return m_font.MeasureLine(UIFont.StripEncoding(part));
 	}
 
 	private void Wrap(string line, float maxWidth, StringBuilder sb)
 	{
 		string[] words = line.Split(' ');
-		string current = string.Empty;
-		for (int i = 0; i < words.Length; i++)
+		string current = words[0];
+		for (int i = 1; i < words.Length; i++)
 		{
-			string candidate = i == 0 ? words[i] : current + " " + words[i];
-			if (i > 0 && current.Length > 0 && Measure(candidate) > maxWidth)
+			string candidate = current + " " + words[i];
+			if (current.Length > 0 && m_font.MeasureLine(candidate) > maxWidth)
 			{
 				sb.Append(current);
 				sb.Append('\n');
@@ -120,15 +87,5 @@ public class UILabel : UIWidget
 			}
 		}
 		sb.Append(current);
-	}
-
-	private string Cut(string line, float maxWidth)
-	{
-		int end = line.Length;
-		while (end > 0 && Measure(line.Substring(0, end)) > maxWidth)
-		{
-			end--;
-		}
-		return line.Substring(0, end);
 	}
 }

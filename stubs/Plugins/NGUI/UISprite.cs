@@ -24,14 +24,11 @@ public class UISprite : UIWidget
 		get { return m_spriteName; }
 		set
 		{
-			m_spriteName = value ?? string.Empty;
+			m_spriteName = value;
 			RefreshUVRect();
 		}
 	}
 
-	/// <summary>
-	/// The sprite's rectangle in the atlas, in atlas pixels.
-	/// </summary>
 	public Rect GetUVRect()
 	{
 		return m_uvRect;
@@ -48,21 +45,12 @@ public class UISprite : UIWidget
 	public override void MakePixelPerfect()
 	{
 		float pixelSize = m_atlas != null ? m_atlas.pixelSize : 1.0f;
-		Vector3 scale = transform.localScale;
-		scale.x = Mathf.Round(m_uvRect.width * pixelSize);
-		scale.y = Mathf.Round(m_uvRect.height * pixelSize);
-		scale.z = 1.0f;
-		transform.localScale = scale;
-	}
-
-	public override string HostContent
-	{
-		get { return m_spriteName; }
+		transform.localScale = new Vector3(Mathf.Round(m_uvRect.width * pixelSize), Mathf.Round(m_uvRect.height * pixelSize), 1.0f);
 	}
 
 	private void RefreshUVRect()
 	{
-		UIAtlas.Sprite sprite = (m_atlas != null && m_spriteName.Length > 0) ? m_atlas.GetSprite(m_spriteName) : null;
-		m_uvRect = sprite != null ? sprite.outer : new Rect(0.0f, 0.0f, 0.0f, 0.0f);
+		bool shown = m_atlas != null && !string.IsNullOrEmpty(m_spriteName);
+		m_uvRect = shown ? m_atlas.GetSprite(m_spriteName).outer : new Rect(0.0f, 0.0f, 0.0f, 0.0f);
 	}
 }

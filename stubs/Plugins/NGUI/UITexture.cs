@@ -3,20 +3,7 @@ using UnityEngine;
 
 public class UITexture : UIWidget
 {
-	[SerializeField] private Texture m_texture = null;
-	private Material m_material = null;
-
-	public Texture mainTexture
-	{
-		get { return m_texture; }
-		set { m_texture = value; }
-	}
-
-	public Material material
-	{
-		get { return m_material; }
-		set { m_material = value; }
-	}
+	private Texture m_texture = null;
 
 	/// <summary>
 	/// Shows the texture at a Resources path.
@@ -24,10 +11,6 @@ public class UITexture : UIWidget
 	public void SetResourceTexture(string path)
 	{
 		m_texture = Resources.Load(path, typeof(Texture2D)) as Texture;
-		if (m_texture == null)
-		{
-			Debug.LogWarning("UITexture: no texture at " + path);
-		}
 	}
 
 	/// <summary>
@@ -36,10 +19,6 @@ public class UITexture : UIWidget
 	/// </summary>
 	public override void MakePixelPerfect()
 	{
-		if (m_texture == null)
-		{
-			return;
-		}
 		int w = m_texture.width;
 		int h = m_texture.height;
 		if (w <= 0 || h <= 0)
@@ -48,10 +27,5 @@ public class UITexture : UIWidget
 			h = UIAtlas.c_blankSpriteSize;
 		}
 		transform.localScale = new Vector3(w, h, 1.0f);
-	}
-
-	public override string HostContent
-	{
-		get { return m_texture != null ? m_texture.name : name; }
 	}
 }

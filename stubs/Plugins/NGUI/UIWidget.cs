@@ -1,5 +1,4 @@
 // Stand-in for NGUI's UIWidget (base of the drawn UI elements, with this project's added placement members), written for this project's callers.
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -24,20 +23,9 @@ public class UIWidget : MonoBehaviour
 		BottomRight,
 	}
 
-	private static List<UIWidget> s_widgets = new List<UIWidget>();
-
 	[SerializeField] private Color m_color = Color.white;
 	[SerializeField] private int m_depth = 0;
 	[SerializeField] private Pivot m_pivot = Pivot.Center;
-	private UIPanel m_panel = null;
-
-	// The last percentage given to SetPositionPercent and the local position it produced, so that
-	// GetPositionPercent gives back exactly what was set while nothing else moved the widget.
-	private bool m_hasPercent = false;
-	private Vector3 m_percent;
-	private Vector3 m_percentLocal;
-	private int m_percentScreenWidth;
-	private int m_percentScreenHeight;
 
 	public Color color
 	{
@@ -69,21 +57,6 @@ public class UIWidget : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The panel this widget was added to, or else the first panel above it.
-	/// </summary>
-	public UIPanel panel
-	{
-		get
-		{
-			if (m_panel == null)
-			{
-				m_panel = NGUITools.FindInParents<UIPanel>(gameObject);
-			}
-			return m_panel;
-		}
-	}
-
-	/// <summary>
 	/// Size of the widget's rectangle in its local space, before the transform's scale.
 	/// </summary>
 	public virtual Vector2 relativeSize
@@ -94,7 +67,6 @@ public class UIWidget : MonoBehaviour
 	/// <summary>
 	/// Offset of the rectangle's top-left corner from the position, as a fraction of relativeSize:
 	/// x from 0 (left pivots) to -1 (right pivots), y from 0 (top pivots) to 1 (bottom pivots).
-	/// The rectangle then spans x in [offset.x, offset.x + 1] and y in [offset.y - 1, offset.y].
 	/// </summary>
 	public Vector2 pivotOffset
 	{
@@ -133,14 +105,14 @@ public class UIWidget : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Sets the scale to the widget's natural size in pixels. The base widget has none.
+	/// Sets the scale to the widget's natural size in pixels.
 	/// </summary>
 	public virtual void MakePixelPerfect()
 	{
 	}
 
 	/// <summary>
-	/// Size in the parent's units: relativeSize times the local scale (flips give no negative size).
+	/// Size in the parent's units: relativeSize times the local scale.
 	/// </summary>
 	public Vector2 GetSize()
 	{
@@ -152,21 +124,11 @@ public class UIWidget : MonoBehaviour
 	/// <summary>
 	/// Places the widget at x percent of the screen width from the left and y percent of the
 	/// screen height down from the top, in its parent's space, whose origin is the screen's
-	/// top-left corner (the OSD panels sit under a top-left anchor, pixel units, y up). z is the
-	/// local z.
+	/// top-left corner (the OSD panels sit under a top-left anchor). z is the local z.
 	/// </summary>
 	public void SetPositionPercent(Vector3 percent)
 	{
-		int w = Screen.width;
-		int h = Screen.height;
-		Vector3 local = new Vector3(w * percent.x / 100.0f, -h * percent.y / 100.0f, percent.z);
-		transform.localPosition = local;
-
-		m_hasPercent = true;
-		m_percent = percent;
-		m_percentLocal = transform.localPosition;
-		m_percentScreenWidth = w;
-		m_percentScreenHeight = h;
+		transform.localPosition = new Vector3(Screen.width * percent.x / 100.0f, -Screen.height * percent.y / 100.0f, percent.z);
 	}
 
 	/// <summary>
@@ -175,21 +137,12 @@ public class UIWidget : MonoBehaviour
 	public Vector3 GetPositionPercent()
 	{
 		Vector3 local = transform.localPosition;
-		int w = Screen.width;
-		int h = Screen.height;
-		if (m_hasPercent && local == m_percentLocal && w == m_percentScreenWidth && h == m_percentScreenHeight)
-		{
-			return m_percent;
-		}
-		float x = w > 0 ? local.x * 100.0f / w : 0.0f;
-		float y = h > 0 ? -local.y * 100.0f / h : 0.0f;
-		return new Vector3(x, y, local.z);
+		return new Vector3(local.x * 100.0f / Screen.width, -local.y * 100.0f / Screen.height, local.z);
 	}
 
 	/// <summary>
 	/// Places the widget at the other object's position moved right by percent.x and down by
-	/// percent.y percent of the other's size (its widget rectangle, else its scale). For example
-	/// (50,100) under a top-left pivoted button is the middle of its bottom edge. z is the local z.
+	/// percent.y percent of the other's size (its widget rectangle, else its scale). z is the local z.
 	/// </summary>
 	public void SetPositionRelative(Vector3 percent, GameObject other)
 	{
@@ -201,12 +154,10 @@ public class UIWidget : MonoBehaviour
 		{
 			rel = otherWidget.relativeSize;
 		}
-		float width = Mathf.Abs(rel.x * lossy.x);
-		float height = Mathf.Abs(rel.y * lossy.y);
 
 		Vector3 target = otherTransform.position;
-		target.x += width * percent.x / 100.0f;
-		target.y -= height * percent.y / 100.0f;
+		target.x += Mathf.Abs(rel.x * lossy.x) * percent.x / 100.0f;
+		target.y -= Mathf.Abs(rel.y * lossy.y) * percent.y / 100.0f;
 		target.z = transform.position.z;
 		transform.position = target;
 
@@ -216,91 +167,10 @@ public class UIWidget : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Sets the local position (parent's units, pixels on the OSD).
+	/// Sets the local position.
 	/// </summary>
 	public void SetPosition(Vector3 position)
 	{
 		transform.localPosition = position;
-	}
-
-	// ---- Read by the host (screen dump) and by UICamera ----
-
-	/// <summary>
-	/// Every widget that has woken and is not destroyed.
-	/// </summary>
-	public static List<UIWidget> HostWidgets
-	{
-		get
-		{
-			s_widgets.RemoveAll(w => w == null);
-			return s_widgets;
-		}
-	}
-
-	/// <summary>
-	/// Drawn: enabled, active in the hierarchy and not fully transparent.
-	/// </summary>
-	public bool HostIsVisible()
-	{
-		return enabled && gameObject.activeInHierarchy && m_color.a > 0.0f;
-	}
-
-	/// <summary>
-	/// The widget's rectangle in world units (screen pixels, origin bottom-left), before clipping.
-	/// </summary>
-	public Rect HostScreenRect()
-	{
-		Vector2 rel = relativeSize;
-		Vector2 offset = pivotOffset;
-		Vector3 a = transform.TransformPoint(new Vector3(offset.x * rel.x, (offset.y - 1.0f) * rel.y, 0.0f));
-		Vector3 b = transform.TransformPoint(new Vector3((offset.x + 1.0f) * rel.x, offset.y * rel.y, 0.0f));
-		float xMin = Mathf.Min(a.x, b.x);
-		float yMin = Mathf.Min(a.y, b.y);
-		return new Rect(xMin, yMin, Mathf.Max(a.x, b.x) - xMin, Mathf.Max(a.y, b.y) - yMin);
-	}
-
-	/// <summary>
-	/// What the widget shows: a label's text, a sprite's name, a texture's name.
-	/// </summary>
-	public virtual string HostContent
-	{
-		get { return name; }
-	}
-
-	// ---- Messages ----
-
-	protected virtual void Awake()
-	{
-		if (!s_widgets.Contains(this))
-		{
-			s_widgets.Add(this);
-		}
-	}
-
-	protected virtual void OnEnable()
-	{
-		// A widget joins the panel above it; one added elsewhere explicitly stays there.
-		UIPanel p = panel;
-		if (p != null)
-		{
-			p.AddWidget(this);
-		}
-	}
-
-	protected virtual void OnDestroy()
-	{
-		if (m_panel != null)
-		{
-			m_panel.RemoveWidget(this);
-		}
-		m_panel = null;
-		s_widgets.Remove(this);
-	}
-
-	// Called by UIPanel.AddWidget / RemoveWidget.
-	internal UIPanel HostPanelField
-	{
-		get { return m_panel; }
-		set { m_panel = value; }
 	}
 }

@@ -5,23 +5,15 @@ namespace PlayHaven
 {
 	public class PlayHavenContentRequester : MonoBehaviour
 	{
-		/// <summary>
-		/// The placement (the ad slot's name on the service) this requester asks for.
-		/// </summary>
+		// The placement (the ad slot's name on the service) this requester asks for.
 		public string placement;
 
 		/// <summary>
-		/// Asks the live PlayHavenManager for the placement's content; nothing is shown.
+		/// Asks for the placement's content: the request is logged and nothing is shown.
 		/// </summary>
 		public void Request()
 		{
-			PlayHavenManager manager = PlayHavenManager.Instance;
-			if (manager == null)
-			{
-				Debug.LogWarning("PlayHaven request for " + placement + " without a PlayHavenManager: not sent.");
-				return;
-			}
-			manager.ContentRequest(placement);
+			Debug.Log("PlayHaven request: " + placement);
 		}
 	}
 }
