@@ -7,7 +7,6 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		Shader m_Shader;
-		Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
 		Dictionary<string, float> m_Floats = new Dictionary<string, float>();
 		Dictionary<string, Vector4> m_Vectors = new Dictionary<string, Vector4>();
 		Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
@@ -21,7 +20,6 @@ namespace UnityEngine
 		{
 			name = source.name;
 			m_Shader = source.m_Shader;
-			m_Colors = new Dictionary<string, Color>(source.m_Colors);
 			m_Floats = new Dictionary<string, float>(source.m_Floats);
 			m_Vectors = new Dictionary<string, Vector4>(source.m_Vectors);
 			m_Textures = new Dictionary<string, Texture>(source.m_Textures);
@@ -48,47 +46,26 @@ namespace UnityEngine
 			set { SetTexture("_MainTex", value); }
 		}
 
+		// Colours and vectors share one slot per name, as in the engine.
 		public void SetColor(string propertyName, Color color)
 		{
-			m_Colors[propertyName] = color;
-			m_Vectors.Remove(propertyName);
+			m_Vectors[propertyName] = color;
 		}
 
-		// Colours and vectors share one slot per name, as in the engine.
 		public Color GetColor(string propertyName)
 		{
-			Color c;
-			if (m_Colors.TryGetValue(propertyName, out c))
-			{
-				return c;
-			}
-			Vector4 v;
-			if (m_Vectors.TryGetValue(propertyName, out v))
-			{
-				return v;
-			}
-			return new Color(0f, 0f, 0f, 0f);
+			return GetVector(propertyName);
 		}
 
 		public void SetVector(string propertyName, Vector4 vector)
 		{
 			m_Vectors[propertyName] = vector;
-			m_Colors.Remove(propertyName);
 		}
 
 		public Vector4 GetVector(string propertyName)
 		{
 			Vector4 v;
-			if (m_Vectors.TryGetValue(propertyName, out v))
-			{
-				return v;
-			}
-			Color c;
-			if (m_Colors.TryGetValue(propertyName, out c))
-			{
-				return c;
-			}
-			return Vector4.zero;
+			return m_Vectors.TryGetValue(propertyName, out v) ? v : Vector4.zero;
 		}
 
 		public void SetFloat(string propertyName, float value)
