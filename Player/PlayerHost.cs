@@ -23,6 +23,7 @@ public class PlayerOptions
 	public int Seed = 0;
 	public string ObbSource = null;
 	public string DebugSwitches = null;
+	public NetworkReachability Network = NetworkReachability.NotReachable;
 
 	public static PlayerOptions Parse(string[] args)
 	{
@@ -48,6 +49,7 @@ public class PlayerOptions
 			case "--seed": o.Seed = int.Parse(value); i++; break;
 			case "--obb-source": o.ObbSource = value; i++; break;
 			case "--debug": o.DebugSwitches = value; i++; break;
+			case "--network": o.Network = (NetworkReachability)Enum.Parse(typeof(NetworkReachability), value, true); i++; break;
 			default: throw new ArgumentException("unknown flag " + args[i]);
 			}
 		}
@@ -110,6 +112,7 @@ public class PlayerHost
 		EngineHost.Language = m_options.Language;
 		EngineHost.MemoryMB = m_options.MemoryMB;
 		EngineHost.Seed = m_options.Seed;
+		EngineHost.InternetReachability = m_options.Network;
 		if (m_options.DataFolder != null)
 		{
 			EngineHost.DataFolder = Path.GetFullPath(m_options.DataFolder);
@@ -257,6 +260,9 @@ public class PlayerHost
 			break;
 		case "tilt":
 			Input.HostSetAcceleration(new Vector3(float.Parse(c[1], ci), float.Parse(c[2], ci), float.Parse(c[3], ci)));
+			break;
+		case "gyro":
+			Input.HostSetRotationRate(new Vector3(float.Parse(c[1], ci), float.Parse(c[2], ci), float.Parse(c[3], ci)));
 			break;
 		case "pause":
 			output.WriteLine("[player] application paused at frame " + m_frame);

@@ -219,7 +219,7 @@ public class AnalyticsJobTests
 
 	/// <summary>
 	/// Uploads happen on iPhone only: Unknown events are dropped, the others stay queued until
-	/// the network lets them through.
+	/// the network lets them through; the next start online sends them at its stage's end.
 	/// </summary>
 	[Fact]
 	public void UploadDropsUnknownEventsAndKeepsTheOthersWhileOffline()
@@ -242,9 +242,13 @@ public class AnalyticsJobTests
 			Assert.Equal(new[] { "Launch", "Error" }, Names(saved));
 			Assert.Equal(BaseEvent.BaseEventType.Error, saved[1].Type);
 
-			EngineHost.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-			analytics.UploadEvents();
-			Assert.Empty(SavedEvents(data));
+			EngineHost.Reset();
+
+			string output = PlayerRun.Run(c_goRace + "620 hold 929 98 1000\n", data, "--frames", "1700",
+				"--platform", "IPhonePlayer", "--network", "ReachableViaLocalAreaNetwork");
+			int sentError = output.IndexOf("Flurry error: Error {");
+			Assert.True(sentError > 0 && sentError < output.IndexOf("Flurry event: Stage {"), output);
+			Assert.Equal(new[] { "Exit" }, Names(SavedEvents(data)));
 		}
 		finally
 		{
