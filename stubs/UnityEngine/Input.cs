@@ -21,10 +21,9 @@ namespace UnityEngine
 
 	public sealed class Gyroscope
 	{
-		// The host's device does not rotate.
 		public Vector3 rotationRate
 		{
-			get { return Vector3.zero; }
+			get { return Input.s_rotationRate; }
 		}
 	}
 
@@ -39,6 +38,7 @@ namespace UnityEngine
 		private static List<Touch> s_hostTouches = new List<Touch>();
 		private static Dictionary<string, float> s_axes = new Dictionary<string, float>();
 		private static Vector3 s_acceleration = new Vector3(0.0f, 0.0f, -1.0f);
+		internal static Vector3 s_rotationRate;
 
 		private static Vector3 s_mousePosition;
 		private static bool s_mouseDown;
@@ -85,6 +85,11 @@ namespace UnityEngine
 			s_acceleration = a;
 		}
 
+		public static void HostSetRotationRate(Vector3 rate)
+		{
+			s_rotationRate = rate;
+		}
+
 		internal static void HostReset()
 		{
 			s_hostMouseX = 0.0f;
@@ -94,6 +99,7 @@ namespace UnityEngine
 			s_hostTouches.Clear();
 			s_axes.Clear();
 			s_acceleration = new Vector3(0.0f, 0.0f, -1.0f);
+			s_rotationRate = Vector3.zero;
 			s_mousePosition = Vector3.zero;
 			s_mouseDown = false;
 			s_mouseWasDown = false;

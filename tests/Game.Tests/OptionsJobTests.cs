@@ -37,6 +37,7 @@ public class OptionsJobTests
 		string output = PlayerRun.Run(c_toOptions + "430 tap On\n445 dump\n", PlayerRun.NewDataFolder(), "--frames", "446");
 		string screen = PlayerRun.Screens(output)[0];
 		Assert.Contains("audio   \"error\"", screen);
+		Assert.DoesNotContain("no audio item", output);
 		Assert.DoesNotContain(c_selected, Line(screen, "button_h_tilton_off"));
 		Assert.Contains(c_selected, Line(screen, "opt_touch_off"));
 	}
@@ -68,6 +69,24 @@ public class OptionsJobTests
 		Assert.Equal(0.1f, calibration.x, 3);
 		Assert.Equal(0.05f, calibration.y, 3);
 		Assert.Equal(-1.0f, calibration.z, 3);
+	}
+
+	/// <summary>
+	/// A turn of the device lights the gyro boxes and restarts the calibration, which then ends
+	/// later than a still one (done by frame 900) and is saved only by Proceed.
+	/// </summary>
+	[Fact]
+	public void MovingTheDeviceRestartsTheCalibration()
+	{
+		string data = PlayerRun.NewDataFolder();
+		string script = c_toOptions + "420 tap Calibrate\n430 tilt 0.1 0.05 -1\n700 gyro 2 0 0\n705 dump\n706 gyro 0 0 0\n"
+			+ "900 dump\n1150 dump\n1160 tap Proceed\n";
+		string[] screens = PlayerRun.Screens(PlayerRun.Run(script, data, "--frames", "1240"));
+		Assert.Contains("colour #33BF3F", screens[0]);
+		Assert.DoesNotContain("\"" + StartJobTests.Text(547) + "\"", screens[0]);
+		Assert.Contains("\"" + StartJobTests.Text(547) + "\"", screens[1]);
+		Assert.Contains("\"" + StartJobTests.Text(548) + "\"", screens[2]);
+		Assert.Contains("TiltCalibration", System.IO.File.ReadAllText(System.IO.Path.Combine(data, "persistent", "PlayerPrefs.txt")));
 	}
 
 	[Fact]
