@@ -49,7 +49,10 @@ public class FeButton : FeElement
 
 		if (over && FeSystem.WasTouchReleased())
 		{
-			AudioController.Play(m_audioSample);
+			if (m_audioSample.Length > 0)
+			{
+				AudioController.Play(m_audioSample);
+			}
 			GetScreen().SendEvent(m_eventId);
 		}
 	}

@@ -615,7 +615,7 @@ public static class GameManager
 	{
 		if (!File.Exists(path))
 		{
-			return "No saved event to resume.";
+			return StringTable.Get(StringTable.eStr.resume_no_saved_event);
 		}
 
 		Profile profile;
@@ -626,13 +626,13 @@ public static class GameManager
 		catch (System.Exception e)
 		{
 			DebugLite.LogError("GameManager: could not read " + path + ": " + e.Message);
-			return "The saved event could not be read.";
+			return StringTable.Get(StringTable.eStr.resume_saved_event_unreadable);
 		}
 
 		if (profile.m_mode != mode || profile.m_step < Step_type.STEP_PRE_RALLY)
 		{
 			DebugLite.LogError("GameManager: " + path + " holds no " + mode + " to resume.");
-			return "The saved event could not be resumed.";
+			return StringTable.Get(StringTable.eStr.resume_saved_event_not_resumable);
 		}
 
 		m_mode = profile.m_mode;

@@ -33,7 +33,10 @@ public static class StringTable
 		LABEL_car_performance_description_3_performance_level_info,
 		LABEL_car_performance_description_1_locked_vehicle_info,
 		LABEL_car_performance_description_2_locked_vehicle_info,
-		LABEL_car_performance_description_3_locked_vehicle_info
+		LABEL_car_performance_description_3_locked_vehicle_info,
+		resume_no_saved_event,
+		resume_saved_event_unreadable,
+		resume_saved_event_not_resumable
 	}
 
 	// data

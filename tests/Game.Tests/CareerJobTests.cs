@@ -208,6 +208,14 @@ public class CareerJobTests
 		string[] restart = PlayerRun.Screens(third.Run(data));
 		Assert.Contains("state GameState_SelectRallyMenu", restart[0]);
 		Assert.False(File.Exists(Persistent(data, "RallyProfile.txt")));
+
+		// An emptied saved rally cannot be resumed: the player is told so in their language.
+		File.WriteAllText(Persistent(data, "RallyProfile.txt"), "");
+		string french = PlayerRun.Run(c_toSinglePlayer + "340 drag 300 384 700 384 20\n540 tap 512 384\n640 tap "
+			+ StartJobTests.Text(558, "string_table_FRA.csv") + "\n730 dump\n", data, "--frames", "731", "--language", "French");
+		string resume = PlayerRun.Screens(french)[0];
+		Assert.Contains("\"" + StartJobTests.Text(570, "string_table_FRA.csv") + "\"", resume);
+		Assert.DoesNotContain("\"" + StartJobTests.Text(558, "string_table_FRA.csv") + "\"", resume);
 	}
 
 	[Fact]
