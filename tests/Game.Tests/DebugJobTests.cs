@@ -24,6 +24,7 @@ public class DebugJobTests
 			+ "1500 tap 42 736\n1560 tap 410 536\n1700 dump\n"
 			+ "1710 drag 300 384 700 384 20\n1800 tap 512 384\n1900 dump\n";
 		string output = PlayerRun.Run(script, PlayerRun.NewDataFolder(), "--frames", "1901", "--debug", "m_DebugPauseMenu=true");
+		Assert.DoesNotContain("Exception", output);
 		string[] screens = PlayerRun.Screens(output);
 		Assert.Contains("label   \"Pause\"", screens[0]);
 		Assert.Contains("\"Current(IS): ", screens[0]);
@@ -43,6 +44,7 @@ public class DebugJobTests
 		string script = c_toMainMenu + "250 dump\n260 tap 512 384\n340 tap 512 384\n420 drag 700 384 300 384 20\n500 dump\n"
 			+ "510 tap 512 384\n600 drag 300 384 700 384 20\n690 dump\n780 tap 512 384\n870 dump\n";
 		string output = PlayerRun.Run(script, PlayerRun.NewDataFolder(), "--frames", "871", "--debug", "m_unlock_all=true");
+		Assert.DoesNotContain("Exception", output);
 		string[] screens = PlayerRun.Screens(output);
 		Assert.Matches("label   \"" + StartJobTests.Text(255) + " 0%\" .* colour #FF0000", screens[0]);
 		Assert.Contains("\"" + StartJobTests.Text(131).ToUpper() + "\"", screens[1]);
@@ -55,6 +57,7 @@ public class DebugJobTests
 	public void FpsCounterShowsItsBarsAndLabels()
 	{
 		string output = PlayerRun.Run(c_toMainMenu + "250 dump\n", PlayerRun.NewDataFolder(), "--frames", "251", "--debug", "m_displayFPS=true");
+		Assert.DoesNotContain("Exception", output);
 		string screen = PlayerRun.Screens(output)[0];
 		foreach (string fps in new[] { "120", "60", "30", "20", "15" })
 		{
@@ -68,6 +71,7 @@ public class DebugJobTests
 	{
 		string data = PlayerRun.NewDataFolder();
 		string output = PlayerRun.Run(c_goRace, data, "--frames", "12000", "--debug", "m_useAutoDrive=true,m_profileBuild=true,m_profileTestToRun=AUTO_DRIVE");
+		Assert.DoesNotContain("Exception", output);
 		Assert.Contains("STEP_RACE -> STEP_POST_RACE", output);
 		Assert.DoesNotContain("stage time 00:00.00", output);
 		Assert.Contains("[player] quit requested", output);
@@ -81,6 +85,7 @@ public class DebugJobTests
 	public void AudioOverlaysShowDuringARace()
 	{
 		string output = PlayerRun.Run(c_goRace + "900 dump\n", PlayerRun.NewDataFolder(), "--frames", "901", "--debug", "m_showAudioEngine=true,m_showAudioSurface=true");
+		Assert.DoesNotContain("Exception", output);
 		string screen = PlayerRun.Screens(output)[0];
 		Assert.Contains("state GameState_Race", screen);
 		Assert.Matches("gui-Box \"\\d+ Hz output of \\d+ voices\"", screen);

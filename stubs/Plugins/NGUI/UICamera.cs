@@ -81,7 +81,8 @@ public class UICamera : MonoBehaviour
 		for (int i = 0; i < s_cameras.Count; i++)
 		{
 			UICamera c = s_cameras[i];
-			if (c.gameObject.activeInHierarchy && c.GetComponent<Camera>().enabled)
+			Camera camera = c.GetComponent<Camera>();
+			if (c.gameObject.activeInHierarchy && camera != null && camera.enabled)
 			{
 				return c;
 			}
