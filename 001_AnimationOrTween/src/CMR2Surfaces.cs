@@ -756,9 +756,9 @@ public class CMR2Surfaces : MonoBehaviour
             return Surfaces.NO_OF_SURFACES;
         }
 
-        // A raycast triangle number t is turned into entry 3*t. A missing map or an index past the
-        // end gives NO_OF_SURFACES.
-        if ( triangleIndex * 3 < surfaceMap.Length )
+        // A raycast triangle number t is turned into entry 3*t. A missing map, a box hit (-1) or an
+        // index past the end gives NO_OF_SURFACES.
+        if ( triangleIndex >= 0 && triangleIndex * 3 < surfaceMap.Length )
         {
             //Which means the 3 faces have the same surface. So find one of them by multiplying by 3
             return surfaceMap[triangleIndex * 3];

@@ -1,10 +1,17 @@
 // Stand-in for the engine's Collision (UnityEngine), written for this project's callers.
 namespace UnityEngine
 {
-	// What OnCollisionEnter/Stay read; there is no contact solver, so nothing sends collisions here.
+	// What OnCollisionEnter/Stay read: one contact, and the impulse the receiver was given.
 	public class Collision
 	{
-		ContactPoint[] m_Contacts = new ContactPoint[0];
+		ContactPoint[] m_Contacts;
+
+		internal Collision(Collider other, Vector3 point, Vector3 normal, Vector3 impulse)
+		{
+			m_Contacts = new ContactPoint[] { new ContactPoint(point, normal, other) };
+			impactForceSum = impulse;
+			collider = other;
+		}
 
 		public ContactPoint[] contacts
 		{

@@ -130,6 +130,24 @@ public class RaceJobTests
 		Assert.Contains("\"Grass Roll\"", tilted[1]);
 	}
 
+	/// <summary>
+	/// With tilt control the car is steered off the road into the ornament at (9, 60): its side
+	/// strikes it, the impact and scrape sounds play and the stage ends with bodywork damage, which
+	/// wear alone never gives.
+	/// </summary>
+	[Fact]
+	public void SteeringIntoAnOrnamentCrashesWithItsSoundsAndDamagesTheBodywork()
+	{
+		string toOptionsAndGo = "100 tap 500 400\n160 tap 500 400\n250 drag 300 384 700 384 20\n340 tap 512 384\n430 tap Tilt\n460 tap Back\n560 drag 700 384 300 384 20\n660 tap 512 384\n";
+		string output = PlayerRun.Run(toOptionsAndGo + "940 hold 894 133 1200\n1030 tilt 0 -0.065 -1\n1192 dump\n1200 tilt 0 0 -1\n",
+			PlayerRun.NewDataFolder(), "--frames", "2200");
+		string crash = PlayerRun.Screens(output)[0];
+		Assert.Contains("audio   \"CMR2_collision\" category Collisions", crash);
+		Assert.Contains("audio   \"imp_scr_stone", crash);
+		Assert.Matches("DamageBodyworkOld=0, DamageWheelsOld=0, .*DamageBodyworkNew=0\\.[1-9]", output);
+		Assert.DoesNotContain("Exception", output);
+	}
+
 	[Fact]
 	public void CheckpointsShowTheSplitAndTheFinishOpensTheResultWithThePlayerAmongTheField()
 	{
@@ -392,6 +410,21 @@ public class RaceJobTests
 			Assert.Equal(8, line.GetCurrentCheckPoint());
 			moveTo(499.0f);
 			Assert.True(line.IsTargetTrackFinish());
+		}
+	}
+
+	[Fact]
+	public void AWheelRayOnAnOrnamentsBoxFindsNoSurfaceAndOneOnTheRoadFindsTheRoad()
+	{
+		using (InProcessRace race = new InProcessRace(c_toGo))
+		{
+			race.RunTo(450);
+			RaycastHit hit;
+			Assert.True(Physics.Raycast(new Vector3(9.0f, 5.0f, 60.0f), Vector3.down, out hit));
+			Assert.Equal(-1, hit.triangleIndex);
+			Assert.Equal(Surfaces.NO_OF_SURFACES, CMR2Surfaces.getSurfaceType(hit.triangleIndex));
+			Assert.True(Physics.Raycast(new Vector3(0.0f, 5.0f, 100.0f), Vector3.down, out hit));
+			Assert.Equal(Surfaces.TARMAC, CMR2Surfaces.getSurfaceType(hit.triangleIndex));
 		}
 	}
 
