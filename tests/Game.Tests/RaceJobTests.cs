@@ -16,7 +16,10 @@ public class RaceJobTests
 {
 	// Skips both splash screens, turns the carousel to GO and opens it; the race loads from ~350.
 	private const string c_toGo = "100 tap 500 400\n160 tap 500 400\n250 drag 700 384 300 384 20\n340 tap 512 384\n";
-	// The on-screen controls of the touch profile and the race OSD buttons.
+	// Chooses tilt control in the options, then opens GO as above.
+	private const string c_toOptionsAndGo = "100 tap 500 400\n160 tap 500 400\n250 drag 300 384 700 384 20\n340 tap 512 384\n430 tap Tilt\n460 tap Back\n560 drag 700 384 300 384 20\n700 tap 512 384\n";
+	// The on-screen controls of the touch profile (the accelerator also lies inside the tilt
+	// profile's) and the race OSD buttons.
 	private const string c_accelerate = "929 98";
 	private const string c_steerRight = "270 98";
 	private const string c_pause = "42 736";
@@ -123,8 +126,7 @@ public class RaceJobTests
 		Assert.Contains("\"Grass Roll\"", steered[0]);
 
 		// With tilt control chosen in the options, tilting the device steers.
-		string toOptionsAndGo = "100 tap 500 400\n160 tap 500 400\n250 drag 300 384 700 384 20\n340 tap 512 384\n430 tap Tilt\n460 tap Back\n560 drag 700 384 300 384 20\n700 tap 512 384\n";
-		string[] tilted = Race(toOptionsAndGo + "705 tilt 0 0 -1\n900 hold " + c_accelerate + " 400\n1090 dump\n1100 tilt 0 -0.3 -0.95\n1180 dump\n", 1181);
+		string[] tilted = Race(c_toOptionsAndGo + "705 tilt 0 0 -1\n900 hold " + c_accelerate + " 400\n1090 dump\n1100 tilt 0 -0.3 -0.95\n1180 dump\n", 1181);
 		Assert.DoesNotContain("\"steer_r\"", tilted[0]);
 		Assert.DoesNotContain("\"Grass Roll\"", tilted[0]);
 		Assert.Contains("\"Grass Roll\"", tilted[1]);
@@ -138,9 +140,8 @@ public class RaceJobTests
 	[Fact]
 	public void SteeringIntoAnOrnamentCrashesWithItsSoundsAndDamagesTheBodywork()
 	{
-		string toOptionsAndGo = "100 tap 500 400\n160 tap 500 400\n250 drag 300 384 700 384 20\n340 tap 512 384\n430 tap Tilt\n460 tap Back\n560 drag 700 384 300 384 20\n660 tap 512 384\n";
-		string output = PlayerRun.Run(toOptionsAndGo + "940 hold 894 133 1200\n1030 tilt 0 -0.065 -1\n1192 dump\n1200 tilt 0 0 -1\n",
-			PlayerRun.NewDataFolder(), "--frames", "2200");
+		string output = PlayerRun.Run(c_toOptionsAndGo + "980 hold " + c_accelerate + " 1200\n1070 tilt 0 -0.065 -1\n1232 dump\n1240 tilt 0 0 -1\n",
+			PlayerRun.NewDataFolder(), "--frames", "2240");
 		string crash = PlayerRun.Screens(output)[0];
 		Assert.Contains("audio   \"CMR2_collision\" category Collisions", crash);
 		Assert.Contains("audio   \"imp_scr_stone", crash);
