@@ -90,7 +90,7 @@ public class AutoDrive
         float max = 1.0f;
         // With steer 0 this gives 1.0. With steer 0.2 it gives 0.01 + 0.99 * 0.5 = 0.505, which
         // squares to about 0.255.
-        float throttleAmount = min+(max-min)*(1.0f-m_CMR2Car.steer*2.5f);
+        float throttleAmount = min+(max-min)*(1.0f-Mathf.Abs(m_CMR2Car.steer)*2.5f);
         m_CMR2Car.throttle = throttleAmount*throttleAmount;
 
         //-----------
