@@ -381,7 +381,7 @@ public class CMR2Car : MonoBehaviour {
 		WHEEL_INERTIA_INV = 1.0f / WHEEL_INERTIA;
 
 		WHEEL_INERTIA_AIR = WHEEL_INERTIA * 10.0f;
-		WHEEL_INERTIA_AIR_INV = 1.0f / WHEEL_INERTIA_INV;
+		WHEEL_INERTIA_AIR_INV = 1.0f / WHEEL_INERTIA_AIR;
 
 		// The inspector values of ENGINE_INERTIA_INV and the wheel inertias are replaced here.
 		ENGINE_INERTIA_INV = 100.0f;
