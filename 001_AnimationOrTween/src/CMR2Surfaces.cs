@@ -700,7 +700,7 @@ public class CMR2Surfaces : MonoBehaviour
 
                 //names are stored between index !. If the index is valid we grab the string. Else we have to 
                 //compare the contents of the material with available possibilities.
-                if (startPos >= 0)
+                if (startPos > 0 && trackRenderer.materials[subMeshIndex].name.IndexOf("!", startPos) > startPos)
                 {
                     int endPos = trackRenderer.materials[subMeshIndex].name.IndexOf("!", startPos) - startPos;
 
@@ -740,6 +740,10 @@ public class CMR2Surfaces : MonoBehaviour
                 else
                 {
                     DebugLite.LogError("Track submesh doesn't have a valid surface name" + trackRenderer.materials[subMeshIndex].name);
+                    for (int i = 0; i < submeshIndices.Length; ++i)
+                    {
+                        surfaceMap[count++] = type;
+                    }
                 }
             }
         }
