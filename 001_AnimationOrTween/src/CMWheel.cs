@@ -279,7 +279,11 @@ public class CMWheel : MonoBehaviour
 				rumbleForce = normalisedSuspensionForce * requiredStrength * car.suspensionStiffnessIncreaseFactorRear;
 			}
 			
-			if(!damage.GetIsSpringBroken(index) && visualSuspLength > car.suspensionCompressionLength)
+			if(damage.GetIsSpringBroken(index))
+			{
+				suspensionForce = 0.0f;
+			}
+			else if(visualSuspLength > car.suspensionCompressionLength)
 			{
 				suspensionForce = normalRumbleForce * requiredStrength;
 			}
