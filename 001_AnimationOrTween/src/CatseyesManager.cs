@@ -145,13 +145,17 @@ public class CatseyesManager : MonoBehaviour
             else
                 ++m_ResetCounter;
 
-            // Only the node being left is checked. Clearing its flag makes each checkpoint count
-            // once.
-            if (LastCatsEyeData.CheckPoint)
+            // Every node from the one being left up to the new one is checked. Clearing its flag
+            // makes each checkpoint count once.
+            for (int n = temp; n < FinalIndex; ++n)
             {
-                LastCatsEyeData.CheckPoint = false;
-                m_Ribbon[temp] = LastCatsEyeData;
-                m_nCurrentCheckPoint++;
+                LastCatsEyeData = m_Ribbon[n];
+                if (LastCatsEyeData.CheckPoint)
+                {
+                    LastCatsEyeData.CheckPoint = false;
+                    m_Ribbon[n] = LastCatsEyeData;
+                    m_nCurrentCheckPoint++;
+                }
             }
         }
         else if (segsPassed < -5)

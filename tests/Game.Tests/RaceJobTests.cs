@@ -400,9 +400,10 @@ public class RaceJobTests
 			Assert.Equal(19, line.GetCurrentCatsEyeID());
 
 			// Facing on again: the wrong way clears and the checkpoint passed before is not counted
-			// a second time; the last checkpoint is the finish.
+			// a second time; a jump of several nodes in one frame counts the checkpoint it passes
+			// (node 65); the last checkpoint is the finish.
 			target.transform.rotation = Quaternion.identity;
-			for (float z = 78.0f; z < 497.0f; z += 1.0f)
+			for (float z = 78.0f; z < 497.0f; z += z == 250.0f ? 30.0f : 1.0f)
 			{
 				moveTo(z);
 				Assert.False(line.IsTargetTrackFinish());
