@@ -151,7 +151,7 @@ public class ChampionshipManager {
             ch.m_stringNameId = System.Int32.Parse(row[20]);
             ch.m_stringDescriptionId = System.Int32.Parse(row[21]);
             ch.m_stringUnlockDescriptionId = System.Int32.Parse(row[22]);
-            ch.m_difficultyAddition = System.Single.Parse(row[23]);
+            ch.m_difficultyAddition = System.Single.Parse(row[23], System.Globalization.CultureInfo.InvariantCulture);
 
             // Extra lines in ChPositions beyond the sheet's rows are ignored.
             if (ChPositionIndex < ChPosition.Count)
@@ -398,7 +398,7 @@ public class ChampionshipManager {
   public static Championship GetChampionship(int ch_id)
   {
 
-    if (ch_id < m_entries.Count)
+    if (ch_id >= 0 && ch_id < m_entries.Count)
     {
       return m_entries[ch_id];
      }
