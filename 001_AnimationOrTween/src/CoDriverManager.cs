@@ -363,7 +363,9 @@ public class CoDriverManager : MonoBehaviour
 
             // A gap of 100 or more catseyes means the car was moved; re-sync instead of firing
             // every call in between.
-            if(Mathf.Abs(new_catseyes_id - m_co_driver_track_map[m_map_current_id].catseye_id) >= MAX_RESET_DIFFERENCE_CATSEYE)
+            if (new_catseyes_id - m_co_driver_track_map[m_map_current_id].catseye_id >= MAX_RESET_DIFFERENCE_CATSEYE ||
+                (m_co_driver_track_map[m_map_current_id].catseye_id - new_catseyes_id >= MAX_RESET_DIFFERENCE_CATSEYE &&
+                 m_map_current_id > 0 && m_co_driver_track_map[m_map_current_id - 1].catseye_id > new_catseyes_id))
                 placeCoDriverAtCatsEye(new_catseyes_id);
 
             // Checked again because re-syncing can set the index to Count. Only one call fires per
@@ -471,7 +473,7 @@ public class CoDriverManager : MonoBehaviour
             }
             else if (m_queue_sprite.Count > 3)
             {
-                for (int i = 0; i < m_queue_sprite.Count - 3; i++)
+                for (int i = 0; i < m_queue_sprite.Count - 2; i++)
                 {
                     CoDriverQueueId obj = m_queue_sprite[i];
                     obj.final_pos = m_pos_left;
@@ -479,8 +481,8 @@ public class CoDriverManager : MonoBehaviour
                     m_queue_sprite[i] = obj;
 
                 }
-                CoDriverQueueId obj_2 = m_queue_sprite[m_queue_sprite.Count - 3];
-                CoDriverQueueId obj_3 = m_queue_sprite[m_queue_sprite.Count - 2];
+                CoDriverQueueId obj_2 = m_queue_sprite[m_queue_sprite.Count - 2];
+                CoDriverQueueId obj_3 = m_queue_sprite[m_queue_sprite.Count - 1];
 
                 obj_2.final_pos = m_pos_left;
 
@@ -488,8 +490,8 @@ public class CoDriverManager : MonoBehaviour
                 obj_3.final_pos = m_pos_right;
                 obj_3.to_fade_out = false;
 
-                m_queue_sprite[m_queue_sprite.Count - 3] = obj_2;
-                m_queue_sprite[m_queue_sprite.Count - 2] = obj_3;
+                m_queue_sprite[m_queue_sprite.Count - 2] = obj_2;
+                m_queue_sprite[m_queue_sprite.Count - 1] = obj_3;
 
             }else
             {
