@@ -14,7 +14,7 @@ public class CsvReader  {
       if (ignoreSeparator)
       {
         //end condition of an igonored string
-        if (row.EndsWith("\""))
+        if (row.EndsWith("\"") && (!row.EndsWith("\"\"") || row.EndsWith("\"\"\"")))
         {
           multiLine = multiLine + "," + row.Substring(0, row.Length - 1);
 
@@ -32,9 +32,9 @@ public class CsvReader  {
       {
         if (row.StartsWith("\"") && row.EndsWith("\""))
         {
-          // A piece ending in two quotes, but not three and not just "", is taken as an unfinished
+          // A piece ending in two quotes, but not three and not just "", or a lone quote, is taken as an unfinished
           // quoted field.
-          if (row.EndsWith("\"\"") &&
+          if ((row.EndsWith("\"\"") || row == "\"") &&
               //if last one is closed, dont af all
               !row.EndsWith("\"\"\"") &&
               //if last one is only one quote, open it also
@@ -42,7 +42,7 @@ public class CsvReader  {
           {
             //...then dont add it, cause it is a multiline text not finished
             ignoreSeparator = true;
-            multiLine = row;
+            multiLine = row.Substring(1);
           }
           else
           {

@@ -87,6 +87,8 @@ public class FrontEndRuleTests
 		Assert.Equal(new[] { "7", "KEY", "plain" }, CsvReader.ParseCsvRow("7,KEY,plain"));
 		Assert.Equal(new[] { "7", "KEY", "a, b, c" }, CsvReader.ParseCsvRow("7,KEY,\"a, b, c\""));
 		Assert.Equal(new[] { "7", "KEY", "say \"\"hi\"\" now", "x" }, CsvReader.ParseCsvRow("7,KEY,\"say \"\"hi\"\" now\",x"));
+		// A doubled quote before a comma inside a field, and a field that starts with a comma.
+		Assert.Equal(new[] { "7", "a \"\"b\"\", c", "x, \"\"y\"\", z", ",a" }, CsvReader.ParseCsvRow("7,\"a \"\"b\"\", c\",\"x, \"\"y\"\", z\",\",a\""));
 	}
 
 	[Fact]
