@@ -136,8 +136,7 @@ public class DownloadObbExample : MonoBehaviour
 					else
 					{
 						Debug.Log("PL: OnGUI(): OBB not found on the device, fetching it from Solronia Server...");
-						m_strSolroniaServerURL += m_strExpFilename;
-						m_wwwSolronia = new WWW(m_strSolroniaServerURL);
+						m_wwwSolronia = new WWW(m_strSolroniaServerURL + m_strExpFilename);
 						Debug.Log("PL: OnGUI(): Download URL = " + m_wwwSolronia.url);
 
 						StartCoroutine(SolroniaServerLoadLevel());
@@ -191,6 +190,13 @@ public class DownloadObbExample : MonoBehaviour
 			yield return new WaitForSeconds(0.5f);
 			m_bDownloadingFromSolroniaServer = true;
 		} while (!m_wwwSolronia.isDone);
+
+		if (!string.IsNullOrEmpty(m_wwwSolronia.error))
+		{
+			Debug.Log("PL: SolroniaServerLoadLevel(): Download error " + m_wwwSolronia.error);
+			m_bDownloadingFromSolroniaServer = false;
+			yield break;
+		}
 
 		if (!m_bExpansionFilePrepared)
 		{
