@@ -50,6 +50,7 @@ public class FeSwipeMenu : FeElement
 	public FeSwipeMenu( FeScreen screen, float swipe_exit_activation, float max_swipe_move = g_swipe_max_move) :	base (screen) {
 		
 		m_swipe_max_move			= max_swipe_move;
+		m_swipe_exit_activation		= swipe_exit_activation;
 		// The previous and next positions are derived while still normalised. Everything below is
 		// then scaled to pixels. At 1920 wide, the spacing is 902.4 px, the minimum speed 480
 		// px/s, docking 3840 px/s and the maximum 9600 px/s.
@@ -449,7 +450,7 @@ public class FeSwipeMenu : FeElement
 					}
 					else
 					{
-						// 0 at centre, 1 at m_swipe_exit_activation (384 px at 1920). Color.Lerp
+						// 0 at centre, 1 at m_swipe_exit_activation (scaled by screen width). Color.Lerp
 						// clamps, so farther buttons stay fully normal.
 						float lerping_value = Mathf.Abs(m_centre_pos_x - button_new_pos_x) / m_swipe_exit_activation;
 						
