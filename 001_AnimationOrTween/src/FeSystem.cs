@@ -31,9 +31,9 @@ public static class FeSystem
 
 		if(!m_FE_activation)
 		{
-			while (Camera.allCamerasCount > 0)
+			foreach (Camera existingCamera in Camera.allCameras)
 			{
-				GameObject.Destroy(Camera.allCameras[0]);
+				GameObject.Destroy(existingCamera);
 			}
 
 			m_FE_activation = true;
