@@ -35,7 +35,7 @@ public class GameState_ResumeChampionship : GameState_ResumeBaseScreen {
 		m_userText.SetColor(Color.white );
 		m_userText.SetWidth(prev_width);
 		m_userText.SetMultiLine(true);
-		m_userText.SetPosition(0, m_backgroundBox.GetPosition().x + 50.0f - m_backgroundBox.GetHeight()*0.5f);
+		m_userText.SetPosition(0, m_backgroundBox.GetPosition().y + 50.0f - m_backgroundBox.GetHeight()*0.5f);
 		
 		
 		var userTextTransform = m_userText.GetSprite().transform.localPosition;
