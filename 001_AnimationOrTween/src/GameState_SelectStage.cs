@@ -212,7 +212,7 @@ public class GameState_SelectStage : GameState, IFeEventListener
 				               StringTable.Get(528)+" "+StringTable.Get(selectedSurfaceId));
 			
 			// Update the track name to match the stage being swiped
-			m_stageName.SetText(StringTable.Get(85 + GameManager.GetSubsetTrackId() + indi));
+			m_stageName.SetText(StringTable.Get(85 + indi));
 			
 			m_prevButtonId = indi;
 		}
