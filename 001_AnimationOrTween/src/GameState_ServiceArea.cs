@@ -455,10 +455,13 @@ public class GameState_ServiceArea : GameState, IFeEventListener
         {
             num_tracks = 1;
         }
-        else if (num_tracks > 2) // show at most two upcoming stages
+        else // show at most two upcoming stages
         {
+            num_tracks = Mathf.Min(num_tracks - GameManager.GetSubsetTrackId(), 2);
+        }
 
-            num_tracks = 2;
+        if (num_tracks == 2)
+        {
             m_verticalDivider = new FeElement(m_screen);
             m_verticalDivider.SetAnchor(FeAnchor.TopCenter);
             m_verticalDivider.SetSize(text_size, m_repairInfoBox.GetSize().y * 0.85f - 16);
@@ -690,10 +693,12 @@ public class GameState_ServiceArea : GameState, IFeEventListener
             m_stageDistance[i].Delete();
             m_stageSurfaceDescription[i].Delete();
         }
-        // The divider is only created when more than two stages were available outside
-        // single-stage mode.
+        // The divider is only created when two stages are shown.
         if(m_verticalDivider !=null)
+        {
             m_verticalDivider.Delete();
+            m_verticalDivider = null;
+        }
     }
 
     public override void Update(float deltaTime)
