@@ -46,7 +46,7 @@ public class InputProfile : MonoBehaviour
 				{
 					// One throttle axis is split the same way: negative readings feed ACC, and
 					// positive readings feed Brake as a magnitude.
-					final_value = m_action_map[(int)g_action_id_type.ACTION_THROTTLE].getValue();
+					final_value = Mathf.Abs(m_action_map[(int)g_action_id_type.ACTION_THROTTLE].getValue());
 				}
 				else if(action_id == g_action_id_type.ACTION_BRAKE &&
 				        m_action_map[(int)g_action_id_type.ACTION_THROTTLE] &&
