@@ -35,7 +35,8 @@ public class OSD
 		m_Parent = panel.transform.parent;
 		
 		//Magic numbers alert: This prevents texels from bleeding into each other at certain screen resolutions. NGUI will need to be able to handle it.
-		font.atlas.pixelSize = 0.5f;
+		if(rescalePixelSize)
+			font.atlas.pixelSize = 0.5f;
 	}
 	
 	public void AddPanel(UIPanel panel)
