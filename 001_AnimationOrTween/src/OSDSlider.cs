@@ -85,8 +85,8 @@ public class OSDSlider {
 	public bool updateSliderContactPoint (ref float normalised_value) 
 	{
 		// Returns true once per contact. A touch inside stores its position, and the next pass
-		// that finds a touch outside reports that stored position. With no touches the flag stays
-		// set.
+		// that finds a touch outside reports that stored position. When no touches remain, a set
+		// flag is cleared and that stored position is reported.
 		for(int touches = 0; touches < Input.touchCount; touches++)
 		{
 			Vector2 local_touch_pos = Input.touches[touches].position;
@@ -112,6 +112,13 @@ public class OSDSlider {
 				return true;
 				 
 			}
+		}
+		
+		if (Input.touchCount == 0 && m_touched_once)
+		{
+			m_touched_once = false;
+			normalised_value = (m_touch_pos.x - m_bound_box.xMin) / m_bound_box.width;
+			return true;
 		}
 		
 		return false;
