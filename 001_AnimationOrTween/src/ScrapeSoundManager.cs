@@ -155,7 +155,7 @@ public class ScrapeSoundManager : MonoBehaviour
         {
             // Only voices still playing get their power reset; a stopped voice keeps its last
             // power.
-            if ( m_scrapeSource[i].isPlaying )
+            if ( m_scrapeSource[i] != null && m_scrapeSource[i].isPlaying )
             {
                 m_scrapeSource[i].Stop();
                 m_scrapePower[i] = SILENCE;
@@ -188,7 +188,7 @@ public class ScrapeSoundManager : MonoBehaviour
         // Voices that no scrape call has pushed above THRESHOLD are stopped here each frame.
         for ( int i = 0; i < m_scrapeMax; i++ )
         {
-            if ( m_scrapeSource[i].isPlaying )
+            if ( m_scrapeSource[i] != null && m_scrapeSource[i].isPlaying )
             {
                 if ( m_scrapePower[i] <= THRESHOLD )
                 {
@@ -261,6 +261,10 @@ public class ScrapeSoundManager : MonoBehaviour
     {
         int index = (int)voice;
         float intense = SILENCE;
+        if ( m_scrapeSource[index] == null )
+        {
+            return;
+        }
 
         // convert metres/second-squared to relative intensity
         if ( intensity > SILENCE )
@@ -342,7 +346,7 @@ public class ScrapeSoundManager : MonoBehaviour
 
         for ( int i = 0; i < m_scrapeMax; i++ )
         {
-            if ( m_scrapeSource[i].isPlaying )
+            if ( m_scrapeSource[i] != null && m_scrapeSource[i].isPlaying )
             {
                 m_players++;
                 m_power += m_scrapePower[i];
@@ -361,22 +365,22 @@ public class ScrapeSoundManager : MonoBehaviour
 
         if ( m_players > 0 )
         {
-            if ( m_scrapeSource[(int)scrapeSort.METAL1].isPlaying == true
-            || m_scrapeSource[(int)scrapeSort.METAL2].isPlaying == true )
+            if ( ( m_scrapeSource[(int)scrapeSort.METAL1] != null && m_scrapeSource[(int)scrapeSort.METAL1].isPlaying == true )
+            || ( m_scrapeSource[(int)scrapeSort.METAL2] != null && m_scrapeSource[(int)scrapeSort.METAL2].isPlaying == true ) )
             {
                 s += "METAL ";
             }
             // The stone and wood slots are read only when all COUNT slots exist.
             if ( m_scrapeMax == (int)scrapeSort.COUNT )
             {
-                if ( m_scrapeSource[(int)scrapeSort.STONE1].isPlaying == true
-                || m_scrapeSource[(int)scrapeSort.STONE2].isPlaying == true )
+                if ( ( m_scrapeSource[(int)scrapeSort.STONE1] != null && m_scrapeSource[(int)scrapeSort.STONE1].isPlaying == true )
+                || ( m_scrapeSource[(int)scrapeSort.STONE2] != null && m_scrapeSource[(int)scrapeSort.STONE2].isPlaying == true ) )
                 {
                     s += "STONE ";
                 }
 
-                if ( m_scrapeSource[(int)scrapeSort.WOOD1].isPlaying == true
-                || m_scrapeSource[(int)scrapeSort.WOOD2].isPlaying == true )
+                if ( ( m_scrapeSource[(int)scrapeSort.WOOD1] != null && m_scrapeSource[(int)scrapeSort.WOOD1].isPlaying == true )
+                || ( m_scrapeSource[(int)scrapeSort.WOOD2] != null && m_scrapeSource[(int)scrapeSort.WOOD2].isPlaying == true ) )
                 {
                     s += "WOOD ";
                 }
