@@ -171,6 +171,7 @@ public static class StringTable
 	// when we have parameters to pass into the string
 	public static string Get(int id,string[] str_params)
 	{
+		if(id >= m_entries.Count) return Get(id);
 		return string.Format(Get(id),str_params); //replace the {0} and so forth with the string value
 	}
 	

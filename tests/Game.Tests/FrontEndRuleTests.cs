@@ -72,6 +72,7 @@ public class FrontEndRuleTests
 			Assert.NotEqual("four", StringTable.Get(3));
 			Assert.NotEqual("four", StringTable.Get(4));
 			Assert.NotEqual("five", StringTable.Get(5));
+			Assert.Equal("!9:{MISSING}", StringTable.Get(9, new[] { "x" }));
 		}
 		finally
 		{
