@@ -138,7 +138,8 @@ public class SurfaceSoundManager : MonoBehaviour
         0.0f,               // Surfaces.Tarmac_Brick
         0.3f,             // Surfaces.MUD
         -0.1f,            // Surfaces.GRAVEL
-        0f                  // Surfaces.GRAVEL_NO_WHEELS
+        0f,                 // Surfaces.GRAVEL_NO_WHEELS
+        0f                  // Surfaces.DIRT_NO_WHEELS
 
     };
 
