@@ -174,7 +174,7 @@ public class TrackManager
 		495,			// Aus10
 		496,			// Gre01
 		497,			// Gre02
-		501,			// Gre03
+		498,			// Gre03
 		499,			// Gre04
 		500,			// Gre05
 		501,			// Gre06
