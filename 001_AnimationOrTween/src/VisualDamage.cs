@@ -306,7 +306,7 @@ public class VisualDamage {
             if (m_DeformableSurface[index].mesh != null) {
                 Vector3[] vertices = m_DeformableSurface[index].mesh.sharedMesh.vertices;
                 Color[] colors = m_DeformableSurface[index].mesh.sharedMesh.colors;
-                for (int i = 0; i < m_DeformableSurface[index].VertexIndexList.Count; ++i) {
+                foreach (int i in m_DeformableSurface[index].VertexIndexList) {
                     Vector3 windowMaxPush;
                     windowMaxPush.x = colors[i].r * VERTEX_PUSH_LIMIT - (VERTEX_PUSH_LIMIT / 2.0f);
                     windowMaxPush.y = colors[i].g * VERTEX_PUSH_LIMIT - (VERTEX_PUSH_LIMIT / 2.0f);
@@ -342,7 +342,7 @@ public class VisualDamage {
             if (m_DeformableSurface[index].mesh != null) {
                 Vector3[] vertices = m_DeformableSurface[index].mesh.sharedMesh.vertices;
                 Color[] colors = m_DeformableSurface[index].mesh.sharedMesh.colors;
-                for (int i = 0; i < m_DeformableSurface[index].VertexIndexList.Count; ++i) {
+                foreach (int i in m_DeformableSurface[index].VertexIndexList) {
                     Vector3 windowMaxPush;
                     windowMaxPush.x = colors[i].r * VERTEX_PUSH_LIMIT - (VERTEX_PUSH_LIMIT / 2.0f);
                     windowMaxPush.y = colors[i].g * VERTEX_PUSH_LIMIT - (VERTEX_PUSH_LIMIT / 2.0f);
@@ -420,8 +420,8 @@ public class VisualDamage {
                 // space.
                 Vector3 m_ContactPoint = m_DeformableSurface[index].mesh.transform.worldToLocalMatrix.MultiplyPoint3x4(contactPoint);
 
-                for (int vertIndex = 0; vertIndex < m_DeformableSurface[index].VertexIndexList.Count; ++vertIndex) {
-                    Vector3 newVertexPosition = vertices[m_DeformableSurface[index].VertexIndexList[vertIndex]];
+                foreach (int vertIndex in m_DeformableSurface[index].VertexIndexList) {
+                    Vector3 newVertexPosition = vertices[vertIndex];
                     Vector3 rad = newVertexPosition - m_ContactPoint;
                     float magnitude = rad.magnitude;
 
