@@ -324,7 +324,7 @@ public class CarLighting : MonoBehaviour
 								color.r = partColor.r;
 								color.g = partColor.g;
 								color.b = partColor.b;
-								color.a = tintcol.r;
+								color.a = tintcol.a;
 								
 								m_particleSystem.renderer.material.SetVector( "_TintColor", color );
 								
