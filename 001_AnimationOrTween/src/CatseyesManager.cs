@@ -93,12 +93,12 @@ public class CatseyesManager : MonoBehaviour
         int temp = m_CurrentCatsEye;
 
         // determine position with prediction factor if wrong way
-        Vector2 TargetPosition = new Vector2(((Component)m_Target).transform.position.x, ((Component)m_Target).transform.position.z);
+        Vector2 TargetPosition = new Vector2(m_Target.position.x, m_Target.position.z);
         // When going the wrong way, the search point is pushed 20 units ahead along the car's XZ
         // heading.
         if (m_IsWrongWay)
         {
-            TargetPosition += new Vector2(((Component)m_Target).transform.forward.x, ((Component)m_Target).transform.forward.z) * PREDICT_VALUE;
+            TargetPosition += new Vector2(m_Target.forward.x, m_Target.forward.z) * PREDICT_VALUE;
         }
 
         // determine min / max range to check for catseyes
