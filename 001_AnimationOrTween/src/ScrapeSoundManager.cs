@@ -44,6 +44,12 @@ public class ScrapeSoundManager : MonoBehaviour
     private static float m_power;
     private static float m_pitchBend = 1f;
 
+    // A voice whose sample failed to load has no source and never plays.
+    static private bool IsVoicePlaying( int voice )
+    {
+        return m_scrapeSource[voice] != null && m_scrapeSource[voice].isPlaying;
+    }
+
     /// <summary>
     /// Returns null and creates no child when the clip fails to load. The caller stores that null
     /// in the slot.
@@ -155,7 +161,7 @@ public class ScrapeSoundManager : MonoBehaviour
         {
             // Only voices still playing get their power reset; a stopped voice keeps its last
             // power.
-            if ( m_scrapeSource[i] != null && m_scrapeSource[i].isPlaying )
+            if ( IsVoicePlaying( i ) )
             {
                 m_scrapeSource[i].Stop();
                 m_scrapePower[i] = SILENCE;
@@ -188,7 +194,7 @@ public class ScrapeSoundManager : MonoBehaviour
         // Voices that no scrape call has pushed above THRESHOLD are stopped here each frame.
         for ( int i = 0; i < m_scrapeMax; i++ )
         {
-            if ( m_scrapeSource[i] != null && m_scrapeSource[i].isPlaying )
+            if ( IsVoicePlaying( i ) )
             {
                 if ( m_scrapePower[i] <= THRESHOLD )
                 {
@@ -346,7 +352,7 @@ public class ScrapeSoundManager : MonoBehaviour
 
         for ( int i = 0; i < m_scrapeMax; i++ )
         {
-            if ( m_scrapeSource[i] != null && m_scrapeSource[i].isPlaying )
+            if ( IsVoicePlaying( i ) )
             {
                 m_players++;
                 m_power += m_scrapePower[i];
@@ -365,22 +371,22 @@ public class ScrapeSoundManager : MonoBehaviour
 
         if ( m_players > 0 )
         {
-            if ( ( m_scrapeSource[(int)scrapeSort.METAL1] != null && m_scrapeSource[(int)scrapeSort.METAL1].isPlaying == true )
-            || ( m_scrapeSource[(int)scrapeSort.METAL2] != null && m_scrapeSource[(int)scrapeSort.METAL2].isPlaying == true ) )
+            if ( IsVoicePlaying( (int)scrapeSort.METAL1 )
+            || IsVoicePlaying( (int)scrapeSort.METAL2 ) )
             {
                 s += "METAL ";
             }
             // The stone and wood slots are read only when all COUNT slots exist.
             if ( m_scrapeMax == (int)scrapeSort.COUNT )
             {
-                if ( ( m_scrapeSource[(int)scrapeSort.STONE1] != null && m_scrapeSource[(int)scrapeSort.STONE1].isPlaying == true )
-                || ( m_scrapeSource[(int)scrapeSort.STONE2] != null && m_scrapeSource[(int)scrapeSort.STONE2].isPlaying == true ) )
+                if ( IsVoicePlaying( (int)scrapeSort.STONE1 )
+                || IsVoicePlaying( (int)scrapeSort.STONE2 ) )
                 {
                     s += "STONE ";
                 }
 
-                if ( ( m_scrapeSource[(int)scrapeSort.WOOD1] != null && m_scrapeSource[(int)scrapeSort.WOOD1].isPlaying == true )
-                || ( m_scrapeSource[(int)scrapeSort.WOOD2] != null && m_scrapeSource[(int)scrapeSort.WOOD2].isPlaying == true ) )
+                if ( IsVoicePlaying( (int)scrapeSort.WOOD1 )
+                || IsVoicePlaying( (int)scrapeSort.WOOD2 ) )
                 {
                     s += "WOOD ";
                 }
