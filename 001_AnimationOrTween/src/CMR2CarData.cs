@@ -520,7 +520,7 @@ public class CMR2CarData : MonoBehaviour
 		// then 0.075, then 0.0375).
 		c_engineDropOffTime *= 0.5f;
 		if (!boRevMultiply)
-			maxRevs *= 840f;
+			maxRevs = 7000f;
 		
 		// This defaults to 95% of maxRevs, e.g. 7000 gives 6650.
 		if (revLimit == 0)

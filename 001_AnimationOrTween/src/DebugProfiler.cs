@@ -240,9 +240,9 @@ public class DebugProfiler
 
             if (m_numberOfTestsCompleted >= m_numberOfTestsToRun)
             {
-              m_numberOfTestsCompleted = 0;
-
               WriteLogFile();
+
+              m_numberOfTestsCompleted = 0;
 
               Application.Quit();
             }

@@ -16,7 +16,7 @@ public class DownloadObbExample : MonoBehaviour
 	private bool m_bExpansionFilePrepared = false;
 
 	private bool m_bGooglePlayBuild = true;
-    private string m_strSolroniaServerURL = "http://203.0.113.20/downloads/obb/";
+    private string m_strSolroniaServerURL = "https://203.0.113.20/downloads/obb/";
 
     //for GetText()
     private const int constStringId_Empty = 0;

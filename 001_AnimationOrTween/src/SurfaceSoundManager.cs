@@ -505,7 +505,7 @@ public class SurfaceSoundManager : MonoBehaviour
                 {
                     // record the Surface first
                     // move around to reduce number of simultaneous samples
-                    surfacer.audio.pitch = ( float )( ( wheel + 2 ) & ( uint )0x03 );
+                    surfacer.audio.time = ( float )( ( wheel + 2 ) & ( uint )0x03 );
 
                     m_surfaceVoice[wheel].Set( surfacer, false ); // record Surface sample first (not GC'ing Surfaces)
                 }

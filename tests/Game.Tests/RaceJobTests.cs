@@ -496,6 +496,14 @@ public class RaceJobTests
 			}
 			Assert.True(car.speedMPH < 5.0f, car.speedMPH + " mph");
 			Assert.Equal(1, lowest);
+
+			// Car data that leaves the revs unset gets the default and a limit under it.
+			car.maxRevs = 0.0f;
+			car.revLimit = 0.0f;
+			car.InitialiseCar(CarManager.car_type.CAR_FOCUS1, Vector3.zero);
+			Assert.Equal(7000.0f, car.maxRevs);
+			Assert.Equal(6650.0f, car.revLimit, 1);
+			Assert.True(float.IsFinite(car.gearRatio[1]) && float.IsFinite(car.maxRevsInv));
 		}
 	}
 

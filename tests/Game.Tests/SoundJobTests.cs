@@ -103,6 +103,8 @@ public class SoundJobTests
 			+ "1575 tilt 0 0.5 -0.85\n1575 hold 100 387 60\n1600 dump\n1630 dump\n";
 		string[] screens = Run(script, 1631);
 		Assert.Equal(4, Audio(screens[0], "\"Tarmac Roll\" category Surfaces").Count());
+		// The four voices start at other points of the loop, all at the clip's own pitch.
+		Assert.All(Audio(screens[0], "Roll"), l => Assert.Equal(1.0f, Pitch(l)));
 		Assert.Empty(Audio(screens[0], "Gravel"));
 		Assert.Equal(4, Audio(screens[1], "\"Gravel Roll\" category Surfaces").Count());
 		Assert.Empty(Audio(screens[1], "Tarmac"));
